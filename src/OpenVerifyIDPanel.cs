@@ -1,0 +1,28 @@
+using Weldenex;
+using UnityEngine;
+
+/// <summary>
+/// Accumulates frame time and wraps the counter back to zero each time it passes one second.
+/// </summary>
+public class OpenVerifyIDPanel : MonoBehaviour
+{
+    private float verifyIdTime = 0f;
+    public const float CHECK_VerfyID = 1f;
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+        this.verifyIdTime += Time.deltaTime;
+
+        if (this.verifyIdTime > CHECK_VerfyID)
+        {
+            this.verifyIdTime = 0f;
+        }
+    }
+}
