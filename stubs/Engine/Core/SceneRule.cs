@@ -1,0 +1,261 @@
+// Stand-in for what Unity's scene and prefab files held: serialized fields filled by rule or from views, placeholder prefabs and art, Instantiate's copy.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    static class SceneRule
+    {
+        static readonly Assembly Engine = typeof(SceneRule).Assembly;
+        static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
+        static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
+        [ThreadStatic] static string _pendingView;
+
+        internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+        }
+
+        static IEnumerable<FieldInfo> GameFields(Type t)
+        {
+            for (; t != null && t.Assembly != Engine && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(Reflect.All | BindingFlags.DeclaredOnly))
+                    if (IsSerialized(f)) yield return f;
+        }
+
+        internal static bool IsArt(Type t)
+        {
+            return typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && !typeof(Component).IsAssignableFrom(t)
+                && t != typeof(GameObject) && !typeof(ScriptableObject).IsAssignableFrom(t) && t != typeof(TextAsset) && t != typeof(Object);
+        }
+        internal static Object Blank(Type t, string name)
+        {
+            var o = (Object)Activator.CreateInstance(t, true);
+            o.name = name;
+            return o;
+        }
+
+        static GameObject NewPrefab(string name)
+        {
+            var go = new GameObject(name, false) { _isAsset = true, _placeholder = true };
+            return go;
+        }
+
+        /// <summary>A placeholder prefab for a Resources path, optionally answering the given component type.</summary>
+        internal static Object Prefab(string path, Type component)
+        {
+            if (!_prefabs.TryGetValue(path, out var go))
+                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+            return component == null ? go : (Object)go.GetComponent(component);
+        }
+
+        internal static Object LoadAsset(string path, Type type)
+        {
+            if (!_assets.TryGetValue(path, out var o))
+            {
+                o = ScriptableObject.CreateInstance(type);
+                o.name = Path.GetFileName(path);
+                _assets[path] = o;
+            }
+            return type.IsInstanceOfType(o) ? o : null;
+        }
+
+        static GameObject ViewPrefab(string view)
+        {
+            var key = "view:" + view;
+            if (_prefabs.TryGetValue(key, out var go)) return go;
+            _prefabs[key] = go = NewPrefab(view);
+            var json = ReadView(view);
+            var cls = (string)json?["class"];
+            if (cls != null)
+            {
+                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null);
+                if (type == null) throw new InvalidOperationException("View " + view + " names unknown class " + cls);
+                _pendingView = view;
+                go.AddComponent(type);
+            }
+            return go;
+        }
+
+        static JObject ReadView(string view)
+        {
+            var file = Path.Combine(Resources.Folder, "Views", view + ".json");
+            return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : null;
+        }
+
+        /// <summary>Fills a new component's or asset's serialized fields: first from its view, then by rule.</summary>
+        internal static void Fill(Object owner)
+        {
+            var view = _pendingView ?? owner.GetType().Name;
+            _pendingView = null;
+            if (owner.GetType().Assembly == Engine) return;
+            var json = ReadView(view);
+            if (json != null) ApplyView(owner, json);
+            foreach (var f in GameFields(owner.GetType()))
+                if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
+        }
+
+        static void ApplyView(object target, JObject json)
+        {
+            foreach (var p in json.Properties())
+            {
+                if (p.Name == "class") continue;
+                FieldInfo f = null;
+                for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
+                    f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
+                if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
+                f.SetValue(target, FromView(p.Value, f.FieldType));
+            }
+        }
+
+        static object FromView(JToken value, Type type)
+        {
+            if (value.Type == JTokenType.Null) return null;
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                var name = (string)value;
+                if (IsArt(type)) return Blank(type, name);
+                var go = ViewPrefab(name);
+                return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
+            }
+            var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (elem != null && value is JArray arr)
+            {
+                var items = arr.Select(v => FromView(v, elem)).ToArray();
+                if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (var i in items) list.Add(i);
+                return list;
+            }
+            if (value is JObject obj && !type.IsPrimitive && type != typeof(string) && GameFields(type).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
+            {
+                var o = Activator.CreateInstance(type, true);
+                ApplyView(o, obj);
+                return o;
+            }
+            return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
+        }
+
+        static object Default(Type type, string name, Object owner, int depth)
+        {
+            if (type == typeof(GameObject)) return NewPrefab(name);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract) return null;
+                if (type.Assembly != Engine)
+                {
+                    var live = PlayerLoop.Objects.Where(g => !g._destroyed && !g._isAsset).SelectMany(g => g._components).FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
+                    if (live != null && !(owner is Component oc && oc.gameObject._isAsset)) return live;
+                }
+                var child = new GameObject(name);
+                var parent = (owner as Component)?.transform;
+                if (parent != null) child.transform.SetParent(parent, false);
+                else child._isAsset = child._placeholder = true;
+                return child.AddComponent(type);
+            }
+            if (typeof(Object).IsAssignableFrom(type)) return null;
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type.IsClass && !type.IsAbstract && type.IsSerializable && depth < 7 && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                var o = Activator.CreateInstance(type);
+                foreach (var f in GameFields(type))
+                    if (f.GetValue(o) == null) f.SetValue(o, Default(f.FieldType, f.Name, owner, depth + 1));
+                return o;
+            }
+            return null;
+        }
+
+        // Instantiate: copies a GameObject tree with its serialized state, references inside the tree pointing at the copies.
+        internal static GameObject CloneGameObject(GameObject original, Transform parent, bool worldStays)
+        {
+            var map = new Dictionary<Object, Object>();
+            var clone = CloneTree(original, map);
+            foreach (var pair in map.ToArray())
+                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, c.GetType(), map);
+            if (parent != null) clone.transform.SetParent(parent, worldStays);
+            return clone;
+        }
+
+        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
+        {
+            var go = new GameObject(src.name, true) { tag = src.tag, layer = src.layer, _activeSelf = src._activeSelf, _placeholder = src._placeholder };
+            map[src] = go;
+            var st = (RectTransform)src.transform;
+            var t = (RectTransform)go.transform;
+            map[st] = t;
+            t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
+            t.anchorMin = st.anchorMin; t.anchorMax = st.anchorMax; t.pivot = st.pivot; t.sizeDelta = st.sizeDelta;
+            foreach (var c in src._components)
+            {
+                if (c is Transform || c._destroyed) continue;
+                var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                nc._gameObject = go;
+                go._components.Add(nc);
+                map[c] = nc;
+            }
+            foreach (var child in src.transform._children)
+            {
+                var cc = CloneTree(child.gameObject, map);
+                cc.transform._parent = t;
+                t._children.Add(cc.transform);
+            }
+            return go;
+        }
+
+        static readonly HashSet<Type> Internal = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
+
+        static void CopyFields(object src, object dst, Type type, Dictionary<Object, Object> map)
+        {
+            for (var t = type; t != null && !Internal.Contains(t) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(Reflect.All | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsStatic || f.IsLiteral) continue;
+                    if (t.Assembly == Engine)
+                    {
+                        var ft = f.FieldType;
+                        if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft))
+                            f.SetValue(dst, Copy(f.GetValue(src), map));
+                    }
+                    else if (IsSerialized(f)) f.SetValue(dst, Copy(f.GetValue(src), map));
+                }
+        }
+
+        static object Copy(object v, Dictionary<Object, Object> map)
+        {
+            switch (v)
+            {
+                case null: return null;
+                case Object o: return map.TryGetValue(o, out var m) ? m : o;
+                case string _: return v;
+                case Array a:
+                    var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                    for (int i = 0; i < a.Length; i++) na.SetValue(Copy(a.GetValue(i), map), i);
+                    return na;
+                case IList l when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var nl = (IList)Activator.CreateInstance(v.GetType());
+                    foreach (var i in l) nl.Add(Copy(i, map));
+                    return nl;
+            }
+            var type = v.GetType();
+            if (type.IsValueType) return v;
+            if (type.IsSerializable && type.GetConstructor(Reflect.All, null, Type.EmptyTypes, null) != null)
+            {
+                var n = Activator.CreateInstance(type, true);
+                CopyFields(v, n, type, map);
+                return n;
+            }
+            return v;
+        }
+    }
+}
