@@ -19,6 +19,8 @@ namespace UnityEngine
 
         /// <summary>Raised once a frame after LateUpdate, for the engine's own timed parts (tweens and the like).</summary>
         public static event Action OnFrame;
+        /// <summary>Raised by Reset, for the engine's own parts to drop their state.</summary>
+        public static event Action OnReset;
 
         internal static void Register(GameObject go) { Objects.Add(go); }
 
@@ -62,11 +64,11 @@ namespace UnityEngine
             Objects.Clear();
             _toDestroy.Clear(); _routines.Clear(); _invokes.Clear(); _delays.Clear();
             lock (_nextFrame) _nextFrame.Clear();
-            OnFrame = null;
             Time.Reset();
             PlayerPrefs.Reload();
             UnityEngine.SceneManagement.SceneManager.Reset();
             SceneRule.Clear();
+            OnReset?.Invoke();
         }
 
         /// <summary>Sends OnApplicationQuit (or another message) to every live behaviour.</summary>
