@@ -446,7 +446,7 @@ public class Cat : MonoBehaviour
 
             // The floating coin effect spawns only in Shake mode. It shows totalGet before the
             // double and multiplier factors are applied.
-            if (SingletonMono<HCatSceneManager>.Instance != null && SingletonMono<HCatSceneManager>.Instance.mode == HCatSceneManager.Mode.Shake)
+            if (SingletonMono<HCatSceneManager>.Instance != null && SingletonMono<HCatSceneManager>.Instance.mode == HCatSceneManager.Mode.Default)
             {
                 var moneyEarn = Object.Instantiate(MoneyEarnPrefab);
                 moneyEarn.GetComponent<MoneyEarn>().SetMoenyEarn(UIPosition.WorldToUI(SingletonMono<GameSystem>.Instance.Canvas1RectTransform, CatTransform.position), totalGet);

@@ -373,7 +373,7 @@ public class HApartmentFurniture : MonoBehaviour, IPointerDownHandler, IPointerU
         
     }
 
-    public void UpdateContent(HApartmentScene scene, HFurnitureStateItem state, bool isBuyEnable)
+    public void UpdateContent(HApartmentScene scene, HFurnitureStateItem state, bool isBuyEnable = false)
     {
         _scene = scene;
         _state = state;

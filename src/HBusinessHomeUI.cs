@@ -137,7 +137,7 @@ public class HBusinessHomeUI: MonoBehaviour
         // The shop button looks active once unlocked, or as soon as the plant inventory holds at
         // least the configured number of types (2 by default), even before unlocking.
         bActive = Singleton<HBusinessShopManager>.Instance.states.isUnlocked 
-            || Singleton<HBusinessPlantManager>.Instance.GetInventoryPlantStates().Count >= Singleton<HConfigManager>.Instance.GetOrDefault<int>("bshop_unlock_plant_type", 2);
+            || Singleton<HBusinessPlantManager>.Instance.GetInventoryPlantStates().Count >= Singleton<HConfigManager>.Instance.GetOrDefault("bshop_unlock_plant_type", 2);
         for (int i = 0; i < _btnShop.Length; i++) {
             _btnShop[i].image.material = bActive ? null : _matGrey;
         }

@@ -155,7 +155,7 @@ public class HBusinessMaster: MonoBehaviour
                 _imgDead.enabled    = true;
                 _imgHunger.enabled  = false;
                 _conTip.SetActive(true);
-            } else if (hunger <= Singleton<HConfigManager>.Instance.GetOrDefault<int>("bshop_hunger_point", 20)) {
+            } else if (hunger <= Singleton<HConfigManager>.Instance.GetOrDefault("bshop_hunger_point", 20)) {
                 _imgDead.enabled    = false;
                 _imgHunger.enabled  = true;
                 _conTip.SetActive(true);

@@ -30,7 +30,7 @@ public class HBusinessPlantScene : HBusinessScene
 	void Instance_onModeChanged()
 	{
 		if (SingletonMono<HCatSceneManager>.Instance.mode == HCatSceneManager.Mode.Business) {
-			if (SingletonMono<HCatSceneManager>.Instance.businessSceneType == HCatSceneManager.BusinessSceneType.Plant) {
+			if (SingletonMono<HCatSceneManager>.Instance.businessSceneType == HCatSceneManager.BusinessSceneType.Default) {
 				_UpdateContent();
 			}
 		}

@@ -116,7 +116,7 @@ public class HBusinessSceneGroup: MonoBehaviour
                         _UpateFitter(width, scaler);
                         _pager.UpdatePagePos(width, new float[] { _scenes[0].width, _scenes[2].width });
                         _pager.enabled = true;
-                        _pager.PageTo(0);
+                        _pager.PageTo(0, true);
                     }
                     else {
                         _pager.PageTo(0, false);

@@ -44,7 +44,7 @@ public class HPopupSowPlant : HPopup
     {
         var data = Singleton<HPlantManager>.Instance.plantStates;
         // Only seeds in the NotSowing state are offered.
-        data = data.FindAll(it => it.state == HPlantManager.State.NotSowing);
+        data = data.FindAll(it => it.state == 0);
 
         if (_list.Count > data.Count)
         {

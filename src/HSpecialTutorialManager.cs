@@ -86,7 +86,7 @@ public class HSpecialTutorialManager : Singleton<HSpecialTutorialManager>
 
     public event System.Action<HSpecialTutorialStep, object> onTutorialStep;
 
-    public void Notify(HSpecialTutorialStep step, object data)
+    public void Notify(HSpecialTutorialStep step, object data = null)
     {
         if (onTutorialStep != null)
         {

@@ -110,7 +110,7 @@ public class PageClick : SingletonMono<PageClick>
     /// </summary>
     private void Instance_onModeChanged()
     {
-        if (HCatSceneManager.Instance.mode == HCatSceneManager.ScenceModeEnum.Home) {
+        if (HCatSceneManager.Instance.mode == HCatSceneManager.Mode.Default) {
             _UpdateContent();
         }
     }

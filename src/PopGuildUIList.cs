@@ -249,7 +249,7 @@ public class PopGuildUIList : HPopup{
 		lbCreateGuiStar.text = StarCfg.ToString();
 		float requireGold = GoldCfg;
 		Weldenex.Debug.LogError("requireGold: " + requireGold);
-		string gold = requireGold.ToUnitString ();
+		string gold = SystemTools.ToUnitString (requireGold);
 		Weldenex.Debug.LogError("gold: " + gold);
 		lbCreateGuiGold.text = gold;
 		TrackUtil.CustomEvent ("guild", "open_create_guild", string.Empty, string.Empty);
@@ -294,7 +294,7 @@ public class PopGuildUIList : HPopup{
 			PopupFloatingTips.ShowTips (HLocalizationManager.Localize ("text_guild_name_empty"));
 			return;
 		}
-		string gold = reqGold.ToUnitString ();
+		string gold = SystemTools.ToUnitString (reqGold);
 		string des = lbCreateGuildDes.text;
 		SingletonMono<PopupManager>.Instance.ShowHPopup ("PopupAlert", new PopupAlert.Data()
 			{ 

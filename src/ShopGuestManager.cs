@@ -456,7 +456,7 @@ public class ShopGuestManager : Singleton<ShopGuestManager>
         else
         {
             if (HeartShopGuestReq == null) AdsHeartGuestQueueIndex--;
-            targetReq.GuestType = enumShopGuestType.Common;
+            targetReq.GuestType = enumShopGuestType.Normal;
         }
 
         return targetReq;

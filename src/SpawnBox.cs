@@ -159,7 +159,7 @@ public class SpawnBox : MonoBehaviour
 
     private void _UpdateBackground()
     {
-        if (HCatSceneManager.Instance.mode != HCatSceneManager.ScenceModeEnum.Home) {
+        if (HCatSceneManager.Instance.mode != HCatSceneManager.Mode.Default) {
             // Null slots in the array are allowed and skipped.
             for (int i = 0; i < _backgrounds.Length; i++) {
                 if (_backgrounds[i] != null)

@@ -34,7 +34,7 @@ public class TrackUtil
         
     }
     
-    public static void CustomEvent(string id, string param, string value, string ext)
+    public static void CustomEvent(string id, string param = "", string value = "", string ext = "")
     {
         // Events go through SDKUnityCore, not _DlogUtil, so they are sent whenever the activity
         // was found.

@@ -166,6 +166,13 @@ namespace UnityEngine
             return null;
         }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+        /// <summary>Every live object of the type, inactive ones included.</summary>
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            var gos = PlayerLoop.Objects.Where(g => !g._destroyed && !g._isAsset);
+            if (type == typeof(GameObject)) return gos.ToArray();
+            return gos.SelectMany(g => g._components).Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray();
+        }
         public static void UnloadUnusedAssets() { }
     }
 

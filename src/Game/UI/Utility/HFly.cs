@@ -14,7 +14,7 @@ namespace Game.UI.Utility
         internal Vector3 Position;
         internal float Radius;
 
-        public FlyData(float scale, Vector3 position, float radius)
+        public FlyData(float scale, Vector3 position, float radius = 0f)
         {
             Scale = scale;
             Position = position;
