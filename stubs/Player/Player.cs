@@ -47,7 +47,7 @@ public static class Player
     {
         var type = FindType(className) ?? throw new ArgumentException("No class " + className);
         return (Component)UnityEngine.Object.FindObjectOfType(type)
-            ?? Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
+            ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
     }
 
     /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>
@@ -115,6 +115,12 @@ public static class Player
     {
         bool quitting = false;
         Application.quitting += () => quitting = true;
+        GameServer.Server server = null;
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
+        {
+            server = new GameServer.Server();
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Start());
+        }
         Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Frame);
         Wait(1f);
@@ -139,6 +145,7 @@ public static class Player
             Console.WriteLine("> ok");
         }
         Quit();
+        server?.Stop();
         return 0;
     }
 }
