@@ -194,7 +194,7 @@ public class PlaceManager : Singleton<PlaceManager>
     /// </summary>
     /// <param name="id"></param>
     /// <returns></returns>
-    public Vector2 MoveTarget(string id)
+    public Vector3 MoveTarget(string id)
     {
         //數值不符，回傳 0
         if (!PlaceDataTable.ContainsKey(id))

@@ -62,6 +62,7 @@ namespace UnityEngine
             {
                 var copy = (Object)original.MemberwiseClone();
                 copy._destroyed = false;
+                copy._id = NextId();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

@@ -60,7 +60,11 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears all timers, for a fresh start.</summary>
         public static void Reset()
         {
-            foreach (var go in Objects.ToArray()) go._destroyed = true;
+            foreach (var go in Objects.ToArray())
+            {
+                go._destroyed = true;
+                foreach (var c in go._components) c._destroyed = true;
+            }
             Objects.Clear();
             _toDestroy.Clear(); _routines.Clear(); _invokes.Clear(); _delays.Clear();
             lock (_nextFrame) _nextFrame.Clear();

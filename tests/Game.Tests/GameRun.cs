@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>Starts the game as the player stand-in does, in a fresh data folder; Restart keeps the folder, as a new launch would.</summary>
+public sealed class GameRun : IDisposable
+{
+    public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
+    GameServer.Server _server;
+
+    public GameRun(bool online = false)
+    {
+        Directory.CreateDirectory(DataDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        if (online)
+        {
+            _server = new GameServer.Server();
+            Environment.SetEnvironmentVariable("GAME_SERVER", _server.Start());
+        }
+        else Environment.SetEnvironmentVariable("GAME_SERVER", null);
+        Launch();
+    }
+
+    public GameServer.Server Server { get { return _server; } }
+
+    /// <summary>Clears the engine and the game's static singletons, then launches scene 0 and waits for the game scene.</summary>
+    public void Launch()
+    {
+        PlayerLoop.Reset();
+        foreach (var t in typeof(HTabel<>).Assembly.GetTypes())
+            for (var b = t.BaseType; b != null; b = b.BaseType)
+                if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Singleton<>) || b.GetGenericTypeDefinition() == typeof(SingletonMono<>)))
+                    b.GetProperty("Instance").SetValue(null, null);
+        Player.Launch();
+        for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
+        Player.Wait(1f);
+    }
+
+    public void Restart()
+    {
+        Player.Quit();
+        Launch();
+    }
+
+    public void Dispose()
+    {
+        _server?.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER", null);
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+    }
+}
