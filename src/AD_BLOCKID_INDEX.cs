@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mopsicus.InfiniteScroll;
 using UnityEngine.UI;
 
 /// <summary>

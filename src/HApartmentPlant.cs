@@ -1,4 +1,3 @@
-using Apartment.Rule;
 using DG.Tweening;
 using Game.UI.Utility;
 using UnityEngine;

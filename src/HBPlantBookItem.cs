@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Lorbefen.Island;
 
 /// <summary>
 /// One row of the plant book: shows an unlocked plant's current and next level, or a locked plant

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Lorbefen.Island;
 
 /// <summary>
 /// One plant choice in the sow list; raises onClick with itself so the list can read plantId and

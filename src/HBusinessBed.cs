@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Lorbefen.Island;
 
 /// <summary>
 /// One garden bed: handles clicks for sowing, speeding up, reaping and unlocking, and refreshes its

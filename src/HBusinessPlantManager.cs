@@ -5,7 +5,6 @@ using System.Collections;
 using System;
 using Weldenex;
 using DG.Tweening;
-using SimpleJSON;
 
 //种植管理器
 public class HBusinessPlantManager : Singleton<HBusinessPlantManager>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 /// <summary>
 /// Friend chat popup with a message list, reply input and guild entry.
 /// </summary>

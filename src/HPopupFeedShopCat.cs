@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NetEarnedv3;
 
 /// <summary>
 /// Feeding popup for the shop cat, with hunger points on a 0 to 100 scale.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// Lists grown, free cats for the work spot passed to Show.

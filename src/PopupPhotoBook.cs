@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LuaFramework;
 
 /// <summary>
 /// Paged album of unlocked cats, ten per page; the page count follows the game's max level.

@@ -1,5 +1,4 @@
 using System;
-using LuaFramework;
 using UnityEngine;
 
 public class PopupQuitGame : Popup

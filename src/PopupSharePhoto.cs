@@ -1,4 +1,3 @@
-using LuaFramework;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.UI.ScrollView;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

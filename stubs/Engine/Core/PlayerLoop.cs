@@ -31,6 +31,8 @@ namespace UnityEngine
         /// <summary>Steps one frame of the given length in seconds.</summary>
         public static void Step(float dt)
         {
+            // Loopback replies come in well within a frame; waiting for them keeps stepped time from outrunning the network.
+            WWW.WaitInFlight(3000);
             Time.Advance(dt);
             Action[] pending;
             lock (_nextFrame) { pending = _nextFrame.ToArray(); _nextFrame.Clear(); }
