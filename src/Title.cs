@@ -32,6 +32,41 @@ public class Title : MonoBehaviour
         SingletonMono<HCDNManager>.Instance.CheckAndLoadConfigs();
         yield return new WaitUntil(() => isTimeSynced);
 
+        // Each table from its cached CDN copy, else the built-in one; texts and config first.
+        IEnumerator[] loads =
+        {
+            Singleton<HConfigManager>.Instance.LoadFromCache(),
+            Singleton<HLocalizationManager>.Instance.LoadFromCache(),
+            Singleton<LocaliztionManager>.Instance.LoadFromCache(),
+            Singleton<CatManager>.Instance.LoadFromCache(),
+            Singleton<LevelManager>.Instance.LoadFromCache(),
+            Singleton<PlaceManager>.Instance.LoadFromCache(),
+            Singleton<LDPurchaseDataManager>.Instance.LoadFromCache(),
+            Singleton<OrnamentManager>.Instance.LoadFromCache(),
+            Singleton<AchievementManager>.Instance.LoadFromCache(),
+            Singleton<HAchievementManager>.Instance.LoadFromCache(),
+            Singleton<HApartmentManager>.Instance.LoadFromCache(),
+            Singleton<HPlantManager>.Instance.LoadFromCache(),
+            Singleton<HFlowerPlantManager>.Instance.LoadFromCache(),
+            Singleton<HTravelManager>.Instance.LoadFromCache(),
+            Singleton<HDailySignManager>.Instance.LoadFromCache(),
+            Singleton<HDailyTaskManager>.Instance.LoadFromCache(),
+            Singleton<HDailyOnlineTaskManager>.Instance.LoadFromCache(),
+            Singleton<HBusinessManager>.Instance.LoadFromCache(),
+            Singleton<HBusinessPlantManager>.Instance.LoadFromCache(),
+            Singleton<HBusinessShopManager>.Instance.LoadFromCache(),
+            Singleton<ShopGuestAvatorManager>.Instance.LoadFromCache(),
+            Singleton<ShopGuestLevelCountManager>.Instance.LoadFromCache(),
+            Singleton<ShopGuestRequireManager>.Instance.LoadFromCache(),
+            Singleton<CatBringUpManager>.Instance.LoadFromCache(),
+            Singleton<CatBringUpSkillManager>.Instance.LoadFromCache(),
+            Singleton<HNoticeManager>.Instance.LoadFromCache(),
+        };
+        foreach (IEnumerator load in loads)
+        {
+            yield return StartCoroutine(load);
+        }
+
         // With a player id the server copy is reconciled before play; without one there is
         // nothing to sync.
         bool isSynced = string.IsNullOrEmpty(PlayerPrefsManager.PlayerID);

@@ -14,7 +14,8 @@ public static class Player
     public static readonly string[][] SceneRoots =
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
-        new[] { "GameSystem" },
+        new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
+            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
@@ -34,7 +35,7 @@ public static class Player
         {
             var type = FindType(name);
             if (type == null) { Debug.LogError("Scene " + scene + ": no class " + name); continue; }
-            if (UnityEngine.Object.FindObjectOfType(type) != null) continue;
+            if (Resources.FindObjectsOfTypeAll(type).Length > 0) continue;
             new GameObject(name).AddComponent(type);
         }
     }

@@ -30,10 +30,21 @@ public sealed class GameRun : IDisposable
     public void Launch()
     {
         PlayerLoop.Reset();
+        // A new process starts with empty statics: singletons gone, static tables and lists empty.
         foreach (var t in typeof(HTabel<>).Assembly.GetTypes())
+        {
             for (var b = t.BaseType; b != null; b = b.BaseType)
                 if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Singleton<>) || b.GetGenericTypeDefinition() == typeof(SingletonMono<>)))
                     b.GetProperty("Instance").SetValue(null, null);
+            if (t.IsGenericTypeDefinition) continue;
+            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsLiteral) continue;
+                var v = f.GetValue(null);
+                if (v is System.Collections.IDictionary d) d.Clear();
+                else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
+            }
+        }
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);
