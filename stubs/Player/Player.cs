@@ -69,8 +69,9 @@ public static class Player
             return null;
         }
         var methods = comp.GetType().GetMethods(all).Where(m => m.Name == member).ToArray();
-        var method = methods.FirstOrDefault(m => m.GetParameters().Length == (arg == null ? 0 : 1))
-            ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional) || m.GetParameters().Length == 1)
+        int given = arg == null ? 0 : 1;
+        var method = methods.FirstOrDefault(m => m.GetParameters().Length == given)
+            ?? methods.FirstOrDefault(m => m.GetParameters().Count(p => !p.IsOptional) <= given && given <= m.GetParameters().Length)
             ?? throw new ArgumentException("No member " + target);
         var ps = method.GetParameters();
         var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();

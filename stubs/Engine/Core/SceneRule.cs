@@ -54,7 +54,11 @@ namespace UnityEngine
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
-                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+            {
+                // A view named after the asset says which component the prefab carried.
+                var name = Path.GetFileName(path);
+                _prefabs[path] = go = ReadView(name)?["class"] != null ? ViewPrefab(name) : NewPrefab(name);
+            }
             return component == null ? go : (Object)go.GetComponent(component);
         }
 
