@@ -4,6 +4,8 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public static class Player
@@ -15,7 +17,9 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
+            "PopupShop", "CatObjectGroup", "HCanvasShare", "DailyVideoHeartRewardButton", "DirectHeartButton", "HBusinessHomeUI", "HBusinessShopHomeUI",
+            "HApartmentHomeUI", "HApartmentSceneGroup", "HBusinessSceneGroup", "HBoardHomeUI", "HApartmentMenuButton", "ToBeContinueButton",
+            "HUserProfileButton", "NotificationManager", "OpenVerifyIDPanel" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
@@ -43,43 +47,144 @@ public static class Player
     /// <summary>Steps frames until the given game time has passed.</summary>
     public static void Wait(float seconds) { PlayerLoop.Run(seconds, Frame); }
 
-    /// <summary>The live component of a game class, active ones first.</summary>
+    /// <summary>
+    /// The live component of a game class: of the active ones the one drawn on top. "Class[n]" is the n-th of them (from 0,
+    /// active ones first), "Class:name" the one on the object of that name, "Class:#n" the n-th in creation order.
+    /// </summary>
     public static Component Find(string className)
     {
-        var type = FindType(className) ?? throw new ArgumentException("No class " + className);
-        return (Component)UnityEngine.Object.FindObjectOfType(type)
-            ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
+        int at = className.IndexOf('['), colon = className.IndexOf(':');
+        int cut = at > 0 ? at : colon > 0 ? colon : className.Length;
+        var type = FindType(className.Substring(0, cut)) ?? throw new ArgumentException("No class " + className);
+        var all = Resources.FindObjectsOfTypeAll(type).Cast<Component>().ToArray();
+        if (at > 0) return all.OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ElementAtOrDefault(int.Parse(className.Substring(at + 1).TrimEnd(']')));
+        if (colon > 0)
+        {
+            var name = className.Substring(colon + 1);
+            if (name.StartsWith("#")) return all.ElementAtOrDefault(int.Parse(name.Substring(1)));
+            var named = all.Where(c => c.gameObject.name == name);
+            return named.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? named.FirstOrDefault();
+        }
+        return all.Where(c => c.gameObject.activeInHierarchy).OrderByDescending(c => DrawOrder(c.transform), StringComparer.Ordinal).FirstOrDefault()
+            ?? all.FirstOrDefault();
     }
 
-    /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>
+    // Sibling indices from the root: a later one is drawn over an earlier one.
+    static string DrawOrder(Transform t)
+    {
+        var key = "";
+        for (; t.parent != null; t = t.parent) key = t.GetSiblingIndex().ToString("D5") + "/" + key;
+        return key;
+    }
+
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+
+    /// <summary>
+    /// Class.member [arg]: a method called with the argument; or a part the component holds (a field or property, through
+    /// further .names, [i] or .i list indices): a button tapped, the argument typed into an input field, or an object
+    /// touched (pointer down, up and click to its handlers), as a finger on the screen would.
+    /// </summary>
     public static object Tap(string target, string arg = null)
     {
-        int dot = target.LastIndexOf('.');
-        var comp = Find(target.Substring(0, dot)) ?? throw new ArgumentException("No live " + target.Substring(0, dot));
-        var member = target.Substring(dot + 1);
-        const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
-        for (var t = comp.GetType(); t != null; t = t.BaseType)
+        var parts = target.Split('.');
+        object obj = Find(parts[0]) ?? throw new ArgumentException("No live " + parts[0]);
+        for (int i = 1; i < parts.Length; i++)
         {
-            var field = t.GetField(member, all | BindingFlags.DeclaredOnly);
-            if (field == null) continue;
-            var value = field.GetValue(comp);
-            var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
-            if (onClick == null) throw new ArgumentException(target + " is not a button");
-            onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
-            return null;
+            var part = parts[i];
+            if (i == parts.Length - 1 && obj.GetType().GetMethods(All).Any(m => m.Name == part)) return Call(obj, part, arg);
+            obj = Member(obj, part) ?? throw new ArgumentException("No " + string.Join(".", parts, 0, i + 1));
         }
-        var methods = comp.GetType().GetMethods(all).Where(m => m.Name == member).ToArray();
+        Touch(obj, target, arg);
+        return null;
+    }
+
+    static object Member(object obj, string part)
+    {
+        if (int.TryParse(part, out var index)) return obj is IList l && index < l.Count ? l[index] : null;
+        int br = part.IndexOf('[');
+        var name = br < 0 ? part : part.Substring(0, br);
+        FieldInfo f = null;
+        for (var t = obj.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(name, All | BindingFlags.DeclaredOnly);
+        var p = f == null ? obj.GetType().GetProperty(name, All) : null;
+        var value = f != null ? f.GetValue(obj) : p?.GetValue(obj);
+        if (br >= 0 && value is IList list) value = list[int.Parse(part.Substring(br + 1).TrimEnd(']'))];
+        return value;
+    }
+
+    static object Call(object obj, string member, string arg)
+    {
+        var methods = obj.GetType().GetMethods(All).Where(m => m.Name == member).ToArray();
         int given = arg == null ? 0 : 1;
         var method = methods.FirstOrDefault(m => m.GetParameters().Length == given)
             ?? methods.FirstOrDefault(m => m.GetParameters().Count(p => !p.IsOptional) <= given && given <= m.GetParameters().Length)
-            ?? throw new ArgumentException("No member " + target);
+            ?? throw new ArgumentException("No member " + member);
         var ps = method.GetParameters();
         var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
         object result;
-        try { result = method.Invoke(method.IsStatic ? null : comp, args); }
+        try { result = method.Invoke(method.IsStatic ? null : obj, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-        if (result is IEnumerator e2 && comp is MonoBehaviour mb) mb.StartCoroutine(e2);
+        if (result is IEnumerator e2 && obj is MonoBehaviour mb) mb.StartCoroutine(e2);
         return result;
+    }
+
+    static void Touch(object value, string target, string arg)
+    {
+        var go = value as GameObject ?? (value as Component)?.gameObject ?? throw new ArgumentException(target + " is not a button");
+        if (!go.activeInHierarchy) throw new ArgumentException(target + " is not shown");
+        if (arg != null && (value as InputField ?? go.GetComponent<InputField>()) is InputField input)
+        {
+            // Typed in, then the edit ends.
+            input.text = arg;
+            input.onEndEdit.Invoke(arg);
+            return;
+        }
+        var button = value as Button ?? go.GetComponent<Button>();
+        var handlers = go.GetComponents<IEventSystemHandler>();
+        if (button == null && handlers.Length == 0) throw new ArgumentException(target + " is not a button");
+        var graphics = go.GetComponents<Graphic>();
+        if (button != null && (!button.enabled || !button.interactable) || button == null && graphics.Length > 0 && graphics.All(g => !g.raycastTarget))
+            throw new ArgumentException(target + " takes no touch");
+        button?.onClick.Invoke();
+        var data = new PointerEventData(EventSystem.current) { pointerPress = go };
+        foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+    }
+
+    /// <summary>The active object at a path: its first name anywhere in the scene, the rest its children.</summary>
+    public static GameObject FindPath(string path)
+    {
+        var parts = path.Split('/');
+        var t = GameObject.Find(parts[0])?.transform;
+        foreach (var part in parts.Skip(1))
+            t = t == null ? null : t.Cast<Transform>().FirstOrDefault(c => c.name == part && c.gameObject.activeInHierarchy);
+        return t?.gameObject ?? throw new ArgumentException("No object " + path);
+    }
+
+    /// <summary>A mouse press on what lies at a path (the first object there with OnMouse handlers, as over its collider),
+    /// moved onto the object at another path before release.</summary>
+    public static void Press(string path, string to = null)
+    {
+        var at = FindPath(path);
+        var end = to == null ? at : FindPath(to);
+        var mouse = new[] { "OnMouseDown", "OnMouseDrag", "OnMouseUp" };
+        var hit = at.GetComponentsInChildren<MonoBehaviour>().FirstOrDefault(c => mouse.Any(m => c.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+            ?? throw new ArgumentException("Nothing to press at " + path);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(at.transform.position);
+        hit.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        PlayerLoop.Step(Frame);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(end.transform.position);
+        if (hit != null) hit.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+        PlayerLoop.Step(Frame);
+        if (hit != null) hit.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        if (hit != null && end == at) hit.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>The app going to the background (true) or back to the front (false), as Unity tells every object.</summary>
+    public static void Pause(bool pause)
+    {
+        if (pause) { PlayerLoop.Broadcast("OnApplicationFocus", false); PlayerLoop.Broadcast("OnApplicationPause", true); }
+        else { PlayerLoop.Broadcast("OnApplicationPause", false); PlayerLoop.Broadcast("OnApplicationFocus", true); }
     }
 
     static object Convert(string arg, Type type)
@@ -122,6 +227,8 @@ public static class Player
         {
             server = new GameServer.Server();
             Environment.SetEnvironmentVariable("GAME_SERVER", server.Start());
+            // Another player may join it by naming it in GAME_SERVER.
+            Console.WriteLine("Game server: " + server.BaseUrl);
         }
         Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Frame);
@@ -137,10 +244,13 @@ public static class Player
                 switch (words[0])
                 {
                     case "tap": Tap(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
+                    case "press": Press(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
+                    case "pause": Pause(true); PlayerLoop.Step(Frame); break;
+                    case "resume": Pause(false); PlayerLoop.Step(Frame); break;
                     case "wait": Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "show": Console.WriteLine(Show(words[1])); break;
                     case "quit": quitting = true; break;
-                    default: Console.WriteLine("commands: tap Class.member [arg] | wait SECONDS | show Class | quit"); break;
+                    default: Console.WriteLine("commands: tap Class.member [arg] | press PATH [TO] | pause | resume | wait SECONDS | show Class | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }

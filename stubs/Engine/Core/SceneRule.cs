@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         [ThreadStatic] static string _pendingView;
+        [ThreadStatic] static JObject _pendingJson;
 
         internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
 
@@ -50,14 +51,13 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>A placeholder prefab for a Resources path, optionally answering the given component type.</summary>
+        /// <summary>The prefab at a Resources path: from the view of that path or of its file name where there is one, else a placeholder; optionally the given component on it.</summary>
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
             {
-                // A view named after the asset says which component the prefab carried.
                 var name = Path.GetFileName(path);
-                _prefabs[path] = go = ReadView(name)?["class"] != null ? ViewPrefab(name) : NewPrefab(name);
+                _prefabs[path] = go = ReadView(path) != null ? ViewPrefab(path) : ReadView(name) != null ? ViewPrefab(name) : NewPrefab(name);
             }
             return component == null ? go : (Object)go.GetComponent(component);
         }
@@ -77,17 +77,21 @@ namespace UnityEngine
         {
             var key = "view:" + view;
             if (_prefabs.TryGetValue(key, out var go)) return go;
-            _prefabs[key] = go = NewPrefab(view);
+            _prefabs[key] = go = NewPrefab(Path.GetFileName(view));
             var json = ReadView(view);
             var cls = (string)json?["class"];
             if (cls != null)
             {
-                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null);
-                if (type == null) throw new InvalidOperationException("View " + view + " names unknown class " + cls);
                 _pendingView = view;
-                go.AddComponent(type);
+                go.AddComponent(ClassNamed(cls));
             }
             return go;
+        }
+
+        static Type ClassNamed(string cls)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null)
+                ?? throw new InvalidOperationException("A view names unknown class " + cls);
         }
 
         static JObject ReadView(string view)
@@ -96,45 +100,83 @@ namespace UnityEngine
             return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : null;
         }
 
-        /// <summary>Fills a new component's or asset's serialized fields: first from its view, then by rule.</summary>
+        /// <summary>Fills a new component's or asset's serialized fields: from its class's view, then from the part of a view it was made for, then by rule.</summary>
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
+            var part = _pendingJson;
             _pendingView = null;
-            if (owner.GetType().Assembly == Engine) return;
+            _pendingJson = null;
+            if (owner.GetType().Assembly == Engine)
+            {
+                // An engine part of a view's object: the values it held, such as an image's sprite.
+                if (part != null)
+                    foreach (var p in part.Properties())
+                    {
+                        var prop = owner.GetType().GetProperty(p.Name) ?? throw new InvalidOperationException("View value " + p.Name + " not on " + owner.GetType().Name);
+                        prop.SetValue(owner, FromView(p.Value, prop.PropertyType, owner as Component, p.Name));
+                    }
+                return;
+            }
             var json = ReadView(view);
-            if (json != null) ApplyView(owner, json);
+            if (json != null) ApplyView(owner, json, owner as Component);
+            if (part != null) ApplyView(owner, part, owner as Component);
+            // A reference a view sets to null stays empty, as "None" in the editor.
+            var none = new HashSet<string>(new[] { json, part }.Where(j => j != null).SelectMany(j => j.Properties()).Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name));
             foreach (var f in GameFields(owner.GetType()))
-                if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
+                if (f.GetValue(owner) == null && !none.Contains(f.Name)) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
-        static void ApplyView(object target, JObject json)
+        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with" };
+
+        static void ApplyView(object target, JObject json, Component tree)
         {
             foreach (var p in json.Properties())
             {
-                if (p.Name == "class") continue;
+                if (ObjectKeys.Contains(p.Name)) continue;
+                // Objects the prefab holds that no field points at.
+                if (p.Name == "children" && tree != null) { foreach (JObject c in p.Value) Child(c, typeof(GameObject), tree, null); continue; }
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
-                f.SetValue(target, FromView(p.Value, f.FieldType));
+                f.SetValue(target, FromView(p.Value, f.FieldType, tree, f.Name));
             }
         }
 
-        static object FromView(JToken value, Type type)
+        // An object given in a view is a child of the owner's object carrying that component, as a scene or prefab holds its parts:
+        // "name" (else the field's name, else the class's), "class", "active", "also"/"with" (more components), the rest its values.
+        static object Child(JObject json, Type type, Component owner, string name)
+        {
+            var cls = (string)json["class"];
+            var ct = cls != null ? ClassNamed(cls) : type;
+            var go = new GameObject((string)json["name"] ?? name ?? ct.Name);
+            if (json["active"]?.Type == JTokenType.Boolean && !(bool)json["active"]) go.SetActive(false);
+            if (owner != null) go.transform.SetParent(owner.transform, false);
+            else go._isAsset = go._placeholder = true;
+            foreach (var more in (json["also"] ?? json["with"] ?? new JArray())) go.AddComponent(ClassNamed((string)more));
+            if (ct == typeof(GameObject)) return go;
+            _pendingJson = new JObject(json.Properties().Where(p => !ObjectKeys.Contains(p.Name)));
+            var c = go.GetComponent(ct) ?? go.AddComponent(ct);
+            _pendingJson = null;
+            return type == typeof(GameObject) ? go : (object)c;
+        }
+
+        static object FromView(JToken value, Type type, Component owner, string name)
         {
             if (value.Type == JTokenType.Null) return null;
+            if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && value is JObject child) return Child(child, type, owner, name);
             if (typeof(Object).IsAssignableFrom(type))
             {
-                var name = (string)value;
-                if (IsArt(type)) return Blank(type, name);
-                var go = ViewPrefab(name);
+                var view = (string)value;
+                if (IsArt(type)) return Blank(type, view);
+                var go = ViewPrefab(view);
                 return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
             }
             var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (elem != null && value is JArray arr)
             {
-                var items = arr.Select(v => FromView(v, elem)).ToArray();
+                var items = arr.Select(v => FromView(v, elem, owner, null)).ToArray();
                 if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var i in items) list.Add(i);
@@ -143,9 +185,12 @@ namespace UnityEngine
             if (value is JObject obj && !type.IsPrimitive && type != typeof(string) && GameFields(type).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
             {
                 var o = Activator.CreateInstance(type, true);
-                ApplyView(o, obj);
+                ApplyView(o, obj, owner);
+                foreach (var f in GameFields(type))
+                    if (f.GetValue(o) == null) f.SetValue(o, Default(f.FieldType, f.Name, owner, 1));
                 return o;
             }
+            if (value is JValue) return value.ToObject(type);
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
         }
 
