@@ -43,29 +43,63 @@ public static class Player
     /// <summary>Steps frames until the given game time has passed.</summary>
     public static void Wait(float seconds) { PlayerLoop.Run(seconds, Frame); }
 
-    /// <summary>The live component of a game class, active ones first.</summary>
+    /// <summary>The live component of a game class, active ones first; "Class:name" picks the one on the object of that name.</summary>
     public static Component Find(string className)
     {
-        var type = FindType(className) ?? throw new ArgumentException("No class " + className);
+        int colon = className.IndexOf(':');
+        var type = FindType(colon < 0 ? className : className.Substring(0, colon)) ?? throw new ArgumentException("No class " + className);
+        if (colon >= 0)
+        {
+            var all = Resources.FindObjectsOfTypeAll(type).Cast<Component>().Where(c => c.gameObject.name == className.Substring(colon + 1));
+            return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
+        }
         return (Component)UnityEngine.Object.FindObjectOfType(type)
             ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
+    }
+
+    // A member path such as _items[1].btnItem: fields or properties, with list indices.
+    static bool TryResolve(object target, string path, out object value)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        value = target;
+        foreach (var part in path.Split('.'))
+        {
+            int br = part.IndexOf('[');
+            var name = br < 0 ? part : part.Substring(0, br);
+            FieldInfo f = null;
+            for (var t = value?.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(name, all | BindingFlags.DeclaredOnly);
+            var p = f == null ? value?.GetType().GetProperty(name, all) : null;
+            if (f == null && p == null) return false;
+            value = f != null ? f.GetValue(value) : p.GetValue(value);
+            if (br >= 0) value = ((IList)value)[int.Parse(part.Substring(br + 1).TrimEnd(']'))];
+        }
+        return true;
+    }
+
+    // A tap on an object: its Button's onClick, else the pointer down, up and click its handlers receive.
+    static void Click(object value, string target)
+    {
+        var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
+        var go = (value as GameObject) ?? (value as Component)?.gameObject;
+        if (onClick == null && go != null) onClick = go.GetComponent<UnityEngine.UI.Button>()?.onClick;
+        if (onClick != null) { onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null); return; }
+        if (go == null) throw new ArgumentException(target + " is not a button");
+        var data = new UnityEngine.EventSystems.PointerEventData(null);
+        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>()) h.OnPointerDown(data);
+        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>()) h.OnPointerUp(data);
+        foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>()) h.OnPointerClick(data);
     }
 
     /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>
     public static object Tap(string target, string arg = null)
     {
-        int dot = target.LastIndexOf('.');
+        int dot = target.IndexOf('.');
         var comp = Find(target.Substring(0, dot)) ?? throw new ArgumentException("No live " + target.Substring(0, dot));
         var member = target.Substring(dot + 1);
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
-        for (var t = comp.GetType(); t != null; t = t.BaseType)
+        if (!comp.GetType().GetMethods(all).Any(m => m.Name == member) && TryResolve(comp, member, out var value))
         {
-            var field = t.GetField(member, all | BindingFlags.DeclaredOnly);
-            if (field == null) continue;
-            var value = field.GetValue(comp);
-            var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
-            if (onClick == null) throw new ArgumentException(target + " is not a button");
-            onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+            Click(value, target);
             return null;
         }
         var methods = comp.GetType().GetMethods(all).Where(m => m.Name == member).ToArray();

@@ -15,6 +15,8 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         [ThreadStatic] static string _pendingView;
+        [ThreadStatic] static JObject _pendingJson;
+        [ThreadStatic] static Transform _owner;
 
         internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
 
@@ -54,7 +56,7 @@ namespace UnityEngine
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
-                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+                _prefabs[path] = go = ReadView(path) != null ? ViewPrefab(path) : NewPrefab(Path.GetFileName(path));
             return component == null ? go : (Object)go.GetComponent(component);
         }
 
@@ -73,15 +75,33 @@ namespace UnityEngine
         {
             var key = "view:" + view;
             if (_prefabs.TryGetValue(key, out var go)) return go;
-            _prefabs[key] = go = NewPrefab(view);
+            _prefabs[key] = go = NewPrefab(Path.GetFileName(view));
             var json = ReadView(view);
             var cls = (string)json?["class"];
             if (cls != null)
             {
-                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null);
-                if (type == null) throw new InvalidOperationException("View " + view + " names unknown class " + cls);
                 _pendingView = view;
-                go.AddComponent(type);
+                go.AddComponent(ViewClass(cls, view));
+            }
+            return go;
+        }
+
+        static Type ViewClass(string cls, string view)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null);
+            return type ?? throw new InvalidOperationException("View " + view + " names unknown class " + cls);
+        }
+
+        // A field's view given inline ({"class": ..., "name": ...}): a child object in the owner's tree, as a scene or prefab holds its parts.
+        static GameObject InlineChild(JObject json)
+        {
+            var go = new GameObject((string)json["name"] ?? (string)json["class"] ?? "Child");
+            go.transform.SetParent(_owner, false);
+            var cls = (string)json["class"];
+            if (cls != null)
+            {
+                _pendingJson = json;
+                go.AddComponent(ViewClass(cls, go.name));
             }
             return go;
         }
@@ -96,19 +116,29 @@ namespace UnityEngine
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
+            var inline = _pendingJson;
             _pendingView = null;
+            _pendingJson = null;
             if (owner.GetType().Assembly == Engine) return;
-            var json = ReadView(view);
-            if (json != null) ApplyView(owner, json);
-            foreach (var f in GameFields(owner.GetType()))
-                if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
+            var json = inline ?? ReadView(view);
+            var outer = _owner;
+            _owner = (owner as Component)?.transform;
+            try { if (json != null) ApplyView(owner, json); }
+            finally { _owner = outer; }
+            FillDefaults(owner, owner, 0);
+        }
+
+        static void FillDefaults(object target, Object owner, int depth)
+        {
+            foreach (var f in GameFields(target.GetType()))
+                if (f.GetValue(target) == null) f.SetValue(target, Default(f.FieldType, f.Name, owner, depth));
         }
 
         static void ApplyView(object target, JObject json)
         {
             foreach (var p in json.Properties())
             {
-                if (p.Name == "class") continue;
+                if (p.Name == "class" || p.Name == "name" && target is Component) continue;
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
@@ -122,6 +152,11 @@ namespace UnityEngine
             if (value.Type == JTokenType.Null) return null;
             if (typeof(Object).IsAssignableFrom(type))
             {
+                if (value is JObject inline && _owner != null)
+                {
+                    var child = InlineChild(inline);
+                    return type == typeof(GameObject) ? child : (object)(child.GetComponent(type) ?? child.AddComponent(type));
+                }
                 var name = (string)value;
                 if (IsArt(type)) return Blank(type, name);
                 var go = ViewPrefab(name);
@@ -140,8 +175,10 @@ namespace UnityEngine
             {
                 var o = Activator.CreateInstance(type, true);
                 ApplyView(o, obj);
+                if (_owner != null) FillDefaults(o, _owner, 1);
                 return o;
             }
+            if (!(value is JObject)) return value.ToObject(type);
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
         }
 
