@@ -15,7 +15,8 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
+            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup",
+            "HBoardHomeUI", "HApartmentMenuButton", "ToBeContinueButton" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
@@ -81,7 +82,9 @@ public static class Player
     {
         var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
         var go = (value as GameObject) ?? (value as Component)?.gameObject;
-        if (onClick == null && go != null) onClick = go.GetComponent<UnityEngine.UI.Button>()?.onClick;
+        var button = (value as UnityEngine.UI.Selectable) ?? go?.GetComponents<UnityEngine.UI.Selectable>().FirstOrDefault();
+        if (button != null && !button.interactable) throw new ArgumentException(target + " is not interactable");
+        if (onClick == null && go != null) onClick = go.GetComponents<UnityEngine.UI.Button>().FirstOrDefault()?.onClick;
         if (onClick != null) { onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null); return; }
         if (go == null) throw new ArgumentException(target + " is not a button");
         var data = new UnityEngine.EventSystems.PointerEventData(null);
@@ -176,7 +179,7 @@ public static class Player
                     default: Console.WriteLine("commands: tap Class.member [arg] | wait SECONDS | show Class | quit"); break;
                 }
             }
-            catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
+            catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e)); }
             Console.WriteLine("> ok");
         }
         Quit();
