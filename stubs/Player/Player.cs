@@ -44,14 +44,16 @@ public static class Player
     /// <summary>Steps frames until the given game time has passed.</summary>
     public static void Wait(float seconds) { PlayerLoop.Run(seconds, Frame); }
 
-    /// <summary>The live component of a game class, active ones first; "Class:name" picks the one on the object of that name.</summary>
+    /// <summary>The live component of a game class, active ones first; "Class:name" picks the one on the object of that name, "Class:#2" the third.</summary>
     public static Component Find(string className)
     {
         int colon = className.IndexOf(':');
         var type = FindType(colon < 0 ? className : className.Substring(0, colon)) ?? throw new ArgumentException("No class " + className);
         if (colon >= 0)
         {
-            var all = Resources.FindObjectsOfTypeAll(type).Cast<Component>().Where(c => c.gameObject.name == className.Substring(colon + 1));
+            var name = className.Substring(colon + 1);
+            var all = Resources.FindObjectsOfTypeAll(type).Cast<Component>().Where(c => c.gameObject.name == name);
+            if (name.StartsWith("#")) all = Resources.FindObjectsOfTypeAll(type).Cast<Component>().Skip(int.Parse(name.Substring(1))).Take(1);
             return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
         }
         return (Component)UnityEngine.Object.FindObjectOfType(type)
