@@ -181,7 +181,7 @@ public static class Player
                     default: Console.WriteLine("commands: tap Class.member [arg] | wait SECONDS | show Class | quit"); break;
                 }
             }
-            catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e)); }
+            catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
             Console.WriteLine("> ok");
         }
         Quit();

@@ -10,6 +10,7 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
+    static string _previousDir;
 
     public GameRun(bool online = false)
     {
@@ -37,6 +38,10 @@ public sealed class GameRun : IDisposable
                 if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Singleton<>) || b.GetGenericTypeDefinition() == typeof(SingletonMono<>)))
                     b.GetProperty("Instance").SetValue(null, null);
             if (t.IsGenericTypeDefinition) continue;
+            // Paths that statics built from an earlier run's data folder point at the new one, as a new process would.
+            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsLiteral && !f.IsInitOnly && f.FieldType == typeof(string) && f.GetValue(null) is string path && _previousDir != null && path.StartsWith(_previousDir))
+                    f.SetValue(null, DataDir + path.Substring(_previousDir.Length));
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (f.IsLiteral) continue;
@@ -45,6 +50,7 @@ public sealed class GameRun : IDisposable
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
             }
         }
+        _previousDir = DataDir;
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);

@@ -1,0 +1,110 @@
+using Xunit;
+
+public class ApartmentTests
+{
+    static HApartmentManager Apartment { get { return Singleton<HApartmentManager>.Instance; } }
+
+    static void Enter()
+    {
+        Player.Tap("PopupStartGame._btnAgree");
+        Player.Wait(1f);
+        Player.Tap("HCatSceneManager.GotoApartment");
+        Player.Wait(0.5f);
+    }
+
+    static void Buy(int id, int ace = 0)
+    {
+        Player.Tap("HApartmentFurniture:Furniture" + id + "._btnFurnitureBuy");
+        Player.Tap("HBuyFurniture.OnClickBtnBuy");
+        Player.Wait(0.1f);
+        if (ace > 0) Player.Tap("HAdjustFurnitureAce._items[" + ace + "].btnItem");
+        Player.Tap("HAdjustFurnitureAce.OnClickBtnOK");
+        Player.Wait(0.1f);
+    }
+
+    [Fact]
+    public void BuyingFurnitureAndCheckingInACatThroughTheRooms()
+    {
+        using (new GameRun())
+        {
+            Enter();
+            Buy(1);
+            Buy(2, 1);
+            Assert.Contains("_txtHeart: 190", Player.Show("HApartmentHomeUI"));
+            Assert.Equal(1, Apartment.GetFurnitureState(2).ace);
+
+            Player.Tap("HApartmentHomeUI.OnClickBtnBook");
+            Player.Wait(0.2f);
+            Player.Tap("HApartmentCatElement:Cat2._btnItem");
+            Player.Wait(0.2f);
+            Assert.Contains("You have not met this cat yet.", Player.Show("PopupFloatingTips"));
+            Player.Tap("HApartmentCatElement:Cat1._btnItem");
+            Assert.Equal(1, Apartment.GetFurnitureState(1).catId);
+            Assert.Contains("Cats at home 1/2", Player.Show("HPopupApartmentCatBook"));
+
+            Buy(3);
+            Player.Tap("HApartmentFurniture:Furniture4._btnFurnitureBuy");
+            Player.Tap("HBuyFurniture.OnClickBtnBuy");
+            Assert.Null(Apartment.GetFurnitureState(4));
+            Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips"));
+
+            Player.Tap("HApartmentHomeUI.OnClickBtnGarden");
+            Assert.Equal(HCatSceneManager.ApartmentSceneType.Default, SingletonMono<HCatSceneManager>.Instance.apartmentSceneType);
+            Assert.Contains("Finish the living room", Player.Show("HPopupUnlockApartmentScene"));
+
+            Apartment.IncreaseHeart(1000);
+            Buy(4);
+            Assert.True(((Popup)Player.Find("HPopupApartmentSceneOpened")).IsShow);
+            Player.Tap("HApartmentHomeUI.OnClickBtnGarden");
+            Assert.Equal(HCatSceneManager.ApartmentSceneType.Garden, SingletonMono<HCatSceneManager>.Instance.apartmentSceneType);
+            var before = Apartment.heart;
+            Player.Tap("HUnlockApartmentScene.OnClickBtnBuy");
+            Assert.True(Apartment.IsUnlocked(HCatSceneManager.ApartmentSceneType.Garden));
+            Assert.Equal(before - 500, Apartment.heart);
+        }
+    }
+
+    [Fact]
+    public void SowingAPlantAndSpeedingItUpWithAVideo()
+    {
+        using (new GameRun(online: true))
+        {
+            Enter();
+            Player.Tap("HApartmentPlant:Pot1._imgFlowerpot");
+            Player.Tap("HSowPlantSeedItem:#1.gameObject");
+            Player.Tap("HPopupSowPlant.OnClickBtnPlant");
+            Assert.Equal(2, Singleton<HPlantManager>.Instance.GetPosPlantState(1).id);
+
+            Player.Tap("HApartmentPlant:Pot1._imgFlowerpot");
+            Player.Wait(0.2f);
+            Assert.Contains("_txtCountdown: 0:14:00", Player.Show("HPopupAccMaturePlant"));
+            Player.Tap("HPopupAccMaturePlant.OnClickBtnOK");
+            Player.Wait(0.5f);
+            Assert.InRange(Singleton<HPlantManager>.Instance.GetPosPlantState(1).videoBuff, 415, 420);
+            Assert.Contains("_txtCountdown: 0:0", Player.Show("HPopupAccMaturePlant"));
+        }
+    }
+
+    [Fact]
+    public void BuyingSowingAndUprootingAFlower()
+    {
+        using (new GameRun())
+        {
+            Enter();
+            Player.Tap("HApartmentHomeUI.OnClickBtnSeedShop");
+            Player.Tap("HFlowerPlantShopItem:#0.OnClickBtnBuy");
+            Assert.Equal(1, Singleton<HFlowerPlantManager>.Instance.GetSeedState(1).count);
+
+            Player.Tap("HPopupFlowerPlantShop.OnClickBtnClose");
+            Player.Tap("HApartmentFlowerPlant:FlowerPot1._imgFlowerpot");
+            Player.Tap("HPopupSowFlowerPlant.OnClickBtnPlant");
+            Assert.Equal(1, Singleton<HFlowerPlantManager>.Instance.GetPosPlantState(1).id);
+
+            Player.Tap("HButton:Flower1.OnPointerDown");
+            Player.Wait(0.5f);
+            Player.Tap("HButton:Flower1.OnPointerUp");
+            Player.Tap("HPopupUprootFlowerPlant.OnClickBtnOK");
+            Assert.Null(Singleton<HFlowerPlantManager>.Instance.GetPosPlantState(1));
+        }
+    }
+}
