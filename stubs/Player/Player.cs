@@ -43,12 +43,13 @@ public static class Player
     /// <summary>Steps frames until the given game time has passed.</summary>
     public static void Wait(float seconds) { PlayerLoop.Run(seconds, Frame); }
 
-    /// <summary>The live component of a game class, active ones first.</summary>
+    /// <summary>The live component of a game class, active ones first; "Class[n]" is the n-th of them (from 0), as a tap on one of several in the scene.</summary>
     public static Component Find(string className)
     {
+        int n = 0, at = className.IndexOf('[');
+        if (at > 0) { n = int.Parse(className.Substring(at + 1).TrimEnd(']')); className = className.Substring(0, at); }
         var type = FindType(className) ?? throw new ArgumentException("No class " + className);
-        return (Component)UnityEngine.Object.FindObjectOfType(type)
-            ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
+        return Resources.FindObjectsOfTypeAll(type).Cast<Component>().OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ElementAtOrDefault(n);
     }
 
     /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>

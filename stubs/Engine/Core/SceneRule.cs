@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         [ThreadStatic] static string _pendingView;
+        [ThreadStatic] static JObject _pendingJson;
 
         internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
 
@@ -54,7 +55,7 @@ namespace UnityEngine
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
-                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+                _prefabs[path] = go = ReadView(Path.GetFileName(path)) != null ? ViewPrefab(Path.GetFileName(path)) : NewPrefab(Path.GetFileName(path));
             return component == null ? go : (Object)go.GetComponent(component);
         }
 
@@ -96,12 +97,16 @@ namespace UnityEngine
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
-            _pendingView = null;
+            var inline = _pendingJson;
+            _pendingView = null; _pendingJson = null;
             if (owner.GetType().Assembly == Engine) return;
             var json = ReadView(view);
             if (json != null) ApplyView(owner, json);
+            if (inline != null) ApplyView(owner, inline);
+            // A reference the view sets to null stays empty, as "None" in the editor.
+            var none = new HashSet<string>(new[] { json, inline }.Where(j => j != null).SelectMany(j => j.Properties()).Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name));
             foreach (var f in GameFields(owner.GetType()))
-                if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
+                if (f.GetValue(owner) == null && !none.Contains(f.Name)) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
         static void ApplyView(object target, JObject json)
@@ -113,13 +118,37 @@ namespace UnityEngine
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
-                f.SetValue(target, FromView(p.Value, f.FieldType));
+                f.SetValue(target, FromView(p.Value, f.FieldType, target as Component));
             }
         }
 
-        static object FromView(JToken value, Type type)
+        static Type FindClass(string cls)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null)
+                ?? throw new InvalidOperationException("View names unknown class " + cls);
+        }
+
+        // An object in a view is a child of the owner's object carrying that component, as a prefab holds its children.
+        static object Child(JObject json, Type type, Component owner)
+        {
+            var cls = (string)json["class"];
+            var ct = cls != null ? FindClass(cls) : type;
+            var go = new GameObject((string)json["name"] ?? ct.Name);
+            if (owner != null) go.transform.SetParent(owner.transform, false);
+            else go._isAsset = go._placeholder = true;
+            if (ct == typeof(GameObject)) return go;
+            var body = new JObject(json.Properties().Where(p => p.Name != "class" && p.Name != "name" && p.Name != "also"));
+            _pendingJson = body;
+            _pendingView = ct.Name;
+            var c = go.AddComponent(ct);
+            if (json["also"] is JArray also) foreach (var more in also) go.AddComponent(FindClass((string)more));
+            return type == typeof(GameObject) ? go : (object)c;
+        }
+
+        static object FromView(JToken value, Type type, Component owner = null)
         {
             if (value.Type == JTokenType.Null) return null;
+            if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && value is JObject child) return Child(child, type, owner);
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var name = (string)value;
@@ -130,7 +159,7 @@ namespace UnityEngine
             var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (elem != null && value is JArray arr)
             {
-                var items = arr.Select(v => FromView(v, elem)).ToArray();
+                var items = arr.Select(v => FromView(v, elem, owner)).ToArray();
                 if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var i in items) list.Add(i);
@@ -142,6 +171,7 @@ namespace UnityEngine
                 ApplyView(o, obj);
                 return o;
             }
+            if (value is JValue) return value.ToObject(type);
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
         }
 
