@@ -138,10 +138,10 @@ namespace UnityEngine
             else go._isAsset = go._placeholder = true;
             if (ct == typeof(GameObject)) return go;
             var body = new JObject(json.Properties().Where(p => p.Name != "class" && p.Name != "name" && p.Name != "also"));
+            if (json["also"] is JArray also) foreach (var more in also) go.AddComponent(FindClass((string)more));
             _pendingJson = body;
             _pendingView = ct.Name;
             var c = go.AddComponent(ct);
-            if (json["also"] is JArray also) foreach (var more in also) go.AddComponent(FindClass((string)more));
             return type == typeof(GameObject) ? go : (object)c;
         }
 
