@@ -37,6 +37,10 @@ public sealed class GameRun : IDisposable
                 if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Singleton<>) || b.GetGenericTypeDefinition() == typeof(SingletonMono<>)))
                     b.GetProperty("Instance").SetValue(null, null);
             if (t.IsGenericTypeDefinition) continue;
+            // Static paths set from an earlier data folder point at this one, as a new process would set them.
+            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (f.FieldType == typeof(string) && !f.IsLiteral && f.GetValue(null) is string p && p.StartsWith(Path.Combine(Path.GetTempPath(), "catgame-test-")))
+                    f.SetValue(null, Path.Combine(DataDir, Path.GetFileName(p)));
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (f.IsLiteral) continue;
