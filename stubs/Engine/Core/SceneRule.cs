@@ -114,6 +114,8 @@ namespace UnityEngine
             foreach (var p in json.Properties())
             {
                 if (p.Name == "class") continue;
+                // Objects the prefab holds that no field points at.
+                if (p.Name == "children" && target is Component holder) { foreach (var c in (JArray)p.Value) Child((JObject)c, typeof(GameObject), holder); continue; }
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
@@ -134,10 +136,11 @@ namespace UnityEngine
             var cls = (string)json["class"];
             var ct = cls != null ? FindClass(cls) : type;
             var go = new GameObject((string)json["name"] ?? ct.Name);
+            if (json["active"]?.Type == JTokenType.Boolean && !(bool)json["active"]) go.SetActive(false);
             if (owner != null) go.transform.SetParent(owner.transform, false);
             else go._isAsset = go._placeholder = true;
             if (ct == typeof(GameObject)) return go;
-            var body = new JObject(json.Properties().Where(p => p.Name != "class" && p.Name != "name" && p.Name != "also"));
+            var body = new JObject(json.Properties().Where(p => p.Name != "class" && p.Name != "name" && p.Name != "also" && p.Name != "active"));
             if (json["also"] is JArray also) foreach (var more in also) go.AddComponent(FindClass((string)more));
             _pendingJson = body;
             _pendingView = ct.Name;
