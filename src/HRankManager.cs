@@ -165,7 +165,7 @@ public class HRankManager : Singleton<HRankManager>
             }
             else
             {               
-                Debug.LogError("营业额上报 返回 false== " + down.data.ctime);
+                Debug.LogError("营业额上报 返回 false== " + down.msg);
             }
         });
 
