@@ -109,18 +109,18 @@ namespace UnityEngine
                 if (f.GetValue(owner) == null && !none.Contains(f.Name)) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
-        static void ApplyView(object target, JObject json)
+        static void ApplyView(object target, JObject json, Component holderOf = null)
         {
             foreach (var p in json.Properties())
             {
                 if (p.Name == "class") continue;
                 // Objects the prefab holds that no field points at.
-                if (p.Name == "children" && target is Component holder) { foreach (var c in (JArray)p.Value) Child((JObject)c, typeof(GameObject), holder); continue; }
+                if (p.Name == "children" && (target as Component ?? holderOf) is Component holder) { foreach (var c in (JArray)p.Value) Child((JObject)c, typeof(GameObject), holder); continue; }
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
-                f.SetValue(target, FromView(p.Value, f.FieldType, target as Component));
+                f.SetValue(target, FromView(p.Value, f.FieldType, target as Component ?? holderOf));
             }
         }
 
@@ -171,7 +171,7 @@ namespace UnityEngine
             if (value is JObject obj && !type.IsPrimitive && type != typeof(string) && GameFields(type).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
             {
                 var o = Activator.CreateInstance(type, true);
-                ApplyView(o, obj);
+                ApplyView(o, obj, owner);
                 return o;
             }
             if (value is JValue) return value.ToObject(type);
