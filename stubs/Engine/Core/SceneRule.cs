@@ -159,7 +159,8 @@ namespace UnityEngine
             _pendingJson = new JObject(json.Properties().Where(p => !ObjectKeys.Contains(p.Name)));
             var c = go.GetComponent(ct) ?? go.AddComponent(ct);
             _pendingJson = null;
-            return type == typeof(GameObject) ? go : (object)c;
+            if (type == typeof(GameObject)) return go;
+            return type.IsInstanceOfType(c) ? c : go.GetComponent(type) ?? go.AddComponent(type);
         }
 
         static object FromView(JToken value, Type type, Component owner, string name)
