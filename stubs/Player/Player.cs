@@ -51,7 +51,7 @@ public static class Player
             ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
     }
 
-    /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>
+    /// <summary>Taps a Button field's onClick, types the argument into an InputField field, or calls a method with the argument, as a button bound to it would.</summary>
     public static object Tap(string target, string arg = null)
     {
         int dot = target.LastIndexOf('.');
@@ -63,6 +63,14 @@ public static class Player
             var field = t.GetField(member, all | BindingFlags.DeclaredOnly);
             if (field == null) continue;
             var value = field.GetValue(comp);
+            var onEndEdit = arg != null ? value?.GetType().GetProperty("onEndEdit")?.GetValue(value) : null;
+            if (onEndEdit != null)
+            {
+                // An input field: the argument is typed into it and the edit ends.
+                value.GetType().GetProperty("text").SetValue(value, arg);
+                onEndEdit.GetType().GetMethod("Invoke").Invoke(onEndEdit, new object[] { arg });
+                return null;
+            }
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
             if (onClick == null) throw new ArgumentException(target + " is not a button");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);

@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         [ThreadStatic] static string _pendingView;
+        [ThreadStatic] static JObject _pendingJson;
 
         internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
 
@@ -78,12 +79,16 @@ namespace UnityEngine
             var cls = (string)json?["class"];
             if (cls != null)
             {
-                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null);
-                if (type == null) throw new InvalidOperationException("View " + view + " names unknown class " + cls);
                 _pendingView = view;
-                go.AddComponent(type);
+                go.AddComponent(ClassNamed(cls));
             }
             return go;
+        }
+
+        static Type ClassNamed(string cls)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null)
+                ?? throw new InvalidOperationException("A view names unknown class " + cls);
         }
 
         static JObject ReadView(string view)
@@ -96,9 +101,10 @@ namespace UnityEngine
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
+            var json = _pendingJson ?? ReadView(view);
             _pendingView = null;
+            _pendingJson = null;
             if (owner.GetType().Assembly == Engine) return;
-            var json = ReadView(view);
             if (json != null) ApplyView(owner, json);
             foreach (var f in GameFields(owner.GetType()))
                 if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
@@ -113,6 +119,16 @@ namespace UnityEngine
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
+                if (p.Value is JObject part && typeof(Component).IsAssignableFrom(f.FieldType) && target is Component owner)
+                {
+                    // A component of the same object tree: a child named after the field, filled from the nested view.
+                    var child = new GameObject(f.Name);
+                    child.transform.SetParent(owner.transform, false);
+                    var cls = (string)part["class"];
+                    _pendingJson = part;
+                    f.SetValue(target, child.AddComponent(cls != null ? ClassNamed(cls) : f.FieldType));
+                    continue;
+                }
                 f.SetValue(target, FromView(p.Value, f.FieldType));
             }
         }
