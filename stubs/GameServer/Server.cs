@@ -21,7 +21,7 @@ public partial class Server : IDisposable
 
     private readonly object _lock = new object();
     private HttpListener _listener;
-    private readonly Dictionary<string, string> _settings = new Dictionary<string, string> { { "GuildEnable", "1" }, { "login_enable", "1" }, { "login_chapter", "1" }, { "GuildOpenLimiteCatLv", "1" }, { "GuildCreateLimiteCatLv", "1" }, { "GuildCreateStar", "10" }, { "GuildCreateGold", "10" } };
+    private readonly Dictionary<string, string> _settings = new Dictionary<string, string> { { "GuildEnable", "1" }, { "login_enable", "1" }, { "login_chapter", "1" }, { "GuildOpenLimiteCatLv", "1" }, { "GuildCreateLimiteCatLv", "1" }, { "GuildCreateStar", "0" }, { "GuildCreateGold", "0" } };
     private readonly SortedDictionary<string, string> _configs = new(StringComparer.Ordinal);
     private int _configVersion;
     private readonly List<KeyValuePair<string, bool>> _switches = new();

@@ -43,12 +43,20 @@ public static class Player
     /// <summary>Steps frames until the given game time has passed.</summary>
     public static void Wait(float seconds) { PlayerLoop.Run(seconds, Frame); }
 
-    /// <summary>The live component of a game class, active ones first.</summary>
+    /// <summary>The live component of a game class, active ones first, the top-most of those.</summary>
     public static Component Find(string className)
     {
         var type = FindType(className) ?? throw new ArgumentException("No class " + className);
-        return (Component)UnityEngine.Object.FindObjectOfType(type)
+        // Of several live ones, the one drawn on top: last in sibling order.
+        return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().OrderByDescending(c => DrawOrder(c.transform), StringComparer.Ordinal).FirstOrDefault()
             ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
+    }
+
+    static string DrawOrder(Transform t)
+    {
+        var key = "";
+        for (; t.parent != null; t = t.parent) key = t.GetSiblingIndex().ToString("D5") + "/" + key;
+        return key;
     }
 
     /// <summary>Taps a Button field's onClick, types the argument into an InputField field, or calls a method with the argument, as a button bound to it would.</summary>
@@ -71,8 +79,14 @@ public static class Player
                 onEndEdit.GetType().GetMethod("Invoke").Invoke(onEndEdit, new object[] { arg });
                 return null;
             }
+            // A field of another part of an object taps that object's button.
+            var button = value?.GetType().GetProperty("onClick") == null && value?.GetType().GetField("onClick") == null && value is Component part
+                ? part.GetComponent(Type.GetType("UnityEngine.UI.Button, UnityEngine")) : null;
+            if (button != null) value = button;
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
             if (onClick == null) throw new ArgumentException(target + " is not a button");
+            if (value is Behaviour b && (!b.isActiveAndEnabled || value.GetType().GetProperty("interactable")?.GetValue(value) is false))
+                throw new ArgumentException(target + " is not active or interactable");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
             return null;
         }
@@ -129,6 +143,8 @@ public static class Player
         {
             server = new GameServer.Server();
             Environment.SetEnvironmentVariable("GAME_SERVER", server.Start());
+            // Another player may join it by naming it in GAME_SERVER.
+            Console.WriteLine("Game server: " + server.BaseUrl);
         }
         Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Frame);

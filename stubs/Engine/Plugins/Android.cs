@@ -59,7 +59,8 @@ namespace UnityEngine
         {
             get
             {
-                var hash = SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                // One install: its own data folder.
+                var hash = SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName + "/" + Application.persistentDataPath));
                 return Convert.ToHexString(hash, 0, 8).ToLowerInvariant();
             }
         }
@@ -79,7 +80,8 @@ namespace UnityEngine
                     Debug.Log("DLog " + string.Join(" | ", a.Select(x => Convert.ToString(x))));
                     return null;
                 case Activity + ".InitSDK":
-                    return Answer(S(0), "OK", "ID", "guest_" + DeviceId);
+                    // A channel account id is a number, the player's uid on the game server.
+                    return Answer(S(0), "OK", "ID", "1" + string.Concat(DeviceId.Select(c => (char)('0' + Convert.ToInt32(c.ToString(), 16) % 10))).Substring(0, 11));
                 case Activity + ".LoginWX":
                     return Answer(S(0), "OK", "WXOPID", "guest_" + DeviceId, "WXNICK", "Guest", "WXICON", "");
                 case Activity + ".ShowProtocolView":
