@@ -30,6 +30,7 @@ public class Title : MonoBehaviour
         Singleton<HOSManager>.Instance.Init();
         Singleton<HSwitchManager>.Instance.Init();
         SingletonMono<HCDNManager>.Instance.CheckAndLoadConfigs();
+        Singleton<NetEarnedMgr>.Instance.AddScoreConfig();
         yield return new WaitUntil(() => isTimeSynced);
 
         // Each table from its cached CDN copy, else the built-in one; texts and config first.

@@ -453,9 +453,9 @@ public partial class Server
         return _Ok(O("reward_icon", rank > 0, "rewards", rewards, "rules", rules, "ctime", _ClientTime(_Now())));
     }
 
-    // ---- red packets: 2000 points make 1 yuan; money is kept in cents, the pool is all exchanged
+    // ---- red packets: 2000 points make 1 yuan; money is kept and answered in cents, the pool is all exchanged
 
-    private JsonData _Red(User u) => _Ok(O("score", u.score, "balance", u.balanceCents / 100.0));
+    private JsonData _Red(User u) => _Ok(O("score", u.score, "balance", (double)u.balanceCents));
 
     private JsonData _RedSend(User u, Req r)
     {

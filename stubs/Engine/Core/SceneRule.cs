@@ -101,10 +101,21 @@ namespace UnityEngine
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
-            var json = _pendingJson ?? ReadView(view);
+            var part = _pendingJson;
+            var json = part ?? ReadView(view);
             _pendingView = null;
             _pendingJson = null;
-            if (owner.GetType().Assembly == Engine) return;
+            if (owner.GetType().Assembly == Engine)
+            {
+                // An engine part of a view's object: the values it held, such as an image's sprite.
+                if (part != null)
+                    foreach (var p in part.Properties().Where(p => p.Name != "class"))
+                    {
+                        var prop = owner.GetType().GetProperty(p.Name) ?? throw new InvalidOperationException("View value " + p.Name + " not on " + owner.GetType().Name);
+                        prop.SetValue(owner, FromView(p.Value, prop.PropertyType));
+                    }
+                return;
+            }
             if (json != null) ApplyView(owner, json);
             foreach (var f in GameFields(owner.GetType()))
                 if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
@@ -115,6 +126,12 @@ namespace UnityEngine
             foreach (var p in json.Properties())
             {
                 if (p.Name == "class") continue;
+                if (p.Name == "children" && target is Component root)
+                {
+                    // Objects of the tree that no field names, such as the rows of a fixed list.
+                    foreach (JObject c in p.Value) Part(root, (string)c["class"], c, null);
+                    continue;
+                }
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
@@ -122,15 +139,23 @@ namespace UnityEngine
                 if (p.Value is JObject part && typeof(Component).IsAssignableFrom(f.FieldType) && target is Component owner)
                 {
                     // A component of the same object tree: a child named after the field, filled from the nested view.
-                    var child = new GameObject(f.Name);
-                    child.transform.SetParent(owner.transform, false);
-                    var cls = (string)part["class"];
-                    _pendingJson = part;
-                    f.SetValue(target, child.AddComponent(cls != null ? ClassNamed(cls) : f.FieldType));
+                    f.SetValue(target, Part(owner, f.Name, part, f.FieldType));
                     continue;
                 }
                 f.SetValue(target, FromView(p.Value, f.FieldType));
             }
+        }
+
+        static Component Part(Component owner, string name, JObject part, Type type)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(owner.transform, false);
+            var cls = (string)part["class"];
+            // "with": the other components that object carries, such as a canvas's scaler.
+            foreach (var other in part["with"] ?? new JArray()) child.AddComponent(ClassNamed((string)other));
+            part.Remove("with");
+            _pendingJson = part;
+            return child.AddComponent(cls != null ? ClassNamed(cls) : type);
         }
 
         static object FromView(JToken value, Type type)
@@ -158,6 +183,7 @@ namespace UnityEngine
                 ApplyView(o, obj);
                 return o;
             }
+            if (!(value is JObject)) return value.ToObject(type);
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
         }
 
