@@ -15,7 +15,7 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup", "HUserProfileButton" },
+            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup", "HUserProfileButton", "HApartmentMenuButton" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
