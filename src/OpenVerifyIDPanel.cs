@@ -2,7 +2,7 @@ using Weldenex;
 using UnityEngine;
 
 /// <summary>
-/// Accumulates frame time and wraps the counter back to zero each time it passes one second.
+/// Once a second, opens the verify panel that a time-limit message asked for during play.
 /// </summary>
 public class OpenVerifyIDPanel : MonoBehaviour
 {
@@ -23,6 +23,7 @@ public class OpenVerifyIDPanel : MonoBehaviour
         if (this.verifyIdTime > CHECK_VerfyID)
         {
             this.verifyIdTime = 0f;
+            HUnityCallbacks._instance.OpenVerfyIdPanel();
         }
     }
 }

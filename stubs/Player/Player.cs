@@ -4,7 +4,9 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Player
 {
@@ -15,7 +17,8 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
+            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup",
+            "NotificationManager", "OpenVerifyIDPanel" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
@@ -64,6 +67,8 @@ public static class Player
             if (field == null) continue;
             var value = field.GetValue(comp);
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
+            if (onClick == null && value is InputField input) { input.text = arg ?? ""; return null; }
+            if (onClick == null && (value as GameObject ?? (value as Component)?.gameObject) is GameObject go) { Press(go); return null; }
             if (onClick == null) throw new ArgumentException(target + " is not a button");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
             return null;
@@ -79,6 +84,22 @@ public static class Player
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         if (result is IEnumerator e2 && comp is MonoBehaviour mb) mb.StartCoroutine(e2);
         return result;
+    }
+
+    /// <summary>A finger pressing and lifting on an object: its pointer down, up and click handlers, as the event system calls them.</summary>
+    static void Press(GameObject go)
+    {
+        var data = new PointerEventData(EventSystem.current);
+        foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+    }
+
+    /// <summary>The app going to the background (true) or back to the front (false), as Unity tells every object.</summary>
+    public static void Pause(bool pause)
+    {
+        if (pause) { PlayerLoop.Broadcast("OnApplicationFocus", false); PlayerLoop.Broadcast("OnApplicationPause", true); }
+        else { PlayerLoop.Broadcast("OnApplicationPause", false); PlayerLoop.Broadcast("OnApplicationFocus", true); }
     }
 
     static object Convert(string arg, Type type)
@@ -138,8 +159,10 @@ public static class Player
                     case "tap": Tap(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
                     case "wait": Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "show": Console.WriteLine(Show(words[1])); break;
+                    case "pause": Pause(true); PlayerLoop.Step(Frame); break;
+                    case "resume": Pause(false); PlayerLoop.Step(Frame); break;
                     case "quit": quitting = true; break;
-                    default: Console.WriteLine("commands: tap Class.member [arg] | wait SECONDS | show Class | quit"); break;
+                    default: Console.WriteLine("commands: tap Class.member [arg] | wait SECONDS | show Class | pause | resume | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }

@@ -50,11 +50,11 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>A placeholder prefab for a Resources path, optionally answering the given component type.</summary>
+        /// <summary>The prefab at a Resources path: the view of its file name where one names a class, else a placeholder; optionally the given component on it.</summary>
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
-                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+                _prefabs[path] = go = ReadView(Path.GetFileName(path))?["class"] != null ? ViewPrefab(Path.GetFileName(path)) : NewPrefab(Path.GetFileName(path));
             return component == null ? go : (Object)go.GetComponent(component);
         }
 

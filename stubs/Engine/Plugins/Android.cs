@@ -85,6 +85,7 @@ namespace UnityEngine
                 case Activity + ".ShowProtocolView":
                 case Activity + ".PullChannelCertPanel":
                 case Activity + ".ShowExit":
+                    Debug.Log("Device " + method + ": confirmed");
                     return Answer(S(0), "OK");
                 case Activity + ".VerifyID":
                     bool valid = S(1).Trim().Length > 0 && (S(2).Length == 15 || S(2).Length == 18);
