@@ -54,13 +54,18 @@ public static class LocalNotification
 {
     static readonly Dictionary<int, DateTime> _pending = new Dictionary<int, DateTime>();
 
+    static LocalNotification() { PlayerLoop.OnReset += () => _pending.Clear(); }
+
     public static void SendNotification(int id, TimeSpan delay, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
     {
         _pending[id] = DateTime.Now + delay;
         Debug.Log("Notification " + id + " at " + _pending[id].ToString("yyyy-MM-dd HH:mm:ss") + ": " + title + " - " + message);
     }
 
-    public static void CancelNotification(int id) { _pending.Remove(id); }
+    public static void CancelNotification(int id) { if (_pending.Remove(id)) Debug.Log("Notification " + id + " cancelled"); }
+
+    /// <summary>The notifications scheduled and not yet cancelled: id and when each shows.</summary>
+    public static IReadOnlyDictionary<int, DateTime> Pending { get { return _pending; } }
 }
 
 /// <summary>The share sheet is logged; nothing is sent.</summary>
