@@ -114,4 +114,183 @@ public class SettingsAndChannelTests
             Assert.Equal("ccbox1", purchaser.Prironor_ProductPrice("ccbox1"));
         }
     }
+
+    [Fact]
+    public void ChannelLoginAtItsLevelThenTheRealNameCheck()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            run.Server.SetSetting("login_enable", "1");
+            run.Server.SetSetting("login_chapter", "1");
+            run.Server.SetSetting("real_name_enable", "1");
+            run.Server.SetSetting("real_name_chapter", "1");
+            run.Restart();
+            Player.Tap("PopupStartGame._btnAgree");
+            Player.Wait(1f);
+            Assert.Contains("_txtYes: Log in", Player.Show("PopupAlert"));
+            Assert.Contains("_txtNo: close", Player.Show("PopupAlert"));
+            Player.Tap("PopupAlert.OnClickBtnYes");
+            Player.Wait(0.5f);
+            Assert.StartsWith("guest_", PlayerPrefsManager.PlayerID);
+            Assert.Contains("_txtContent: Logged in.", Player.Show("PopupFloatingTips"));
+
+            run.Restart();
+            Assert.False(SingletonMono<PopupManager>.Instance.IsHPopupShown("PopupAlertClose"));
+            Player.Tap("PopupManager.ShowPopupOption");
+            Player.Wait(0.5f);
+            Assert.True(Field<GameObject>(Player.Find("PopupOption"), "_btnVerifyID").activeSelf);
+        }
+    }
+
+    [Fact]
+    public void LoginAndRealNamePromptsWaitForTheirLevelAndShowOncePerSession()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            run.Server.SetSetting("login_enable", "1");
+            run.Server.SetSetting("login_chapter", "3");
+            run.Server.SetSetting("login_force_exit", "1");
+            run.Restart();
+            var popups = SingletonMono<PopupManager>.Instance;
+            var verify = Singleton<HChannelVerifyManager>.Instance;
+            verify.CheckAndShowLogin();
+            Assert.False(popups.IsHPopupShown("PopupAlertClose"));
+            PlayerPrefsManager.MaxLevel = 3;
+            verify.CheckAndShowLogin();
+            Assert.True(popups.IsHPopupShown("PopupAlertClose"));
+            Assert.DoesNotContain("_txtNo: close", Player.Show("PopupAlert"));
+            Assert.False(Field<GameObject>(Player.Find("PopupAlert"), "_btnNo").activeSelf);
+            popups.HideHPopup("PopupAlertClose");
+            Player.Tap("PopupAlert.ClosePage");
+            verify.CheckAndShowLogin();
+            Assert.False(popups.IsHPopupShown("PopupAlertClose"));
+
+            // Real-name check: needs a player id and its own level; an unverified id opens the channel's cert panel.
+            bool? verified = null;
+            verify.CheckAndShowVerifyID();
+            verify.CheckIsIDVerified(v => verified = v);
+            Player.Wait(0.5f);
+            Assert.False(verified);
+        }
+    }
+
+    [Fact]
+    public void VerifyFormChecksItsFieldsAndSavesAVerifiedId()
+    {
+        using (Agreed())
+        {
+            Player.Tap("HUnityCallbacks.onGameTimeLimitGoToVerifyIDByPlaying", "{\"DATA\":\"Verify\",\"ID\":\"1\"}");
+            var popups = SingletonMono<PopupManager>.Instance;
+            Assert.False(popups.IsHPopupShown("PopupVerifyID"));
+            Player.Wait(1.5f);
+            Assert.True(popups.IsHPopupShown("PopupVerifyID"));
+            var form = Player.Find("PopupVerifyID");
+            Assert.False(Field<GameObject>(form, "_ButtonXObj").activeSelf);
+
+            Player.Tap("PopupVerifyID._txtCard", "110101199001011234");
+            Player.Tap("PopupVerifyID.OnClickBtnSubmit");
+            Assert.Contains("_txtContent: The ID could not be verified.", Player.Show("PopupFloatingTips"));
+            Player.Tap("PopupVerifyID._txtName", "Li Lei");
+            Player.Tap("PopupVerifyID._txtCard", "1101011990010112");
+            Player.Tap("PopupVerifyID.OnClickBtnSubmit");
+            Player.Wait(0.5f);
+            Assert.True(popups.IsHPopupShown("PopupVerifyID"));
+            Assert.Equal(0, PlayerPrefsExt.GetInt("verify_id", 0));
+            Player.Tap("PopupVerifyID._txtCard", "110101199001011234");
+            Player.Tap("PopupVerifyID.OnClickBtnSubmit");
+            Player.Wait(0.5f);
+            Assert.False(popups.IsHPopupShown("PopupVerifyID"));
+            Assert.Equal(1, PlayerPrefsExt.GetInt("verify_id", 0));
+            Assert.Contains("_txtContent: ID verified.", Player.Show("PopupFloatingTips"));
+
+            // The panel opens once per request; a limit of type 2 keeps the close button.
+            Player.Wait(1.5f);
+            Assert.False(popups.IsHPopupShown("PopupVerifyID"));
+            Player.Tap("HUnityCallbacks.onGameTimeLimitGoToVerifyID", "{\"DATA\":\"Verify\",\"ID\":\"2\"}");
+            Assert.True(Field<GameObject>(form, "_ButtonXObj").activeSelf);
+            Assert.Equal("", Field<InputField>(form, "_txtName").text);
+            Player.Tap("PopupVerifyID.OnClickBtnClose");
+            Assert.False(popups.IsHPopupShown("PopupVerifyID"));
+        }
+    }
+
+    [Fact]
+    public void TimeLimitDialogPausesUntilClosedAndQuitsOnConfirm()
+    {
+        using (Agreed())
+        {
+            Player.Tap("HUnityCallbacks.onGameTimeLimit", "{\"DATA\":\"You have played 90 minutes today.\",\"ID\":\"2\"}");
+            Assert.Contains("_txtContent: You have played 90 minutes today.", Player.Show("PopupDialog"));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Field<GameObject>(Player.Find("PopupDialog"), "_ButtonCloseObj").activeSelf);
+            Player.Tap("PopupDialog.OnClickBtnClose");
+            Assert.Equal(1f, Time.timeScale);
+
+            Player.Tap("HUnityCallbacks.onGameTimeLimit", "{\"DATA\":\"Time is up.\",\"ID\":\"1\"}");
+            Assert.False(Field<GameObject>(Player.Find("PopupDialog"), "_ButtonCloseObj").activeSelf);
+            bool quit = false;
+            Action onQuit = () => quit = true;
+            Application.quitting += onQuit;
+            try
+            {
+                Player.Tap("PopupDialog.OnClickBtnOK");
+                Player.Wait(0.2f);
+                Assert.False(quit);
+                Player.Wait(0.3f);
+                Assert.True(quit);
+            }
+            finally { Application.quitting -= onQuit; Time.timeScale = 1f; }
+        }
+    }
+
+    [Fact]
+    public void RemindersAreScheduledOnPauseAndQuitAndCancelledOnReturn()
+    {
+        using (Agreed())
+        {
+            Player.Pause(true);
+            Assert.Equal(new[] { 12 }, LocalNotification.Pending.Keys);
+            Player.Pause(false);
+            Assert.Empty(LocalNotification.Pending);
+
+            Player.Tap("GameSystem.StartVideoGiftTime");
+            Player.Wait(1f);
+            Player.Pause(true);
+            var gift = LocalNotification.Pending[11] - DateTime.Now;
+            Assert.InRange(gift.TotalSeconds, 7190, 7200);
+            Assert.InRange((LocalNotification.Pending[12] - DateTime.Now).TotalHours, 9.99, 10);
+            Player.Pause(false);
+            Assert.Empty(LocalNotification.Pending);
+
+            Player.Quit();
+            Assert.Equal(2, LocalNotification.Pending.Count);
+        }
+    }
+
+    [Fact]
+    public void PumpkinsBecomeHeartsAndHalloweenProgressMovesToCatOne()
+    {
+        using (var run = new GameRun())
+        {
+            long hearts = Singleton<HApartmentManager>.Instance.heart;
+            OldSave(run, "\"Pumpkin\":30,\"HalloweenCatProgress\":42.7");
+            Assert.Contains("TextNum: 30", Player.Show("HPopupPumkinRecovery"));
+            Assert.Equal(hearts + 30, Singleton<HApartmentManager>.Instance.heart);
+            Assert.Equal(42, Singleton<CatBringUpManager>.Instance.GetCatBringUpData(1).GrowupPercent);
+            Assert.Equal(0f, PlayerPrefsManager.Pumpkin);
+            Assert.Equal(0f, PlayerPrefsManager.HalloweenCatProgress);
+            Player.Tap("HPopupPumkinRecovery._sureBtn");
+            Assert.False(((Popup)Player.Find("HPopupPumkinRecovery")).IsShow);
+
+            run.Restart();
+            Assert.Null(Player.Find("HPopupPumkinRecovery"));
+            Assert.Equal(hearts + 30, Singleton<HApartmentManager>.Instance.heart);
+
+            // Once the Halloween cat was finished, leftover pumpkins are dropped without hearts.
+            OldSave(run, "\"Pumpkin\":30,\"HalloweenCatProgress\":100");
+            Assert.Null(Player.Find("HPopupPumkinRecovery"));
+            Assert.Equal(hearts, Singleton<HApartmentManager>.Instance.heart);
+            Assert.Equal(0f, PlayerPrefsManager.Pumpkin);
+        }
+    }
 }

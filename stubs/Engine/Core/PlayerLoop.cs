@@ -284,7 +284,18 @@ namespace UnityEngine
     {
         internal readonly float _seconds;
         public WaitForSecondsRealtime(float time) { _seconds = time; }
-        public override bool keepWaiting { get { return false; } }
+        float _until = -1f;
+        /// <summary>As Unity's: the wait starts at the first check and ends once that much unscaled time has passed.</summary>
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (_until < 0f) _until = Time.realtimeSinceStartup + _seconds;
+                bool wait = Time.realtimeSinceStartup < _until;
+                if (!wait) _until = -1f;
+                return wait;
+            }
+        }
     }
     public abstract class CustomYieldInstruction : IEnumerator
     {
