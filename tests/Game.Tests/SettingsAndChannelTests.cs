@@ -26,7 +26,7 @@ public class SettingsAndChannelTests
     }
 
     /// <summary>Launches again on a save an older version left: its flat PlayerPrefs keys only.</summary>
-    static void OldSave(GameRun run, string floats, string strings = "")
+    internal static void OldSave(GameRun run, string floats, string strings = "")
     {
         File.WriteAllText(Path.Combine(run.DataDir, "PlayerPrefs.json"),
             "{\"ints\":{\"ProtocolAgreed\":1},\"floats\":{" + floats + "},\"strings\":{" + strings + "}}");
