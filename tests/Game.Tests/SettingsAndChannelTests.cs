@@ -150,6 +150,8 @@ public class SettingsAndChannelTests
             run.Server.SetSetting("login_enable", "1");
             run.Server.SetSetting("login_chapter", "3");
             run.Server.SetSetting("login_force_exit", "1");
+            run.Server.SetSetting("real_name_enable", "1");
+            run.Server.SetSetting("real_name_chapter", "4");
             run.Restart();
             var popups = SingletonMono<PopupManager>.Instance;
             var verify = Singleton<HChannelVerifyManager>.Instance;
@@ -158,19 +160,28 @@ public class SettingsAndChannelTests
             PlayerPrefsManager.MaxLevel = 3;
             verify.CheckAndShowLogin();
             Assert.True(popups.IsHPopupShown("PopupAlertClose"));
-            Assert.DoesNotContain("_txtNo: close", Player.Show("PopupAlert"));
             Assert.False(Field<GameObject>(Player.Find("PopupAlert"), "_btnNo").activeSelf);
-            popups.HideHPopup("PopupAlertClose");
-            Player.Tap("PopupAlert.ClosePage");
+            Player.Tap("PopupAlert.OnClickBtnYes");
+            Player.Wait(0.2f);
+            Assert.False(string.IsNullOrEmpty(PlayerPrefsManager.PlayerID));
             verify.CheckAndShowLogin();
             Assert.False(popups.IsHPopupShown("PopupAlertClose"));
 
-            // Real-name check: needs a player id and its own level; an unverified id opens the channel's cert panel.
-            bool? verified = null;
-            verify.CheckAndShowVerifyID();
-            verify.CheckIsIDVerified(v => verified = v);
-            Player.Wait(0.5f);
-            Assert.False(verified);
+            // The real-name check waits for its own level; an unverified id then opens the channel's cert panel.
+            var log = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                verify.CheckAndShowVerifyID();
+                Player.Wait(0.2f);
+                Assert.DoesNotContain("PullChannelCertPanel", log.ToString());
+                PlayerPrefsManager.MaxLevel = 4;
+                verify.CheckAndShowVerifyID();
+                Player.Wait(0.2f);
+                Assert.Contains("PullChannelCertPanel", log.ToString());
+            }
+            finally { Console.SetOut(stdout); }
         }
     }
 
