@@ -4,6 +4,7 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public static class Player
@@ -15,7 +16,7 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
+            "PopupShop", "CatObjectGroup", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
@@ -64,6 +65,8 @@ public static class Player
             if (field == null) continue;
             var value = field.GetValue(comp);
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
+            if (onClick == null && (value as Component)?.gameObject is GameObject pressed) value = pressed;
+            if (onClick == null && value is GameObject go && !go.Equals(null)) { Point(go); return null; }
             if (onClick == null) throw new ArgumentException(target + " is not a button");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
             return null;
@@ -80,6 +83,51 @@ public static class Player
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         if (result is IEnumerator e2 && comp is MonoBehaviour mb) mb.StartCoroutine(e2);
         return result;
+    }
+
+    /// <summary>A touch on a UI object as the EventSystem sends it: pointer down, up and click, each to the nearest handler up the hierarchy.</summary>
+    static void Point(GameObject go)
+    {
+        var data = new PointerEventData(EventSystem.current) { pointerPress = go, position = Camera.main.WorldToScreenPoint(go.transform.position) };
+        Handler<IPointerDownHandler>(go)?.OnPointerDown(data);
+        Handler<IPointerUpHandler>(go)?.OnPointerUp(data);
+        Handler<IPointerClickHandler>(go)?.OnPointerClick(data);
+    }
+
+    static T Handler<T>(GameObject go) where T : class
+    {
+        for (var t = go.transform; t != null; t = t.parent)
+            if (t.gameObject.GetComponents<T>().FirstOrDefault() is T h) return h;
+        return null;
+    }
+
+    /// <summary>The active object at a path: its first name anywhere in the scene, the rest its children.</summary>
+    public static GameObject FindPath(string path)
+    {
+        var parts = path.Split('/');
+        var t = GameObject.Find(parts[0])?.transform;
+        foreach (var part in parts.Skip(1))
+            t = t == null ? null : t.Cast<Transform>().FirstOrDefault(c => c.name == part && c.gameObject.activeInHierarchy);
+        return t?.gameObject ?? throw new ArgumentException("No object " + path);
+    }
+
+    /// <summary>A mouse press on what lies at a path (the first object there with OnMouse handlers, as over its collider),
+    /// moved onto the object at another path before release.</summary>
+    public static void Press(string path, string to = null)
+    {
+        var at = FindPath(path);
+        var end = to == null ? at : FindPath(to);
+        var mouse = new[] { "OnMouseDown", "OnMouseDrag", "OnMouseUp" };
+        var hit = at.GetComponentsInChildren<MonoBehaviour>().FirstOrDefault(c => mouse.Any(m => c.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+            ?? throw new ArgumentException("Nothing to press at " + path);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(at.transform.position);
+        hit.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        PlayerLoop.Step(Frame);
+        Input.mousePosition = Camera.main.WorldToScreenPoint(end.transform.position);
+        if (hit != null) hit.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+        PlayerLoop.Step(Frame);
+        if (hit != null) hit.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        if (hit != null && end == at) hit.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
     }
 
     static object Convert(string arg, Type type)
@@ -137,10 +185,11 @@ public static class Player
                 switch (words[0])
                 {
                     case "tap": Tap(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
+                    case "press": Press(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
                     case "wait": Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "show": Console.WriteLine(Show(words[1])); break;
                     case "quit": quitting = true; break;
-                    default: Console.WriteLine("commands: tap Class.member [arg] | wait SECONDS | show Class | quit"); break;
+                    default: Console.WriteLine("commands: tap Class.member [arg] | press PATH [TO] | wait SECONDS | show Class | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }

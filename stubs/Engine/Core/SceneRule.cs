@@ -117,6 +117,16 @@ namespace UnityEngine
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
+                if (p.Value is JObject part && target is Component owner && (typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)))
+                {
+                    // A part of the owner's own tree: a child named after the field, carrying the class the view names.
+                    var child = new GameObject(f.Name);
+                    child.transform.SetParent(owner.transform, false);
+                    var cls = (string)part["class"];
+                    if (cls != null) child.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).First(t => t != null));
+                    f.SetValue(target, f.FieldType == typeof(GameObject) ? child : child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType));
+                    continue;
+                }
                 f.SetValue(target, FromView(p.Value, f.FieldType));
             }
         }

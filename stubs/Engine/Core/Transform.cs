@@ -107,6 +107,12 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 Transform next = null;
                 foreach (var c in t._children) if (c.name == part) { next = c; break; }
+                if (next == null && t.gameObject._placeholder)
+                {
+                    // A placeholder prefab answers for a child it lacks, as the prefab would have held it.
+                    next = new GameObject(part, !t.gameObject._isAsset) { _placeholder = true }.transform;
+                    next.SetParent(t, false);
+                }
                 if (next == null) return null;
                 t = next;
             }
