@@ -99,6 +99,7 @@ public class PopupShop : Popup
         AddClickEvent(ButtonGift, OnClickEvent);
         AddClickEvent(ButtonClose, OnClickEvent); 
         AddClickEvent(ButtonFreeGift, OnClickEvent);
+        AddClickEvent(ButtonDiscount.gameObject, OnClickEvent);
 
         SpawnShopElement();
         SetShpElementData();

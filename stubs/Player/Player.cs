@@ -44,31 +44,43 @@ public static class Player
     /// <summary>Steps frames until the given game time has passed.</summary>
     public static void Wait(float seconds) { PlayerLoop.Run(seconds, Frame); }
 
-    /// <summary>The live component of a game class, active ones first.</summary>
+    /// <summary>The live component of a game class, active ones first; "Class[n]" is the n-th of them (from 0), as a tap on one of several in the scene.</summary>
     public static Component Find(string className)
     {
+        int n = 0, at = className.IndexOf('[');
+        if (at > 0) { n = int.Parse(className.Substring(at + 1).TrimEnd(']')); className = className.Substring(0, at); }
         var type = FindType(className) ?? throw new ArgumentException("No class " + className);
-        return (Component)UnityEngine.Object.FindObjectOfType(type)
-            ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
+        return Resources.FindObjectsOfTypeAll(type).Cast<Component>().OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ElementAtOrDefault(n);
     }
 
     /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>
     public static object Tap(string target, string arg = null)
     {
-        int dot = target.LastIndexOf('.');
-        var comp = Find(target.Substring(0, dot)) ?? throw new ArgumentException("No live " + target.Substring(0, dot));
-        var member = target.Substring(dot + 1);
+        // Class.member, or Class.field.member for a member of a part the component holds.
+        var path = target.Split('.');
+        object comp = Find(path[0]) ?? throw new ArgumentException("No live " + path[0]);
+        var member = path[path.Length - 1];
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+        for (int i = 1; i < path.Length - 1; i++)
+        {
+            FieldInfo part = null;
+            for (var t = comp.GetType(); t != null && part == null; t = t.BaseType) part = t.GetField(path[i], all | BindingFlags.DeclaredOnly);
+            comp = part?.GetValue(comp) ?? throw new ArgumentException("No " + path[i] + " in " + target);
+        }
         for (var t = comp.GetType(); t != null; t = t.BaseType)
         {
             var field = t.GetField(member, all | BindingFlags.DeclaredOnly);
             if (field == null) continue;
             var value = field.GetValue(comp);
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
-            if (onClick == null && (value as Component)?.gameObject is GameObject pressed) value = pressed;
-            if (onClick == null && value is GameObject go && !go.Equals(null)) { Point(go); return null; }
-            if (onClick == null) throw new ArgumentException(target + " is not a button");
-            onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+            var go = value as GameObject ?? (value as Component)?.gameObject;
+            if (onClick == null && go == null) throw new ArgumentException(target + " is not a button");
+            // A hidden object, or one whose graphics all let touches through, is not hit.
+            var graphics = go?.GetComponents<UnityEngine.UI.Graphic>();
+            if (onClick == null && (!go.activeSelf || graphics.Length > 0 && graphics.All(g => !g.raycastTarget))
+                || value is UnityEngine.UI.Selectable button && (!button.interactable || !button.enabled)) throw new ArgumentException(target + " takes no touch");
+            onClick?.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+            if (go != null) Point(go);
             return null;
         }
         var methods = comp.GetType().GetMethods(all).Where(m => m.Name == member).ToArray();
@@ -85,20 +97,13 @@ public static class Player
         return result;
     }
 
-    /// <summary>A touch on a UI object as the EventSystem sends it: pointer down, up and click, each to the nearest handler up the hierarchy.</summary>
+    /// <summary>A touch on a UI object as the event system sends it: pointer down, up and click to each handler on the object.</summary>
     static void Point(GameObject go)
     {
-        var data = new PointerEventData(EventSystem.current) { pointerPress = go, position = Camera.main.WorldToScreenPoint(go.transform.position) };
-        Handler<IPointerDownHandler>(go)?.OnPointerDown(data);
-        Handler<IPointerUpHandler>(go)?.OnPointerUp(data);
-        Handler<IPointerClickHandler>(go)?.OnPointerClick(data);
-    }
-
-    static T Handler<T>(GameObject go) where T : class
-    {
-        for (var t = go.transform; t != null; t = t.parent)
-            if (t.gameObject.GetComponents<T>().FirstOrDefault() is T h) return h;
-        return null;
+        var data = new PointerEventData(EventSystem.current) { pointerPress = go };
+        foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+        foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
     }
 
     /// <summary>The active object at a path: its first name anywhere in the scene, the rest its children.</summary>
