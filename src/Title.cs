@@ -19,14 +19,15 @@ public class Title : MonoBehaviour
 
     private IEnumerator Start()
     {
-        // Saved progress first: every later part reads it.
-        Singleton<PlayerPrefsExt>.Instance.Init();
+        // The clock first: a first run's saved times are stamped with it. Then saved progress:
+        // every later part reads it.
         Singleton<HClientManager>.Instance.Init();
+        bool isTimeSynced = false;
+        Singleton<UnbiasedTime>.Instance.Init(() => isTimeSynced = true);
+        Singleton<PlayerPrefsExt>.Instance.Init();
         SDKUnityCore.instance.InitBugly();
         yield return StartCoroutine(Singleton<HLocalSwitchManager>.Instance.Init());
 
-        bool isTimeSynced = false;
-        Singleton<UnbiasedTime>.Instance.Init(() => isTimeSynced = true);
         Singleton<HOSManager>.Instance.Init();
         Singleton<HSwitchManager>.Instance.Init();
         SingletonMono<HCDNManager>.Instance.CheckAndLoadConfigs();

@@ -135,6 +135,13 @@ public static class Player
         if (hit != null && end == at) hit.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
     }
 
+    /// <summary>The app going to the background (true) or back to the front (false), as Unity tells every object.</summary>
+    public static void Pause(bool pause)
+    {
+        if (pause) { PlayerLoop.Broadcast("OnApplicationFocus", false); PlayerLoop.Broadcast("OnApplicationPause", true); }
+        else { PlayerLoop.Broadcast("OnApplicationPause", false); PlayerLoop.Broadcast("OnApplicationFocus", true); }
+    }
+
     static object Convert(string arg, Type type)
     {
         if (type == typeof(string)) return arg;
@@ -191,10 +198,12 @@ public static class Player
                 {
                     case "tap": Tap(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
                     case "press": Press(words[1], words.Length > 2 ? words[2] : null); PlayerLoop.Step(Frame); break;
+                    case "pause": Pause(true); PlayerLoop.Step(Frame); break;
+                    case "resume": Pause(false); PlayerLoop.Step(Frame); break;
                     case "wait": Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "show": Console.WriteLine(Show(words[1])); break;
                     case "quit": quitting = true; break;
-                    default: Console.WriteLine("commands: tap Class.member [arg] | press PATH [TO] | wait SECONDS | show Class | quit"); break;
+                    default: Console.WriteLine("commands: tap Class.member [arg] | press PATH [TO] | wait SECONDS | show Class | pause | resume | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
