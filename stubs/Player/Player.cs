@@ -64,13 +64,23 @@ public static class Player
             if (field == null) continue;
             var value = field.GetValue(comp);
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
+            var go = value as GameObject ?? (value as Component)?.gameObject;
+            if (onClick == null && go != null && go.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>().Length > 0)
+            {
+                // A pointer press and release on the object, as a finger tap sends them.
+                var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerPress = go };
+                foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>()) h.OnPointerDown(data);
+                foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>()) h.OnPointerUp(data);
+                foreach (var h in go.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>()) h.OnPointerClick(data);
+                return null;
+            }
             if (onClick == null) throw new ArgumentException(target + " is not a button");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
             return null;
         }
         var methods = comp.GetType().GetMethods(all).Where(m => m.Name == member).ToArray();
         var method = methods.FirstOrDefault(m => m.GetParameters().Length == (arg == null ? 0 : 1))
-            ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional) || m.GetParameters().Length == 1)
+            ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional) || m.GetParameters().Skip(1).All(p => p.IsOptional))
             ?? throw new ArgumentException("No member " + target);
         var ps = method.GetParameters();
         var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();

@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         [ThreadStatic] static string _pendingView;
+        [ThreadStatic] static JObject _pendingJson;
 
         internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
 
@@ -54,7 +55,7 @@ namespace UnityEngine
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
-                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+                _prefabs[path] = go = ReadView(Path.GetFileName(path)) != null ? ViewPrefab(Path.GetFileName(path)) : NewPrefab(Path.GetFileName(path));
             return component == null ? go : (Object)go.GetComponent(component);
         }
 
@@ -96,30 +97,41 @@ namespace UnityEngine
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
+            var inline = _pendingJson;
             _pendingView = null;
+            _pendingJson = null;
             if (owner.GetType().Assembly == Engine) return;
-            var json = ReadView(view);
-            if (json != null) ApplyView(owner, json);
+            var json = inline ?? ReadView(view);
+            if (json != null) ApplyView(owner, json, owner);
             foreach (var f in GameFields(owner.GetType()))
                 if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
-        static void ApplyView(object target, JObject json)
+        static void ApplyView(object target, JObject json, Object owner)
         {
             foreach (var p in json.Properties())
             {
-                if (p.Name == "class") continue;
+                if (p.Name == "class" || p.Name == "name") continue;
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
-                f.SetValue(target, FromView(p.Value, f.FieldType));
+                f.SetValue(target, FromView(p.Value, f.FieldType, owner));
             }
         }
 
-        static object FromView(JToken value, Type type)
+        static object FromView(JToken value, Type type, Object owner)
         {
             if (value.Type == JTokenType.Null) return null;
+            if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && value is JObject inline && owner is Component oc)
+            {
+                // An inline view: a child object of the owner (carrying the component, filled from the object).
+                var child = new GameObject((string)inline["name"] ?? type.Name);
+                child.transform.SetParent(oc.transform, false);
+                if (type == typeof(GameObject)) return child;
+                _pendingJson = inline;
+                return child.AddComponent(type);
+            }
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var name = (string)value;
@@ -130,7 +142,7 @@ namespace UnityEngine
             var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (elem != null && value is JArray arr)
             {
-                var items = arr.Select(v => FromView(v, elem)).ToArray();
+                var items = arr.Select(v => FromView(v, elem, owner)).ToArray();
                 if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var i in items) list.Add(i);
@@ -139,7 +151,9 @@ namespace UnityEngine
             if (value is JObject obj && !type.IsPrimitive && type != typeof(string) && GameFields(type).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
             {
                 var o = Activator.CreateInstance(type, true);
-                ApplyView(o, obj);
+                ApplyView(o, obj, owner);
+                foreach (var f in GameFields(type))
+                    if (f.GetValue(o) == null) f.SetValue(o, Default(f.FieldType, f.Name, owner, 1));
                 return o;
             }
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
