@@ -101,8 +101,9 @@ namespace UnityEngine
             _pendingView = null;
             _pendingJson = null;
             if (owner.GetType().Assembly == Engine) return;
-            var json = inline ?? ReadView(view);
+            var json = ReadView(view);
             if (json != null) ApplyView(owner, json, owner);
+            if (inline != null) ApplyView(owner, inline, owner);
             foreach (var f in GameFields(owner.GetType()))
                 if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
@@ -128,7 +129,10 @@ namespace UnityEngine
                 // An inline view: a child object of the owner (carrying the component, filled from the object).
                 var child = new GameObject((string)inline["name"] ?? type.Name);
                 child.transform.SetParent(oc.transform, false);
+                var cls = (string)inline["class"];
+                if (cls != null) child.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).First(t => t != null));
                 if (type == typeof(GameObject)) return child;
+                if (cls != null && child.GetComponent(type) is Component c) return c;
                 _pendingJson = inline;
                 return child.AddComponent(type);
             }

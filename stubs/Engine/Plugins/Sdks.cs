@@ -63,11 +63,13 @@ public static class LocalNotification
     public static void CancelNotification(int id) { _pending.Remove(id); }
 }
 
-/// <summary>The share sheet is logged; nothing is sent.</summary>
+/// <summary>The share sheet is logged; nothing is sent. It takes the app to the background, and the player comes back 5 s later.</summary>
 public static class NativeShare
 {
     public static void Share(string filePath, string body, string subject, bool chooser, string authority)
     {
         Debug.Log("Share " + filePath + (string.IsNullOrEmpty(body) ? "" : ": " + body));
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+        PlayerLoop.Delay(5f, () => PlayerLoop.Broadcast("OnApplicationPause", false));
     }
 }
