@@ -15,7 +15,7 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "HCanvasShare", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
+            "PopupShop", "HCanvasShare", "DailyVideoHeartRewardButton", "DirectHeartButton", "HBusinessHomeUI", "HBusinessShopHomeUI", "HApartmentHomeUI", "HBusinessSceneGroup", "HApartmentSceneGroup" },
     };
 
     static Assembly Game { get { return typeof(HTabel<>).Assembly; } }
@@ -75,6 +75,9 @@ public static class Player
                 return null;
             }
             if (onClick == null) throw new ArgumentException(target + " is not a button");
+            // A button that is disabled or not interactable ignores a tap, as Unity's does.
+            if (value is Behaviour b && (!b.enabled || value.GetType().GetProperty("interactable")?.GetValue(value) is false))
+                throw new ArgumentException(target + " is not interactable");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
             return null;
         }
