@@ -10,6 +10,7 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
+    static string _lastDataDir;
 
     public GameRun(bool online = false)
     {
@@ -41,10 +42,14 @@ public sealed class GameRun : IDisposable
             {
                 if (f.IsLiteral) continue;
                 var v = f.GetValue(null);
+                // A path built from the data folder when the type loaded follows the new folder, as its initializer would.
+                if (v is string path && _lastDataDir != null && path.StartsWith(_lastDataDir) && !f.IsInitOnly)
+                    f.SetValue(null, Application.persistentDataPath + path.Substring(_lastDataDir.Length));
                 if (v is System.Collections.IDictionary d) d.Clear();
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
             }
         }
+        _lastDataDir = Application.persistentDataPath;
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);

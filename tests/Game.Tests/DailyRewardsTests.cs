@@ -1,0 +1,297 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Achievements and medals, daily sign-in, daily and online tasks, video and share rewards, backgrounds.</summary>
+public class DailyRewardsTests
+{
+    static GameRun Start(bool online = true)
+    {
+        var run = new GameRun(online);
+        Player.Tap("PopupStartGame._btnAgree");
+        Player.Wait(1f);
+        return run;
+    }
+
+    // What the board does as the player plays: cats earn coins and merges reach new levels.
+    static void BoardProgress(int maxLevel, float moneyEarn = 10f)
+    {
+        Singleton<HSpecialTutorialManager>.Instance.Complete(HSpecialTutorialType.Board);
+        SingletonMono<GameInfo>.Instance.MoneyEarn = moneyEarn;
+        PlayerPrefsManager.MaxLevel = maxLevel;
+    }
+
+    // A new launch after the given time: the game reads its clock from the server.
+    static void Later(GameRun run, long seconds)
+    {
+        Player.Wait(0.1f);
+        run.Server.ClockOffsetSeconds += seconds;
+        run.Restart();
+    }
+
+    // The player leaves the game for a while and comes back: the game syncs its clock with the server on resume.
+    static void Away(GameRun run, long seconds)
+    {
+        run.Server.ClockOffsetSeconds += seconds;
+        PlayerLoop.Broadcast("OnApplicationPause", true);
+        Player.Wait(0.1f);
+        PlayerLoop.Broadcast("OnApplicationPause", false);
+        Player.Wait(1f);
+    }
+
+    static T Item<T>(string name) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
+    }
+
+    static GameObject Go(Component c, string field)
+    {
+        var v = c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
+        return v as GameObject ?? ((Component)v).gameObject;
+    }
+
+    static void Click(Component c, string field) { Go(c, field).GetComponent<EventTriggerListener>().OnPointerClick(null); }
+
+    static float Money { get { return SingletonMono<GameInfo>.Instance.Money; } }
+
+    [Fact]
+    public void AchievementTiersAreReachedByBoardPlayAndClaimed()
+    {
+        using (var run = Start())
+        {
+            Player.Tap("MenuButton._btnDailyTask");
+            Player.Wait(1f);
+            Assert.Contains("CatLevel/TextProgress: 1/10", Player.Show("NewPopupAchievement"));
+            Player.Tap("AchievementItem.ButtonReward");
+            Assert.Equal(0f, Money);
+
+            SingletonMono<GameInfo>.Instance.Money += 2000000;
+            PlayerPrefsManager.MaxLevel = 12;
+            Player.Tap("AchievementItem.ButtonReward");
+            Click(Item<AchievementItem>("Wealth"), "ButtonReward");
+            Click(Item<AchievementItem>("Home"), "ButtonReward");
+            Player.Wait(1f);
+            var shown = Player.Show("NewPopupAchievement");
+            Assert.Contains("CatLevel/TextName: Cat Keeper", shown);
+            Assert.Contains("CatLevel/TextProgress: 12/20", shown);
+            Assert.Contains("Trophy1: x1", shown);
+            Assert.Contains("_achievementNumTxt: 2/20", shown);
+            Assert.Equal(2002000f, Money);
+
+            run.Restart();
+            Assert.Equal(1, HAchievementManager.Instance.GetState(HAchievementManager.Type.CatLevel).completeLevel);
+            Assert.True(HAchievementManager.Instance.IsReceived(5));
+            Assert.False(HAchievementManager.Instance.IsReceived(9));
+        }
+    }
+
+    [Fact]
+    public void AnEarnedTitleIsWornAndShown()
+    {
+        using (var run = Start())
+        {
+            PlayerPrefsManager.MaxLevel = 10;
+            HAchievementManager.Instance.ReceiveReward(HAchievementManager.Instance.GetState(HAchievementManager.Type.CatLevel));
+            Player.Tap("MenuButton._btnTrophy");
+            Player.Wait(1f);
+            var medals = UnityEngine.Object.FindObjectsOfType<MedalItem>();
+            Assert.True(medals.Length >= 16);
+            Assert.True(Go(medals[0], "ButtonWear").activeSelf);
+            Assert.False(Go(medals[1], "ButtonWear").activeSelf);
+
+            Player.Tap("MedalItem.ButtonWear");
+            Player.Wait(1f);
+            Assert.Contains("_achievementTxt: Cat Friend", Player.Show("HPopupMedal"));
+            Assert.Contains("_txtTrophy: Cat Friend", Player.Show("MenuButton"));
+            Assert.False(Go(medals[0], "ButtonWear").activeSelf);
+            Assert.True(Go(medals[0], "TxtWear").activeSelf);
+
+            run.Restart();
+            Assert.Equal(1, HAchievementManager.Instance.states.titleId);
+        }
+    }
+
+    [Fact]
+    public void DailySignClaimsTodaysRewardOnceAndTomorrowTheNext()
+    {
+        using (var run = Start())
+        {
+            // Five days signed, the last one yesterday.
+            PlayerPrefsManager.DailySign = JsonUtility.ToJson(new HDailySignState { day = 5, time = DateTimeUtil.FromDateTime(UnbiasedTime.Instance.Now().AddDays(-1)) });
+            Later(run, 0);
+            long hearts = HApartmentManager.Instance.heart;
+            Player.Tap("MenuButton._btnDailySign");
+            Player.Wait(1f);
+            Assert.Contains("Day6: Hearts", Player.Show("PopupDailySign"));
+            Player.Tap("PopupDailySign._btnReceive");
+            Assert.Equal(hearts + HDailySignManager.Instance.GetHeartReward(), HApartmentManager.Instance.heart);
+            Assert.Throws<ArgumentException>(() => Player.Tap("PopupDailySign._btnReceive"));
+            HDailySignManager.Instance.ReceiveReward();
+            Assert.Equal(6, HDailySignManager.Instance.state.day);
+
+            Later(run, 86400);
+            Player.Tap("MenuButton._btnDailySign");
+            Player.Wait(1f);
+            Player.Tap("PopupDailySign._btnReceive");
+            Assert.Equal(7, HDailySignManager.Instance.state.day);
+            Assert.Equal((int)HBGManager.Type.School, HBGManager.Instance.GetCurrentBackground());
+        }
+    }
+
+    [Fact]
+    public void DailyTasksProgressAndAreClaimedSingleOrDoubledByVideo()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(9);
+            Player.Tap("MenuButton._btnDailyTask");
+            Player.Wait(1f);
+            Assert.Contains("BuyCat/_txtProgress: 0/5", Player.Show("PopupDailyTask"));
+            for (int i = 0; i < 4; i++) HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.BuyCat);
+            Player.Tap("DailyTaskElement.OnClickBtnReceive");
+            Player.Tap("PopupDoubleReward.OnClickBtnVideo");
+            Player.Wait(1f);
+            Assert.Equal(0f, Money);
+
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.BuyCat);
+            Assert.Contains("BuyCat/_txtProgress: 5/5", Player.Show("PopupDailyTask"));
+            Player.Tap("DailyTaskElement.OnClickBtnReceive");
+            Assert.Contains("_txtReward: 600.0 x2", Player.Show("PopupDoubleReward"));
+            Player.Tap("PopupDoubleReward.OnClickBtnVideo");
+            Player.Wait(1f);
+            Assert.Equal(1200f, Money);
+            Assert.Contains("BuyCat/_txtContent: Buy 15 cats in the shop", Player.Show("PopupDailyTask"));
+
+            for (int i = 0; i < 20; i++) HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.OpenBox);
+            var openBox = Item<DailyTaskElement>("OpenBox");
+            openBox.OnClickBtnReceive();
+            Player.Tap("PopupDoubleReward.OnClickBtnClose");
+            Assert.Equal(1800f, Money);
+        }
+    }
+
+    [Fact]
+    public void OnlineTasksPayAfterTheTimePlayed()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(9, 3f);
+            Player.Wait(0.1f);
+            Player.Tap("MenuButton._btnDailySign");
+            Player.Wait(1f);
+            Player.Tap("PopupDailySign._btnDailyTaskGroup");
+            Player.Wait(1f);
+            Player.Tap("DailyOnlineTaskElement.beginTask");
+            var task = Item<DailyOnlineTaskElement>("Task0");
+            Assert.False(Go(task, "_BtnGet").activeSelf);
+            Assert.True(Go(task, "_txtTaskIng").activeSelf);
+
+            Away(run, 301);
+            Assert.True(Go(task, "_BtnGet").activeSelf);
+            float before = Money;
+            Player.Tap("DailyOnlineTaskElement.getReward");
+            Player.Wait(0.1f);
+            Assert.Equal(before + 2000f, Money);
+            Assert.Contains("Reward0/_txtTitle: x2000", Player.Show("PopupOnlineReward"));
+            Player.Tap("PopupOnlineReward.doubleBtn");
+            Player.Wait(1f);
+            Assert.Equal(before + 4000f, Money);
+            Assert.Contains("Task0/_txtCount: 4/5", Player.Show("PopupOnlineTask"));
+
+            Later(run, 86400);
+            Assert.Equal(0, HDailyOnlineTaskManager.Instance._itemDatas.itemDatas[0].count);
+        }
+    }
+
+    [Fact]
+    public void DailyVideoAndShareAreWatchedThenClaimable()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(6);
+            Player.Tap("MenuButton._btnDailyVideo");
+            Player.Wait(1f);
+            var video = (HPopupDailyVideo)Player.Find("HPopupDailyVideo");
+            Assert.False(Go(video, "_btnReceive").activeSelf);
+            Player.Tap("HPopupDailyVideo.OnClickBtnWatch");
+            Player.Wait(1f);
+            Assert.True(HAdShareStateManager.Instance.state.watchedDailyVideo);
+            Assert.True(Go(video, "_btnReceive").activeSelf);
+
+            Player.Tap("MenuButton._btnDailyShare");
+            Player.Wait(1f);
+            Player.Tap("HPopupDailyShare.OnClickBtnShare");
+            Player.Wait(2f);
+            Assert.False(HAdShareStateManager.Instance.state.watchedDailyShare);
+            Player.Wait(5f);
+            Assert.True(HAdShareStateManager.Instance.state.watchedDailyShare);
+            Assert.True(Go(Player.Find("HPopupDailyShare"), "_btnReceive").activeSelf);
+        }
+    }
+
+    [Fact]
+    public void VideoHeartsGoldBoxFloatingRewardAndRedBagRain()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(10);
+            long hearts = HApartmentManager.Instance.heart;
+            Player.Tap("DailyVideoHeartRewardButton._btnWatch");
+            Player.Wait(1f);
+            Player.Tap("HPopupDailyVideoHeartReward._btnWatch");
+            Player.Wait(1f);
+            Assert.Equal(hearts + 10, HApartmentManager.Instance.heart);
+            Assert.Contains("_txtWatch: 00:0", Player.Show("HPopupDailyVideoHeartReward"));
+            Assert.Throws<ArgumentException>(() => Player.Tap("HPopupDailyVideoHeartReward._btnWatch"));
+            Assert.Equal(1, HAdShareStateManager.Instance.GetCountDailyVideoHeartReward());
+
+            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupGoldBox");
+            Assert.Contains("_txtTip: Opened today: 0/5", Player.Show("HPopupGoldBox"));
+            Player.Tap("HPopupGoldBox.OnClickBtnReceive");
+            Player.Wait(1f);
+            Assert.InRange(Money, 12000f, 36000f);
+            Assert.Equal(1, HAdShareStateManager.Instance.state.countGoldBox);
+
+            float before = Money;
+            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupFloatingReward", HFloatingManager.Type.DirectCoin);
+            Player.Wait(0.1f);
+            Assert.Contains("_txtCount: 2.000万", Player.Show("PopupFloatingReward"));
+            Player.Tap("PopupFloatingReward._btnPlay");
+            Player.Wait(1f);
+            Assert.Equal(before + 20000f, Money);
+
+            Player.Wait(151f);
+            Player.Tap("UIRedBag.btnPlay");
+            Player.Wait(1f);
+            var score = int.Parse(Player.Show("UIRedBagYu").Split('\n').First(l => l.Contains("lbGetScoreUp")).Split(": ")[1]);
+            Assert.InRange(score, 30, 49);
+            Player.Tap("UIRedBagYu.btnGetScore");
+            Player.Wait(1f);
+            Assert.True(PopupManager.Instance.IsHPopupShown("UIRedBagScore"));
+        }
+    }
+
+    [Fact]
+    public void ASeasonalBackgroundIsWonByVideoWornAndExpires()
+    {
+        using (var run = Start())
+        {
+            Player.Tap("PageClick._btnReplaceBG");
+            Player.Wait(1f);
+            var box = Player.Find("PopupBackgroundBox");
+            Assert.Contains("_txtName: Autumn", Player.Show("PopupBackgroundBox"));
+            Assert.False(Go(box, "_btnReplace").activeSelf);
+            Player.Tap("PopupBackgroundBox._btnVideo");
+            Player.Wait(1f);
+            Assert.Contains("_txtContent: Use this theme?", Player.Show("PopupBackgroundBox"));
+            Player.Tap("PopupBackgroundBox._btnReplace");
+            Assert.Equal((int)HBGManager.Type.Autumn, HBGManager.Instance.GetCurrentBackground());
+
+            Later(run, 3 * 86400 + 60);
+            Assert.Equal(4, HBGManager.Instance.GetLeftDays((int)HBGManager.Type.Autumn));
+            Later(run, 5 * 86400);
+            Assert.Equal(0, HBGManager.Instance.GetCurrentBackground());
+        }
+    }
+}
