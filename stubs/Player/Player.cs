@@ -51,19 +51,42 @@ public static class Player
             ?? (Component)Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
     }
 
-    /// <summary>Taps a Button field's onClick, or calls a method with the argument, as a button bound to it would.</summary>
+    /// <summary>Taps a Button field's onClick, types the argument into an InputField field, or calls a method with the argument, as a button bound to it would.</summary>
     public static object Tap(string target, string arg = null)
     {
-        int dot = target.LastIndexOf('.');
-        var comp = Find(target.Substring(0, dot)) ?? throw new ArgumentException("No live " + target.Substring(0, dot));
-        var member = target.Substring(dot + 1);
+        // Class.member, or Class.field.index.member for a part held in a list of the component's fields.
+        var parts = target.Split('.');
+        object comp = Find(parts[0]) ?? throw new ArgumentException("No live " + parts[0]);
         const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+        for (int i = 1; i < parts.Length - 1; i++)
+        {
+            var list = comp as IList;
+            comp = (int.TryParse(parts[i], out var n) && list != null ? (n < list.Count ? list[n] : null)
+                : comp.GetType().GetField(parts[i], all)?.GetValue(comp) ?? comp.GetType().BaseType?.GetField(parts[i], all)?.GetValue(comp))
+                ?? throw new ArgumentException("No " + string.Join(".", parts, 0, i + 1));
+        }
+        var member = parts[parts.Length - 1];
         for (var t = comp.GetType(); t != null; t = t.BaseType)
         {
             var field = t.GetField(member, all | BindingFlags.DeclaredOnly);
             if (field == null) continue;
             var value = field.GetValue(comp);
+            var onEndEdit = arg != null ? value?.GetType().GetProperty("onEndEdit")?.GetValue(value) : null;
+            if (onEndEdit != null)
+            {
+                // An input field: the argument is typed into it and the edit ends.
+                value.GetType().GetProperty("text").SetValue(value, arg);
+                onEndEdit.GetType().GetMethod("Invoke").Invoke(onEndEdit, new object[] { arg });
+                return null;
+            }
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
+            var clicked = (value as GameObject ?? (value as Component)?.gameObject)?.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
+            if (onClick == null && clicked != null && clicked.Length > 0)
+            {
+                // A click on a scene object: the event system hands it to each click handler on the object.
+                foreach (var h in clicked) h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                return null;
+            }
             if (onClick == null) throw new ArgumentException(target + " is not a button");
             onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
             return null;

@@ -15,6 +15,7 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         [ThreadStatic] static string _pendingView;
+        [ThreadStatic] static JObject _pendingJson;
 
         internal static void Clear() { _prefabs.Clear(); _assets.Clear(); }
 
@@ -50,11 +51,11 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>A placeholder prefab for a Resources path, optionally answering the given component type.</summary>
+        /// <summary>The prefab at a Resources path: the view of its file name where one names a class, else a placeholder; optionally the given component on it.</summary>
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
-                _prefabs[path] = go = NewPrefab(Path.GetFileName(path));
+                _prefabs[path] = go = ReadView(Path.GetFileName(path))?["class"] != null ? ViewPrefab(Path.GetFileName(path)) : NewPrefab(Path.GetFileName(path));
             return component == null ? go : (Object)go.GetComponent(component);
         }
 
@@ -78,12 +79,16 @@ namespace UnityEngine
             var cls = (string)json?["class"];
             if (cls != null)
             {
-                var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null);
-                if (type == null) throw new InvalidOperationException("View " + view + " names unknown class " + cls);
                 _pendingView = view;
-                go.AddComponent(type);
+                go.AddComponent(ClassNamed(cls));
             }
             return go;
+        }
+
+        static Type ClassNamed(string cls)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(cls)).FirstOrDefault(t => t != null)
+                ?? throw new InvalidOperationException("A view names unknown class " + cls);
         }
 
         static JObject ReadView(string view)
@@ -96,16 +101,18 @@ namespace UnityEngine
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
+            var json = _pendingJson ?? ReadView(view);
             _pendingView = null;
+            _pendingJson = null;
             if (owner.GetType().Assembly == Engine) return;
-            var json = ReadView(view);
             if (json != null) ApplyView(owner, json);
             foreach (var f in GameFields(owner.GetType()))
                 if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
-        static void ApplyView(object target, JObject json)
+        static void ApplyView(object target, JObject json, Component tree = null)
         {
+            tree = tree ?? target as Component;
             foreach (var p in json.Properties())
             {
                 if (p.Name == "class") continue;
@@ -113,24 +120,43 @@ namespace UnityEngine
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
-                f.SetValue(target, FromView(p.Value, f.FieldType));
+                if (p.Value is JObject part && typeof(Component).IsAssignableFrom(f.FieldType) && target is Component owner)
+                {
+                    // A component of the same object tree: a child named after the field, filled from the nested view.
+                    var child = new GameObject(f.Name);
+                    child.transform.SetParent(owner.transform, false);
+                    var cls = (string)part["class"];
+                    _pendingJson = part;
+                    f.SetValue(target, child.AddComponent(cls != null ? ClassNamed(cls) : f.FieldType));
+                    continue;
+                }
+                f.SetValue(target, FromView(p.Value, f.FieldType, tree, f.Name));
             }
         }
 
-        static object FromView(JToken value, Type type)
+        static object FromView(JToken value, Type type, Component owner = null, string name = null)
         {
             if (value.Type == JTokenType.Null) return null;
+            if (value is JObject part && typeof(Component).IsAssignableFrom(type) && owner != null)
+            {
+                // An element held in the owner's tree: a child filled from the nested view, or from its class's view when it names only the class.
+                var child = new GameObject(name);
+                child.transform.SetParent(owner.transform, false);
+                var cls = (string)part["class"];
+                _pendingJson = part.Properties().Any(it => it.Name != "class") ? part : null;
+                return child.AddComponent(cls != null ? ClassNamed(cls) : type);
+            }
             if (typeof(Object).IsAssignableFrom(type))
             {
-                var name = (string)value;
-                if (IsArt(type)) return Blank(type, name);
-                var go = ViewPrefab(name);
+                var view = (string)value;
+                if (IsArt(type)) return Blank(type, view);
+                var go = ViewPrefab(view);
                 return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
             }
             var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (elem != null && value is JArray arr)
             {
-                var items = arr.Select(v => FromView(v, elem)).ToArray();
+                var items = arr.Select((v, i) => FromView(v, elem, owner, name + i)).ToArray();
                 if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var i in items) list.Add(i);
@@ -139,7 +165,9 @@ namespace UnityEngine
             if (value is JObject obj && !type.IsPrimitive && type != typeof(string) && GameFields(type).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
             {
                 var o = Activator.CreateInstance(type, true);
-                ApplyView(o, obj);
+                ApplyView(o, obj, owner);
+                foreach (var f in GameFields(type))
+                    if (f.GetValue(o) == null) f.SetValue(o, Default(f.FieldType, f.Name, owner, 1));
                 return o;
             }
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
