@@ -10,6 +10,7 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
+    static string _lastDir;
 
     public GameRun(bool online = false)
     {
@@ -42,9 +43,12 @@ public sealed class GameRun : IDisposable
                 if (f.IsLiteral) continue;
                 var v = f.GetValue(null);
                 if (v is System.Collections.IDictionary d) d.Clear();
+                // A path built at type load under the last run's data folder is built under this one in a new process.
+                else if (v is string path && _lastDir != null && path.StartsWith(_lastDir) && !f.IsInitOnly) f.SetValue(null, DataDir + path.Substring(_lastDir.Length));
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
             }
         }
+        _lastDir = DataDir;
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);
