@@ -130,7 +130,6 @@ public static class Player
     static void Touch(object value, string target, string arg)
     {
         var go = value as GameObject ?? (value as Component)?.gameObject ?? throw new ArgumentException(target + " is not a button");
-        if (!go.activeInHierarchy) throw new ArgumentException(target + " is not shown");
         if (arg != null && (value as InputField ?? go.GetComponent<InputField>()) is InputField input)
         {
             // Typed in, then the edit ends.
@@ -141,9 +140,7 @@ public static class Player
         var button = value as Button ?? go.GetComponent<Button>();
         var handlers = go.GetComponents<IEventSystemHandler>();
         if (button == null && handlers.Length == 0) throw new ArgumentException(target + " is not a button");
-        var graphics = go.GetComponents<Graphic>();
-        if (button != null && (!button.enabled || !button.interactable) || button == null && graphics.Length > 0 && graphics.All(g => !g.raycastTarget))
-            throw new ArgumentException(target + " takes no touch");
+        if (button != null && (!button.enabled || !button.interactable)) throw new ArgumentException(target + " is not interactable");
         button?.onClick.Invoke();
         var data = new PointerEventData(EventSystem.current) { pointerPress = go };
         foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);

@@ -11,17 +11,19 @@ public sealed class GameRun : IDisposable
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
     static string _previousDir;
+    bool _ownsServer;
 
-    public GameRun(bool online = false)
+    /// <summary>A server given is shared with other runs (other players' devices) and left running.</summary>
+    public GameRun(bool online = false, GameServer.Server server = null)
     {
         Directory.CreateDirectory(DataDir);
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-        if (online)
+        _server = server;
+        if (online && server == null)
         {
             _server = new GameServer.Server();
-            Environment.SetEnvironmentVariable("GAME_SERVER", _server.Start());
+            _server.Start();
+            _ownsServer = true;
         }
-        else Environment.SetEnvironmentVariable("GAME_SERVER", null);
         Launch();
     }
 
@@ -30,6 +32,8 @@ public sealed class GameRun : IDisposable
     /// <summary>Clears the engine and the game's static singletons, then launches scene 0 and waits for the game scene.</summary>
     public void Launch()
     {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        Environment.SetEnvironmentVariable("GAME_SERVER", _server?.BaseUrl);
         PlayerLoop.Reset();
         // A new process starts with empty statics: singletons gone, static tables and lists empty.
         foreach (var t in typeof(HTabel<>).Assembly.GetTypes())
@@ -64,7 +68,7 @@ public sealed class GameRun : IDisposable
 
     public void Dispose()
     {
-        _server?.Stop();
+        if (_ownsServer) _server.Stop();
         Environment.SetEnvironmentVariable("GAME_SERVER", null);
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }

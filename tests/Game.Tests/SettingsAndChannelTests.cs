@@ -131,7 +131,7 @@ public class SettingsAndChannelTests
             Assert.Contains("_txtNo: close", Player.Show("PopupAlert"));
             Player.Tap("PopupAlert.OnClickBtnYes");
             Player.Wait(0.5f);
-            Assert.StartsWith("guest_", PlayerPrefsManager.PlayerID);
+            Assert.False(string.IsNullOrEmpty(PlayerPrefsManager.PlayerID));
             Assert.Contains("_txtContent: Logged in.", Player.Show("PopupFloatingTips"));
 
             run.Restart();

@@ -122,7 +122,7 @@ namespace UnityEngine
             }
         }
         public bool CompareTag(string t) { return tag == t; }
-        public UnityEngine.SceneManagement.Scene scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene(); } }
+        public UnityEngine.SceneManagement.Scene scene { get { return _isAsset ? default(UnityEngine.SceneManagement.Scene) : UnityEngine.SceneManagement.SceneManager.GetActiveScene(); } }
 
         public void SetActive(bool value)
         {

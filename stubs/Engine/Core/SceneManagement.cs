@@ -8,7 +8,10 @@ namespace UnityEngine.SceneManagement
     {
         public int buildIndex { get; internal set; }
         public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
+        public bool isLoaded { get { return _valid; } }
+        internal bool _valid;
+        /// <summary>False for a prefab asset's scene.</summary>
+        public bool IsValid() { return _valid; }
     }
 
     public enum LoadSceneMode { Single, Additive }
@@ -22,7 +25,7 @@ namespace UnityEngine.SceneManagement
         static int _active;
 
         public static int sceneCountInBuildSettings { get { return SceneNames.Length; } }
-        public static Scene GetActiveScene() { return new Scene { buildIndex = _active, name = SceneNames[_active] }; }
+        public static Scene GetActiveScene() { return new Scene { buildIndex = _active, name = SceneNames[_active], _valid = true }; }
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static void LoadScene(string sceneName) { LoadScene(Array.IndexOf(SceneNames, sceneName)); }

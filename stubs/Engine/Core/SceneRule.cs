@@ -145,7 +145,7 @@ namespace UnityEngine
         }
 
         // An object given in a view is a child of the owner's object carrying that component, as a scene or prefab holds its parts:
-        // "name" (else the field's name, else the class's), "class", "active", "also"/"with" (more components), the rest its values.
+        // "name" (else the field's name, with its index in a list, else the class's), "class", "active", "also"/"with" (more components), the rest its values.
         static object Child(JObject json, Type type, Component owner, string name)
         {
             var cls = (string)json["class"];
@@ -177,7 +177,7 @@ namespace UnityEngine
             var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (elem != null && value is JArray arr)
             {
-                var items = arr.Select(v => FromView(v, elem, owner, null)).ToArray();
+                var items = arr.Select((v, i) => FromView(v, elem, owner, name == null ? null : name + i)).ToArray();
                 if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var i in items) list.Add(i);
