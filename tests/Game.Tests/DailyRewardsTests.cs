@@ -294,4 +294,93 @@ public class DailyRewardsTests
             Assert.Equal(0, HBGManager.Instance.GetCurrentBackground());
         }
     }
+
+    [Fact]
+    public void AClaimPaysOneTierAndARankTitleLastsOnlyItsWeek()
+    {
+        using (var run = Start())
+        {
+            var achievements = HAchievementManager.Instance;
+            var catLevel = achievements.GetState(HAchievementManager.Type.CatLevel);
+            PlayerPrefsManager.MaxLevel = 25;
+            Assert.True(achievements.IsReceiveEnable());
+            achievements.ReceiveReward(catLevel);
+            Assert.Equal(1, catLevel.completeLevel);
+            achievements.ReceiveReward(catLevel);
+            achievements.ReceiveReward(catLevel);
+            Assert.Equal(2, catLevel.completeLevel);
+            Assert.Equal(101000f, Money);
+            Assert.False(achievements.IsReceiveEnable());
+            Assert.Equal("Cat Expert", achievements.GetData(HAchievementManager.Type.CatLevel, 3).titleName);
+            Assert.Equal(4, achievements.GetData(HAchievementManager.Type.CatLevel, 9).level);
+
+            achievements.WearMedal(0);
+            Assert.Equal(0, achievements.states.titleId);
+            achievements.WearMedal(17);
+            Later(run, 60);
+            Assert.Equal(17, HAchievementManager.Instance.states.titleId);
+            Later(run, 7 * 86400);
+            Assert.Equal(0, HAchievementManager.Instance.states.titleId);
+            HAchievementManager.Instance.WearMedal(2);
+            Later(run, 7 * 86400);
+            Assert.Equal(2, HAchievementManager.Instance.states.titleId);
+        }
+    }
+
+    [Fact]
+    public void DailyTasksStartAtLevelSevenAndStartAgainEachDay()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(6);
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.OpenBox);
+            Assert.Null(HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox));
+            Assert.False(HDailyTaskManager.Instance.IsReceiveEnable());
+
+            PlayerPrefsManager.MaxLevel = 7;
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.OpenBox);
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.UnlockAdvanceCat, 5);
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.UnlockAdvanceCat, 8);
+            Assert.Equal(1, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox).conditionValue);
+            Assert.Equal(1, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.UnlockAdvanceCat).conditionValue);
+            HDailyTaskManager.Instance.ReceiveReward(HDailyTaskManager.Type.OpenBox);
+            Assert.Equal(0f, Money);
+            Assert.False(HDailyTaskManager.Instance.IsReceiveEnable());
+
+            Later(run, 60);
+            Assert.Equal(1, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox).conditionValue);
+            Later(run, 86400);
+            HDailyTaskManager.Instance.CheckState();
+            Assert.Equal(0, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox).conditionValue);
+        }
+    }
+
+    [Fact]
+    public void DailyCountsOfVideoHeartsGoldBoxesAndTapsStartAgainTheNextDay()
+    {
+        using (var run = Start())
+        {
+            PlayerPrefsManager.MaxLevel = 13;
+            var ads = HAdShareStateManager.Instance;
+            ads.DoDailyVideoHeartReward();
+            ads.DoDailyVideoHeartReward();
+            Assert.False(ads.IsDailyVideoHeartRewardEnable());
+            Away(run, 10);
+            Assert.True(ads.IsDailyVideoHeartRewardEnable());
+            Assert.Equal(2, ads.GetCountDailyVideoHeartReward());
+            for (int i = 0; i < HAdShareStateManager.GOLDBOX_DAILY_COUNT; i++) ads.ReceiveGoldBox();
+            Assert.False(ads.IsSpawnGoldBoxEnable());
+            TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count");
+            TodayCountManager.Instance.NewCurrentDateClick("shopguest_adheart_count");
+            TodayCountManager.Instance.NewCurrentDateClick("shopguest_adheart_count");
+            Assert.Equal(2, TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count"));
+
+            Later(run, 86400);
+            ads = HAdShareStateManager.Instance;
+            Assert.Equal(0, ads.GetCountDailyVideoHeartReward());
+            Assert.True(ads.IsDailyVideoHeartRewardEnable());
+            Assert.True(ads.IsSpawnGoldBoxEnable());
+            Assert.Equal(0, TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count"));
+        }
+    }
 }
