@@ -65,6 +65,9 @@ public static class Player
             var value = field.GetValue(comp);
             var onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick")?.GetValue(value);
             var go = value as GameObject ?? (value as Component)?.gameObject;
+            // A hidden object of the scene takes no tap (a placeholder prefab, whose state the scene held, does).
+            if (go != null && !go.activeInHierarchy && Resources.FindObjectsOfTypeAll(typeof(GameObject)).Contains(go))
+                throw new ArgumentException(target + " is not shown");
             if (onClick == null && go != null && go.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>().Length > 0)
             {
                 // A pointer press and release on the object, as a finger tap sends them.

@@ -60,7 +60,9 @@ public class DailyRewardsTests
     {
         using (var run = Start())
         {
-            Player.Tap("MenuButton._btnDailyTask");
+            Player.Tap("PageClick.ButtonAlbum");
+            Player.Wait(1f);
+            Player.Tap("PopupPhotoBook.AchievementButton");
             Player.Wait(1f);
             Assert.Contains("CatLevel/TextProgress: 1/10", Player.Show("NewPopupAchievement"));
             Player.Tap("AchievementItem.ButtonReward");
@@ -117,6 +119,7 @@ public class DailyRewardsTests
     {
         using (var run = Start())
         {
+            BoardProgress(8);
             // Five days signed, the last one yesterday.
             PlayerPrefsManager.DailySign = JsonUtility.ToJson(new HDailySignState { day = 5, time = DateTimeUtil.FromDateTime(UnbiasedTime.Instance.Now().AddDays(-1)) });
             Later(run, 0);
@@ -145,7 +148,9 @@ public class DailyRewardsTests
         using (var run = Start())
         {
             BoardProgress(9);
-            Player.Tap("MenuButton._btnDailyTask");
+            Player.Tap("MenuButton._btnDailySign");
+            Player.Wait(1f);
+            Player.Tap("PopupDailySign._btnLuCatGroup");
             Player.Wait(1f);
             Assert.Contains("BuyCat/_txtProgress: 0/5", Player.Show("PopupDailyTask"));
             for (int i = 0; i < 4; i++) HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.BuyCat);
@@ -210,6 +215,7 @@ public class DailyRewardsTests
         using (var run = Start())
         {
             BoardProgress(6);
+            Assert.Throws<ArgumentException>(() => Player.Tap("DirectHeartButton._btnDirectHeart"));
             Player.Tap("MenuButton._btnDailyVideo");
             Player.Wait(1f);
             var video = (HPopupDailyVideo)Player.Find("HPopupDailyVideo");
@@ -219,7 +225,8 @@ public class DailyRewardsTests
             Assert.True(HAdShareStateManager.Instance.state.watchedDailyVideo);
             Assert.True(Go(video, "_btnReceive").activeSelf);
 
-            Player.Tap("MenuButton._btnDailyShare");
+            Assert.Throws<ArgumentException>(() => Player.Tap("MenuButton._btnDailyShare"));
+            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupDailyShare");
             Player.Wait(1f);
             Player.Tap("HPopupDailyShare.OnClickBtnShare");
             Player.Wait(2f);
