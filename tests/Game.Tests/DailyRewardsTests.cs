@@ -390,4 +390,28 @@ public class DailyRewardsTests
             Assert.Equal(0, TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count"));
         }
     }
+
+    [Fact]
+    public void FloatingRewardsScaleWithLevelAndTheCoinBoostLastsAMinute()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(25);
+            var floating = HFloatingManager.Instance;
+            Assert.Equal(20000f, floating.CalcDirectMultiplyCoins());
+            PlayerPrefsManager.MaxLevel = 26;
+            Assert.Equal(24000f, floating.CalcDirectMultiplyCoins());
+            Assert.Equal(0, floating.CalcDirectMultiplyHeart());
+
+            Assert.Equal(1, floating.GetDurationCoinMultiply());
+            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupFloatingReward", HFloatingManager.Type.DurationCoin);
+            Player.Wait(0.1f);
+            Assert.Contains("_txtCount: 5x", Player.Show("PopupFloatingReward"));
+            Player.Tap("PopupFloatingReward._btnPlay");
+            Player.Wait(1f);
+            Assert.Equal(HFloatingManager.DURATION_COIN_MULTIPLY, floating.GetDurationCoinMultiply());
+            Away(run, 61);
+            Assert.Equal(1, floating.GetDurationCoinMultiply());
+        }
+    }
 }
