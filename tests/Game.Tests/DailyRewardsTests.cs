@@ -60,7 +60,9 @@ public class DailyRewardsTests
     {
         using (var run = Start())
         {
-            Player.Tap("MenuButton._btnDailyTask");
+            Player.Tap("PageClick.ButtonAlbum");
+            Player.Wait(1f);
+            Player.Tap("PopupPhotoBook.AchievementButton");
             Player.Wait(1f);
             Assert.Contains("CatLevel/TextProgress: 1/10", Player.Show("NewPopupAchievement"));
             Player.Tap("AchievementItem.ButtonReward");
@@ -117,6 +119,7 @@ public class DailyRewardsTests
     {
         using (var run = Start())
         {
+            BoardProgress(8);
             // Five days signed, the last one yesterday.
             PlayerPrefsManager.DailySign = JsonUtility.ToJson(new HDailySignState { day = 5, time = DateTimeUtil.FromDateTime(UnbiasedTime.Instance.Now().AddDays(-1)) });
             Later(run, 0);
@@ -145,7 +148,9 @@ public class DailyRewardsTests
         using (var run = Start())
         {
             BoardProgress(9);
-            Player.Tap("MenuButton._btnDailyTask");
+            Player.Tap("MenuButton._btnDailySign");
+            Player.Wait(1f);
+            Player.Tap("PopupDailySign._btnLuCatGroup");
             Player.Wait(1f);
             Assert.Contains("BuyCat/_txtProgress: 0/5", Player.Show("PopupDailyTask"));
             for (int i = 0; i < 4; i++) HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.BuyCat);
@@ -210,6 +215,7 @@ public class DailyRewardsTests
         using (var run = Start())
         {
             BoardProgress(6);
+            Assert.Throws<ArgumentException>(() => Player.Tap("DirectHeartButton._btnDirectHeart"));
             Player.Tap("MenuButton._btnDailyVideo");
             Player.Wait(1f);
             var video = (HPopupDailyVideo)Player.Find("HPopupDailyVideo");
@@ -219,7 +225,8 @@ public class DailyRewardsTests
             Assert.True(HAdShareStateManager.Instance.state.watchedDailyVideo);
             Assert.True(Go(video, "_btnReceive").activeSelf);
 
-            Player.Tap("MenuButton._btnDailyShare");
+            Assert.Throws<ArgumentException>(() => Player.Tap("MenuButton._btnDailyShare"));
+            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupDailyShare");
             Player.Wait(1f);
             Player.Tap("HPopupDailyShare.OnClickBtnShare");
             Player.Wait(2f);
@@ -292,6 +299,119 @@ public class DailyRewardsTests
             Assert.Equal(4, HBGManager.Instance.GetLeftDays((int)HBGManager.Type.Autumn));
             Later(run, 5 * 86400);
             Assert.Equal(0, HBGManager.Instance.GetCurrentBackground());
+        }
+    }
+
+    [Fact]
+    public void AClaimPaysOneTierAndARankTitleLastsOnlyItsWeek()
+    {
+        using (var run = Start())
+        {
+            var achievements = HAchievementManager.Instance;
+            var catLevel = achievements.GetState(HAchievementManager.Type.CatLevel);
+            PlayerPrefsManager.MaxLevel = 25;
+            Assert.True(achievements.IsReceiveEnable());
+            achievements.ReceiveReward(catLevel);
+            Assert.Equal(1, catLevel.completeLevel);
+            achievements.ReceiveReward(catLevel);
+            achievements.ReceiveReward(catLevel);
+            Assert.Equal(2, catLevel.completeLevel);
+            Assert.Equal(101000f, Money);
+            Assert.False(achievements.IsReceiveEnable());
+            Assert.Equal("Cat Expert", achievements.GetData(HAchievementManager.Type.CatLevel, 3).titleName);
+            Assert.Equal(4, achievements.GetData(HAchievementManager.Type.CatLevel, 9).level);
+
+            achievements.WearMedal(0);
+            Assert.Equal(0, achievements.states.titleId);
+            achievements.WearMedal(17);
+            Later(run, 60);
+            Assert.Equal(17, HAchievementManager.Instance.states.titleId);
+            Later(run, 7 * 86400);
+            Assert.Equal(0, HAchievementManager.Instance.states.titleId);
+            HAchievementManager.Instance.WearMedal(2);
+            Later(run, 7 * 86400);
+            Assert.Equal(2, HAchievementManager.Instance.states.titleId);
+        }
+    }
+
+    [Fact]
+    public void DailyTasksStartAtLevelSevenAndStartAgainEachDay()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(6);
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.OpenBox);
+            Assert.Null(HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox));
+            Assert.False(HDailyTaskManager.Instance.IsReceiveEnable());
+
+            PlayerPrefsManager.MaxLevel = 7;
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.OpenBox);
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.UnlockAdvanceCat, 5);
+            HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.UnlockAdvanceCat, 8);
+            Assert.Equal(1, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox).conditionValue);
+            Assert.Equal(1, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.UnlockAdvanceCat).conditionValue);
+            HDailyTaskManager.Instance.ReceiveReward(HDailyTaskManager.Type.OpenBox);
+            Assert.Equal(0f, Money);
+            Assert.False(HDailyTaskManager.Instance.IsReceiveEnable());
+
+            Later(run, 60);
+            Assert.Equal(1, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox).conditionValue);
+            Later(run, 86400);
+            HDailyTaskManager.Instance.CheckState();
+            Assert.Equal(0, HDailyTaskManager.Instance.GetState(HDailyTaskManager.Type.OpenBox).conditionValue);
+        }
+    }
+
+    [Fact]
+    public void DailyCountsOfVideoHeartsGoldBoxesAndTapsStartAgainTheNextDay()
+    {
+        using (var run = Start())
+        {
+            PlayerPrefsManager.MaxLevel = 13;
+            var ads = HAdShareStateManager.Instance;
+            ads.DoDailyVideoHeartReward();
+            ads.DoDailyVideoHeartReward();
+            Assert.False(ads.IsDailyVideoHeartRewardEnable());
+            Away(run, 10);
+            Assert.True(ads.IsDailyVideoHeartRewardEnable());
+            Assert.Equal(2, ads.GetCountDailyVideoHeartReward());
+            for (int i = 0; i < HAdShareStateManager.GOLDBOX_DAILY_COUNT; i++) ads.ReceiveGoldBox();
+            Assert.False(ads.IsSpawnGoldBoxEnable());
+            TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count");
+            TodayCountManager.Instance.NewCurrentDateClick("shopguest_adheart_count");
+            TodayCountManager.Instance.NewCurrentDateClick("shopguest_adheart_count");
+            Assert.Equal(2, TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count"));
+
+            Later(run, 86400);
+            ads = HAdShareStateManager.Instance;
+            Assert.Equal(0, ads.GetCountDailyVideoHeartReward());
+            Assert.True(ads.IsDailyVideoHeartRewardEnable());
+            Assert.True(ads.IsSpawnGoldBoxEnable());
+            Assert.Equal(0, TodayCountManager.Instance.GetCurrentDateClickCount("shopguest_adheart_count"));
+        }
+    }
+
+    [Fact]
+    public void FloatingRewardsScaleWithLevelAndTheCoinBoostLastsAMinute()
+    {
+        using (var run = Start())
+        {
+            BoardProgress(25);
+            var floating = HFloatingManager.Instance;
+            Assert.Equal(20000f, floating.CalcDirectMultiplyCoins());
+            PlayerPrefsManager.MaxLevel = 26;
+            Assert.Equal(24000f, floating.CalcDirectMultiplyCoins());
+            Assert.Equal(0, floating.CalcDirectMultiplyHeart());
+
+            Assert.Equal(1, floating.GetDurationCoinMultiply());
+            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupFloatingReward", HFloatingManager.Type.DurationCoin);
+            Player.Wait(0.1f);
+            Assert.Contains("_txtCount: 5x", Player.Show("PopupFloatingReward"));
+            Player.Tap("PopupFloatingReward._btnPlay");
+            Player.Wait(1f);
+            Assert.Equal(HFloatingManager.DURATION_COIN_MULTIPLY, floating.GetDurationCoinMultiply());
+            Away(run, 61);
+            Assert.Equal(1, floating.GetDurationCoinMultiply());
         }
     }
 }
