@@ -10,7 +10,7 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
-    static string _lastDir;
+    static string _previousDir;
 
     public GameRun(bool online = false)
     {
@@ -38,17 +38,19 @@ public sealed class GameRun : IDisposable
                 if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Singleton<>) || b.GetGenericTypeDefinition() == typeof(SingletonMono<>)))
                     b.GetProperty("Instance").SetValue(null, null);
             if (t.IsGenericTypeDefinition) continue;
+            // Paths that statics built from an earlier run's data folder point at the new one, as a new process would.
+            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsLiteral && !f.IsInitOnly && f.FieldType == typeof(string) && f.GetValue(null) is string path && _previousDir != null && path.StartsWith(_previousDir))
+                    f.SetValue(null, DataDir + path.Substring(_previousDir.Length));
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (f.IsLiteral) continue;
                 var v = f.GetValue(null);
                 if (v is System.Collections.IDictionary d) d.Clear();
-                // A path built at type load under the last run's data folder is built under this one in a new process.
-                else if (v is string path && _lastDir != null && path.StartsWith(_lastDir) && !f.IsInitOnly) f.SetValue(null, DataDir + path.Substring(_lastDir.Length));
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
             }
         }
-        _lastDir = DataDir;
+        _previousDir = DataDir;
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);

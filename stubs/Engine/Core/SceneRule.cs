@@ -51,14 +51,13 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>A placeholder prefab for a Resources path, optionally answering the given component type.</summary>
+        /// <summary>The prefab at a Resources path: from the view of that path or of its file name where there is one, else a placeholder; optionally the given component on it.</summary>
         internal static Object Prefab(string path, Type component)
         {
             if (!_prefabs.TryGetValue(path, out var go))
             {
-                // A view named after the asset says which component the prefab carried.
                 var name = Path.GetFileName(path);
-                _prefabs[path] = go = ReadView(name)?["class"] != null ? ViewPrefab(name) : NewPrefab(name);
+                _prefabs[path] = go = ReadView(path) != null ? ViewPrefab(path) : ReadView(name) != null ? ViewPrefab(name) : NewPrefab(name);
             }
             return component == null ? go : (Object)go.GetComponent(component);
         }
@@ -78,7 +77,7 @@ namespace UnityEngine
         {
             var key = "view:" + view;
             if (_prefabs.TryGetValue(key, out var go)) return go;
-            _prefabs[key] = go = NewPrefab(view);
+            _prefabs[key] = go = NewPrefab(Path.GetFileName(view));
             var json = ReadView(view);
             var cls = (string)json?["class"];
             if (cls != null)
@@ -101,55 +100,73 @@ namespace UnityEngine
             return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : null;
         }
 
-        /// <summary>Fills a new component's or asset's serialized fields: first from its view, then by rule.</summary>
+        /// <summary>Fills a new component's or asset's serialized fields: from its class's view, then from the part of a view it was made for, then by rule.</summary>
         internal static void Fill(Object owner)
         {
             var view = _pendingView ?? owner.GetType().Name;
-            var json = _pendingJson ?? ReadView(view);
+            var part = _pendingJson;
             _pendingView = null;
             _pendingJson = null;
-            if (owner.GetType().Assembly == Engine) return;
-            if (json != null) ApplyView(owner, json);
+            if (owner.GetType().Assembly == Engine)
+            {
+                // An engine part of a view's object: the values it held, such as an image's sprite.
+                if (part != null)
+                    foreach (var p in part.Properties())
+                    {
+                        var prop = owner.GetType().GetProperty(p.Name) ?? throw new InvalidOperationException("View value " + p.Name + " not on " + owner.GetType().Name);
+                        prop.SetValue(owner, FromView(p.Value, prop.PropertyType, owner as Component, p.Name));
+                    }
+                return;
+            }
+            var json = ReadView(view);
+            if (json != null) ApplyView(owner, json, owner as Component);
+            if (part != null) ApplyView(owner, part, owner as Component);
+            // A reference a view sets to null stays empty, as "None" in the editor.
+            var none = new HashSet<string>(new[] { json, part }.Where(j => j != null).SelectMany(j => j.Properties()).Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name));
             foreach (var f in GameFields(owner.GetType()))
-                if (f.GetValue(owner) == null) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
+                if (f.GetValue(owner) == null && !none.Contains(f.Name)) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
-        static void ApplyView(object target, JObject json, Component tree = null)
+        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with" };
+
+        static void ApplyView(object target, JObject json, Component tree)
         {
-            tree = tree ?? target as Component;
             foreach (var p in json.Properties())
             {
-                if (p.Name == "class") continue;
+                if (ObjectKeys.Contains(p.Name)) continue;
+                // Objects the prefab holds that no field points at.
+                if (p.Name == "children" && tree != null) { foreach (JObject c in p.Value) Child(c, typeof(GameObject), tree, null); continue; }
                 FieldInfo f = null;
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, Reflect.All | BindingFlags.DeclaredOnly);
                 if (f == null) throw new InvalidOperationException("View field " + p.Name + " not on " + target.GetType().Name);
-                if (p.Value is JObject part && typeof(Component).IsAssignableFrom(f.FieldType) && target is Component owner)
-                {
-                    // A component of the same object tree: a child named after the field, filled from the nested view.
-                    var child = new GameObject(f.Name);
-                    child.transform.SetParent(owner.transform, false);
-                    var cls = (string)part["class"];
-                    _pendingJson = part;
-                    f.SetValue(target, child.AddComponent(cls != null ? ClassNamed(cls) : f.FieldType));
-                    continue;
-                }
                 f.SetValue(target, FromView(p.Value, f.FieldType, tree, f.Name));
             }
         }
 
-        static object FromView(JToken value, Type type, Component owner = null, string name = null)
+        // An object given in a view is a child of the owner's object carrying that component, as a scene or prefab holds its parts:
+        // "name" (else the field's name, else the class's), "class", "active", "also"/"with" (more components), the rest its values.
+        static object Child(JObject json, Type type, Component owner, string name)
+        {
+            var cls = (string)json["class"];
+            var ct = cls != null ? ClassNamed(cls) : type;
+            var go = new GameObject((string)json["name"] ?? name ?? ct.Name);
+            if (json["active"]?.Type == JTokenType.Boolean && !(bool)json["active"]) go.SetActive(false);
+            if (owner != null) go.transform.SetParent(owner.transform, false);
+            else go._isAsset = go._placeholder = true;
+            foreach (var more in (json["also"] ?? json["with"] ?? new JArray())) go.AddComponent(ClassNamed((string)more));
+            if (ct == typeof(GameObject)) return go;
+            _pendingJson = new JObject(json.Properties().Where(p => !ObjectKeys.Contains(p.Name)));
+            var c = go.GetComponent(ct) ?? go.AddComponent(ct);
+            _pendingJson = null;
+            if (type == typeof(GameObject)) return go;
+            return type.IsInstanceOfType(c) ? c : go.GetComponent(type) ?? go.AddComponent(type);
+        }
+
+        static object FromView(JToken value, Type type, Component owner, string name)
         {
             if (value.Type == JTokenType.Null) return null;
-            if (value is JObject part && typeof(Component).IsAssignableFrom(type) && owner != null)
-            {
-                // An element held in the owner's tree: a child filled from the nested view, or from its class's view when it names only the class.
-                var child = new GameObject(name);
-                child.transform.SetParent(owner.transform, false);
-                var cls = (string)part["class"];
-                _pendingJson = part.Properties().Any(it => it.Name != "class") ? part : null;
-                return child.AddComponent(cls != null ? ClassNamed(cls) : type);
-            }
+            if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && value is JObject child) return Child(child, type, owner, name);
             if (typeof(Object).IsAssignableFrom(type))
             {
                 var view = (string)value;
@@ -160,7 +177,7 @@ namespace UnityEngine
             var elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (elem != null && value is JArray arr)
             {
-                var items = arr.Select((v, i) => FromView(v, elem, owner, name + i)).ToArray();
+                var items = arr.Select(v => FromView(v, elem, owner, null)).ToArray();
                 if (type.IsArray) { var a = Array.CreateInstance(elem, items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i); return a; }
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var i in items) list.Add(i);
@@ -174,6 +191,7 @@ namespace UnityEngine
                     if (f.GetValue(o) == null) f.SetValue(o, Default(f.FieldType, f.Name, owner, 1));
                 return o;
             }
+            if (value is JValue) return value.ToObject(type);
             return JsonUtility.FromJson(value.ToString(), type) ?? value.ToObject(type);
         }
 
