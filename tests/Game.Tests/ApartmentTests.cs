@@ -107,4 +107,86 @@ public class ApartmentTests
             Assert.Null(Singleton<HFlowerPlantManager>.Instance.GetPosPlantState(1));
         }
     }
+
+    [Fact]
+    public void AGrownFlowerIsWornByACat()
+    {
+        using (new GameRun(online: true))
+        {
+            Enter();
+            Apartment.IncreaseHeart(10000);
+            for (int id = 1; id <= 4; id++) Buy(id);
+            Player.Tap("HApartmentHomeUI.OnClickBtnGardenExtend");
+            Assert.Contains("Finish the garden", Player.Show("HPopupUnlockApartmentScene"));
+            Player.Tap("HApartmentHomeUI.OnClickBtnGarden");
+            Player.Tap("HUnlockApartmentScene.OnClickBtnBuy");
+            Player.Wait(0.1f);
+            for (int id = 101; id <= 104; id++) Buy(id);
+            Player.Tap("HApartmentHomeUI.OnClickBtnGardenExtend");
+            Player.Tap("HUnlockApartmentScene.OnClickBtnBuy");
+            Assert.True(Apartment.IsUnlocked(HCatSceneManager.ApartmentSceneType.GardenExtend));
+
+            Player.Tap("HApartmentHomeUI.OnClickBtnSeedShop");
+            Player.Tap("HFlowerPlantShopItem:#0.OnClickBtnBuy");
+            Player.Tap("HPopupFlowerPlantShop.OnClickBtnClose");
+            Player.Tap("HApartmentFlowerPlant:FlowerPot1._imgFlowerpot");
+            Player.Tap("HPopupSowFlowerPlant.OnClickBtnPlant");
+            TravelTests.Later(3600);
+            Player.Tap("HApartmentFlowerPlant:FlowerPot1._imgPlant");
+            Assert.True(Singleton<HFlowerPlantManager>.Instance.IsMatured(1));
+
+            Player.Tap("PopupManager.ShowPopupOrnamentBook");
+            Player.Wait(0.1f);
+            Player.Tap("OrnamentElement:OrnamentCat1._imgFlowerOrnament.imgIcon");
+            Player.Tap("HSelectFlowerOrnamentItem:#1.gameObject");
+            Player.Tap("HPopupSelectFlowerOrnament.OnClickBtnOK");
+            Assert.Equal(1, Singleton<HFlowerPlantManager>.Instance.GetCatEquipedFlower(1));
+        }
+    }
+
+    [Fact]
+    public void APlantPaysWhenGrownAndThenEveryHeartDuration()
+    {
+        using (new GameRun())
+        {
+            Enter();
+            Player.Tap("HApartmentPlant:Pot2._imgFlowerpot");
+            Player.Tap("HPopupSowPlant.OnClickBtnPlant");
+            var hearts = Apartment.heart;
+            TravelTests.Later(60 * 2 + 300);
+            Player.Tap("HApartmentPlant:Pot2._imgFlowerpot");
+            var paid = Apartment.heart - hearts;
+            Assert.True(paid >= 8 && paid <= 12 || paid >= 28 && paid <= 32, "paid " + paid);
+            Assert.Equal(2, Singleton<HPlantManager>.Instance.GetPosPlantState(2).state);
+
+            Player.Tap("HApartmentPlant:Pot2._imgFlowerpot");
+            Assert.Equal(hearts + paid, Apartment.heart);
+            Assert.True(((Popup)Player.Find("HPopupAccMaturePlant")).IsShow);
+            TravelTests.Later(300);
+            Player.Tap("HApartmentPlant:Pot2._imgFlowerpot");
+            Assert.True(Apartment.heart >= hearts + paid + 8);
+        }
+    }
+
+    [Fact]
+    public void ACheckedInCatGivesHeartsOnlyEverySixSeconds()
+    {
+        using (new GameRun())
+        {
+            Enter();
+            Buy(1);
+            Player.Tap("HApartmentHomeUI.OnClickBtnBook");
+            Player.Wait(0.1f);
+            Player.Tap("HApartmentCatElement:Cat1._btnItem");
+            var hearts = Apartment.heart;
+            TravelTests.Later(3);
+            Player.Wait(1.1f);
+            Assert.Equal(hearts, Apartment.heart);
+            TravelTests.Later(3);
+            Player.Wait(1.1f);
+            Assert.InRange(Apartment.heart - hearts, 1, 2);
+            Player.Wait(1.1f);
+            Assert.InRange(Apartment.heart - hearts, 1, 2);
+        }
+    }
 }
