@@ -3,15 +3,36 @@ using Xunit;
 
 public class BusinessTests
 {
+    const string ThreeFlowers = "{\"bedVideos\":[],\"beds\":[{\"bedId\":1001,\"level\":1}],\"plants\":[{\"id\":10001,\"level\":1,\"quantity\":12},{\"id\":10002,\"level\":1,\"quantity\":8},{\"id\":10003,\"level\":1,\"quantity\":5}],\"isSowed\":true}";
+
     // A tap, then a frame, as the player stand-in steps after each typed tap.
     static void Tap(string target, string arg = null) { Player.Tap(target, arg); Player.Wait(Player.Frame); }
 
-    static void EnterGarden()
+    static int Hearts { get { return (int)HApartmentManager.Instance.heart; } }
+
+    // Starts a game that has got this far: the given saved values, as an earlier session left them.
+    static GameRun StartWith(bool online, System.Action save)
     {
+        var run = new GameRun(online);
         Tap("PopupStartGame._btnAgree");
-        Player.Wait(1f);
-        Tap("HCatSceneManager.GotoBusiness", "0");
-        Player.Wait(1f);
+        save();
+        PlayerPrefsExt.Save();
+        Player.Wait(0.1f);
+        run.Restart();
+        return run;
+    }
+
+    // The owner cat bought and grown, and the given other cats too, as the game saves them.
+    static void GrownCats(params int[] others)
+    {
+        var cats = new System.Collections.Generic.List<string>();
+        for (int id = 1; id <= 4; id++)
+        {
+            bool grown = id == 1 || System.Array.IndexOf(others, id) >= 0;
+            cats.Add("{\"id\":" + id + ",\"orderId\":" + id + ",\"IsBuyed\":" + (grown ? "true" : "false") + ",\"InScene\":" + (id == 1 ? 0 : 1)
+                + ",\"workPlace\":-1,\"GrowUpPercent\":" + (grown ? 100 : 0) + ",\"Level\":" + (grown ? 1 : 0) + "}");
+        }
+        PlayerPrefsExt.SetString("CatBringUpDatas", "{\"CatsData\":[" + string.Join(",", cats) + "]}");
     }
 
     [Fact]
@@ -19,7 +40,8 @@ public class BusinessTests
     {
         using (var run = new GameRun())
         {
-            EnterGarden();
+            Tap("PopupStartGame._btnAgree");
+            Tap("HCatSceneManager.GotoBusiness", "0");
             Assert.Contains("_txtFlag: Garden Lv.2", Player.Show("HBusinessBed[1]"));
             Tap("HBusinessBed._OnClickBed");
             Assert.Contains("_txtName: Carnation Lv.1", Player.Show("HPopupBPlantSow"));
@@ -43,7 +65,7 @@ public class BusinessTests
             Assert.Equal(2, HBusinessPlantManager.Instance.GetBedState(1001).level);
 
             Tap("HBusinessPlantHomeUI._btnBook");
-            Assert.Contains("_txtCount: Stock: " + reaped, Player.Show("HPopupBPlantBook").Replace("In stock", "Stock"));
+            Assert.Contains("Stock: " + reaped, Player.Show("HPopupBPlantBook"));
             Tap("HBPlantBookItem[1]._btnUnlock");
             Assert.Contains("Not enough coins.", Player.Show("PopupFloatingTips"));
             Assert.Null(HBusinessPlantManager.Instance.GetPlantState(10002));
@@ -54,17 +76,11 @@ public class BusinessTests
     }
 
     [Fact]
-    public void ShopJobUnlocksByVideosShelvesAFlowerAndFeedsTheCat()
+    public void ShopJobOpensShelvesSellsToGuestsAndBuysFurniture()
     {
-        using (var run = new GameRun(online: true))
+        using (StartWith(true, () => { PlayerPrefsExt.SetString("BusinessPlant", ThreeFlowers); GrownCats(); }))
         {
-            Tap("PopupStartGame._btnAgree");
-            PlayerPrefsExt.SetString("BusinessPlant", "{\"bedVideos\":[],\"beds\":[{\"bedId\":1001,\"level\":1}],\"plants\":[{\"id\":10001,\"level\":1,\"quantity\":12},{\"id\":10002,\"level\":1,\"quantity\":8},{\"id\":10003,\"level\":1,\"quantity\":5}],\"isSowed\":true}");
-            PlayerPrefsExt.Save();
-            Player.Wait(0.1f);
-            run.Restart();
             Tap("HCatSceneManager.GotoBusiness", "0");
-            Player.Wait(1f);
             Tap("HBusinessPlantScene._btnShop");
             Tap("HPopupUnlockShopDialog._btnOK");
             Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips"));
@@ -75,28 +91,136 @@ public class BusinessTests
             Tap("HBusinessShopRack._OnClickRack");
             Assert.Contains("_txtName: Tulip", Player.Show("HPopupBRackUpperShelf"));
             Tap("HBPlantUpperShelfItem._btnUpperShelf");
-            Player.Wait(0.5f);
             Assert.Contains("_txtCount: x10", Player.Show("HBusinessShopRack"));
             Assert.Equal(2, HBusinessPlantManager.Instance.GetPlantState(10001).quantity);
+
+            // Guests come, ask for carnations, pay in hearts; the heart guest pays for a video.
+            int hearts = Hearts;
+            for (int i = 0; i < 40 && !((Popup)Player.Find("PopupAdsHeartComfirm")).IsShow; i++)
+            {
+                Player.Wait(4f);
+                Tap("HBusinessShopHomeUI._btnGather");
+                foreach (var g in Object.FindObjectsOfType<ShopGuest>()) g.OnSelfClick();
+            }
+            Assert.True(HBusinessManager.Instance.shopExp > 0);
+            Assert.True(HBusinessShopManager.Instance.GetRackState(1).plantCount < 10);
+            Assert.True(Hearts > hearts);
+            Assert.Contains("txtBonusCount: +200", Player.Show("PopupAdsHeartComfirm"));
+            hearts = Hearts;
+            Tap("PopupAdsHeartComfirm.OnOKButtonClick");
+            Player.Wait(0.5f);
+            Assert.True(Hearts >= hearts + 200);
+
+            Tap("HBusinessShopHomeUI._btnEquip");
+            Assert.Contains("Flower Sign Lv.1", Player.Show("HPopupBShopFurnitureBook"));
+            Tap("HBShopFurnitureBookItem[4].OnClick");
+            Assert.Contains("_txtHeartBuy: 200", Player.Show("HPopupBShopFurnitureDetail"));
+            hearts = Hearts;
+            Tap("HPopupBShopFurnitureDetail._btnBuy");
+            Assert.InRange(Hearts, hearts - 200, hearts - 180); // a guest may pay meanwhile
+            Assert.True(HBusinessShopManager.Instance.GetFurnitureState(9).isEquiped);
+            Tap("HBShopFurnitureBookItem[0].OnClick");
+            Tap("HPopupBShopFurnitureDetail._btnLevelUp");
+            Assert.Equal(2, HBusinessShopManager.Instance.GetFurnitureState(1).level);
+            Assert.InRange(Hearts, hearts - 400, hearts - 380);
+            Tap("HBShopFurnitureBookItem[4].OnClick");
+            Tap("HPopupBShopFurnitureDetail._btnLevelUp");
+            Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips"));
+            Assert.Equal(1, HBusinessShopManager.Instance.GetFurnitureState(9).level);
         }
     }
 
     [Fact]
-    public void CatBringUpJobShowsALockedCatsConditions()
+    public void CatBringUpJobFeedsLevelsAndSendsACatToWork()
+    {
+        using (StartWith(true, () => PlayerPrefsExt.SetInt("MaxLevel", 12)))
+        {
+            Tap("MenuButton._OnClickBtnCatBringUp");
+            Assert.Equal(HCatSceneManager.BusinessSceneType.CatBringUp, HCatSceneManager.Instance.businessSceneType);
+            Tap("CatBringUpSceneCatItem[1].OnCatClick");
+            Assert.Contains("Reach cat level 15", Player.Show("HPopupCatIllustrated"));
+            Tap("HPopupCatIllustrated._openBtn");
+            Assert.Contains("Locked", Player.Show("PopupFloatingTips"));
+
+            Assert.Equal(200, Hearts);
+            Tap("CatBringUpSceneCatItem.OnCatClick");
+            for (int i = 0; i < 6; i++) Tap("CatBringUpSceneCatWorkMenu.btnBringUpByHeart");
+            Assert.Contains("No tries left today.", Player.Show("PopupFloatingTips"));
+            Assert.Equal(120, Hearts);
+            for (int i = 0; i < 3; i++) { Tap("CatBringUpSceneCatWorkMenu.btnGoBringUp"); Player.Wait(0.2f); }
+            Assert.True(CatBringUpManager.Instance.GetOwnerCat().IsGrowUped);
+
+            Tap("CatBringUpSceneCatItem.OnCatClick");
+            Tap("CatBringUpSceneCatWorkMenu[1].btnGoLevelInfo");
+            Assert.Contains("_levelCatTxt: Mochi LV.1", Player.Show("PopupCatLevelUpgrade"));
+            for (int i = 0; i < 3; i++) Tap("PopupCatLevelUpgrade._norSpeedLevelBtn");
+            Assert.Contains("_levelCatTxt: Mochi LV.2", Player.Show("PopupCatLevelUpgrade"));
+        }
+
+        using (StartWith(false, () => { GrownCats(2, 4); PlayerPrefsExt.SetString("BusinessPlant", "{\"bedVideos\":[],\"beds\":[{\"bedId\":1001,\"level\":1}],\"plants\":[{\"id\":10001,\"level\":1}],\"isSowed\":true}"); }))
+        {
+            Tap("HCatSceneManager.GotoBusiness", "0");
+            Tap("CatWorkPlace.OnClickAddCatBtn");
+            Assert.Contains("gardenSkillDes: Planting costs 5% less", Player.Show("PopupCatWorkMenu"));
+            Tap("CatChooseItem.hireBtn");
+            Assert.Contains("Working in the garden", Player.Show("PopupCatWorkMenu"));
+            Assert.Equal(5, CatBringUpManager.Instance.GetFeatureValue(HCatSceneManager.BusinessSceneType.Default, CatBringUpSkillType.PlantGoldReduce));
+            int hearts = Hearts;
+            Tap("HBusinessBed._OnClickBed");
+            Tap("HBPlantSowItem._btnPlant");
+            Assert.Equal(hearts - 2, Hearts); // 3 hearts less 5%, in whole hearts
+        }
+    }
+
+    [Fact]
+    public void BusinessRulesLevelsBedsAndSales()
     {
         using (new GameRun())
         {
-            Tap("PopupStartGame._btnAgree");
-            Player.Wait(1f);
-            Tap("MenuButton._OnClickBtnCatBringUp");
-            Player.Wait(1f);
-            Assert.Equal(HCatSceneManager.BusinessSceneType.CatBringUp, HCatSceneManager.Instance.businessSceneType);
-            Assert.Contains("txtHeart: 300", Player.Show("CatBringUpUI"));
-            Tap("CatBringUpSceneCatItem.OnCatClick");
-            Assert.Contains("Reach cat level 12", Player.Show("HPopupCatIllustrated"));
-            Tap("HPopupCatIllustrated._openBtn");
-            Assert.Contains("Locked", Player.Show("PopupFloatingTips"));
-            Assert.False(CatBringUpManager.Instance.GetOwnerCat().IsGrowUped);
+            var business = HBusinessManager.Instance;
+            business.IncPlantExp(160);
+            Assert.Equal(3, business.plantLevel);
+            Assert.Equal("160/300", business.GetPlantExpProgressText());
+            business.IncPlantExp(100000);
+            Assert.Equal(1, business.GetPlantExpProgress());
+            Assert.True(business.plantExp <= 100000);
+
+            var plants = HBusinessPlantManager.Instance;
+            // Bed 1002 costs 5000 coins: refused without them, nothing taken.
+            plants.UnlockBed(1002);
+            Assert.Null(plants.GetBedState(1002));
+            // Bed 1004 opens after its third video.
+            var bed4 = plants.GetBBedData(1004, 1);
+            plants.IncBedVideoTimes(bed4);
+            plants.IncBedVideoTimes(bed4);
+            Assert.Null(plants.GetBedState(1004));
+            plants.IncBedVideoTimes(bed4);
+            Assert.NotNull(plants.GetBedState(1004));
+            Assert.Equal(0, plants.GetBedVideoState(1004).times);
+
+            // A bed level-up speeds up what grows in it by the difference of the two levels only.
+            plants.PlantIn(1001, 10001, 1);
+            plants.ReapBed(1001);
+            plants.PlantIn(1001, 10001, 1);
+            var bed = plants.GetBedState(1001);
+            Assert.Equal(0, bed.buff);
+            plants.BedLevelUp(1001);
+            Assert.Equal(2, bed.level);
+            Assert.Equal(9, bed.buff); // 10% of the 90 s left
+            Assert.Equal(1, bed.buffTimes);
+
+            var shop = HBusinessShopManager.Instance;
+            shop.UnlockShop();
+            plants.GetPlantState(10001).quantity = 5;
+            shop.UpperShelfPlant(1, 10001);
+            int stocked = shop.GetRackState(1).plantCount;
+            int hearts = Hearts;
+            shop.SellPlants(new int[,] { { 10001, 1 }, { 10002, 1 } });
+            Assert.Equal(stocked, shop.GetRackState(1).plantCount);
+            Assert.Equal(hearts, Hearts);
+            shop.SellPlants(new int[,] { { 10001, 2 } });
+            Assert.Equal(stocked - 2, shop.GetRackState(1).plantCount);
+            Assert.Equal(hearts + 4, Hearts);
         }
     }
 }
