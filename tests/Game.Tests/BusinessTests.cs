@@ -96,7 +96,7 @@ public class BusinessTests
 
             // Guests come, ask for carnations, pay in hearts; the heart guest pays for a video.
             int hearts = Hearts;
-            for (int i = 0; i < 40 && !((Popup)Player.Find("PopupAdsHeartComfirm")).IsShow; i++)
+            for (int i = 0; i < 60 && !(((Popup)Player.Find("PopupAdsHeartComfirm")).IsShow && HBusinessManager.Instance.shopExp > 0); i++)
             {
                 Player.Wait(4f);
                 Tap("HBusinessShopHomeUI._btnGather");
@@ -127,6 +127,31 @@ public class BusinessTests
             Tap("HPopupBShopFurnitureDetail._btnLevelUp");
             Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips"));
             Assert.Equal(1, HBusinessShopManager.Instance.GetFurnitureState(9).level);
+
+            Tap("HBusinessMaster[1]._btnCat");
+            Assert.Contains("Food " + HBusinessShopManager.Instance.GetHungerPoint() + "/100", Player.Show("HPopupFeedShopCat"));
+        }
+    }
+
+    [Fact]
+    public void ShopCatEatsUpToFullAndOnlyForHearts()
+    {
+        const string hungry = "{\"furnitures\":[{\"id\":1,\"level\":1,\"isEquiped\":true},{\"id\":8,\"level\":1,\"isEquiped\":true}],\"racks\":[],\"isUnlocked\":true,\"isCompleteUpperShelf\":true,\"hungerPoint\":50,\"feedTime\":-1}";
+        using (StartWith(false, () => { GrownCats(); PlayerPrefsExt.SetString("BusinessShop", hungry); }))
+        {
+            Tap("HCatSceneManager.GotoBusiness", "2");
+            Tap("HBusinessMaster[1]._btnCat");
+            Assert.Contains("Food 50/100", Player.Show("HPopupFeedShopCat"));
+            int hearts = Hearts; // the grown cat adds a few hearts as time goes by
+            Tap("HPopupFeedShopCat._btnFeed1");
+            Assert.Contains("Food 60/100", Player.Show("HPopupFeedShopCat"));
+            Assert.InRange(Hearts, hearts - 200, hearts - 190);
+            hearts = Hearts;
+            HBusinessShopManager.Instance.Feed(5);
+            Assert.Equal(100, HBusinessShopManager.Instance.GetHungerPoint());
+            Tap("HPopupFeedShopCat._btnFeed1");
+            Assert.Contains("The shop cat is full.", Player.Show("PopupFloatingTips"));
+            Assert.InRange(Hearts, hearts, hearts + 10);
         }
     }
 
