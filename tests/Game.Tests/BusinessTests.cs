@@ -41,7 +41,10 @@ public class BusinessTests
         using (var run = new GameRun())
         {
             Tap("PopupStartGame._btnAgree");
-            Tap("HCatSceneManager.GotoBusiness", "0");
+            Tap("MenuButton._OnClickBtnCatBringUp");
+            Tap("HBoardHomeUI._btnMenuItem");
+            Tap("HPopupMenuItem._btnBPlant");
+            Assert.Equal(HCatSceneManager.Mode.Business, HCatSceneManager.Instance.mode);
             Assert.Contains("_txtFlag: Garden Lv.2", Player.Show("HBusinessBed[1]"));
             Tap("HBusinessBed._OnClickBed");
             Assert.Contains("_txtName: Carnation Lv.1", Player.Show("HPopupBPlantSow"));
