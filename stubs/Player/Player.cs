@@ -117,9 +117,12 @@ public static class Player
         int given = arg == null ? 0 : 1;
         var method = methods.FirstOrDefault(m => m.GetParameters().Length == given)
             ?? methods.FirstOrDefault(m => m.GetParameters().Count(p => !p.IsOptional) <= given && given <= m.GetParameters().Length)
+            ?? methods.FirstOrDefault(m => given <= m.GetParameters().Length)
             ?? throw new ArgumentException("No member " + member);
         var ps = method.GetParameters();
-        var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
+        // Arguments not given are their defaults (null for an event's data).
+        var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType)
+            : p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
         object result;
         try { result = method.Invoke(method.IsStatic ? null : obj, args); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
@@ -137,11 +140,15 @@ public static class Player
             input.onEndEdit.Invoke(arg);
             return;
         }
+        // A hidden object takes no touch.
+        if (!go.activeSelf) throw new ArgumentException(target + " is not shown");
         var button = value as Button ?? go.GetComponent<Button>();
         var handlers = go.GetComponents<IEventSystemHandler>();
         if (button == null && handlers.Length == 0) throw new ArgumentException(target + " is not a button");
-        if (button != null && (!button.enabled || !button.interactable)) throw new ArgumentException(target + " is not interactable");
-        button?.onClick.Invoke();
+        // A disabled or non-interactable button ignores the touch; other handlers on the object still get it.
+        bool pressable = button != null && button.enabled && button.interactable;
+        if (button != null && !pressable && handlers.Length == 0) throw new ArgumentException(target + " is not interactable");
+        if (pressable) button.onClick.Invoke();
         var data = new PointerEventData(EventSystem.current) { pointerPress = go };
         foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
         foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
