@@ -109,6 +109,9 @@ namespace UnityEngine
                 if (f.GetValue(owner) == null && !none.Contains(f.Name)) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
+        // A view's keys are fields; a field's value may be a view name (a prefab), an object (a child object: "class",
+        // "name", "active", "also" for more components on it, then its fields), or null (left empty). "children" lists
+        // child objects that no field points at.
         static void ApplyView(object target, JObject json, Component holderOf = null)
         {
             foreach (var p in json.Properties())
