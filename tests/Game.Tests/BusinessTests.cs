@@ -249,6 +249,11 @@ public class BusinessTests
             shop.SellPlants(new int[,] { { 10001, 2 } });
             Assert.Equal(stocked - 2, shop.GetRackState(1).plantCount);
             Assert.Equal(hearts + 4, Hearts);
+            // Replenishing fills the rack up to its capacity from the inventory.
+            plants.GetPlantState(10001).quantity = 20;
+            shop.UpperShelfPlant(1);
+            Assert.Equal(10, shop.GetRackState(1).plantCount);
+            Assert.Equal(20 - (10 - stocked + 2), plants.GetPlantState(10001).quantity);
         }
     }
 }
