@@ -11,6 +11,7 @@ public sealed class GameRun : IDisposable
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
     bool _ownsServer;
+    static string _lastDataDir;
 
     /// <summary>A server given is shared with other runs (other players' devices) and left running.</summary>
     public GameRun(bool online = false, GameServer.Server server = null)
@@ -45,10 +46,14 @@ public sealed class GameRun : IDisposable
             {
                 if (f.IsLiteral) continue;
                 var v = f.GetValue(null);
+                // A path the last launch's statics took from its data folder is taken from this one's.
+                if (v is string path && _lastDataDir != null && path.StartsWith(_lastDataDir) && !f.IsInitOnly)
+                    f.SetValue(null, DataDir + path.Substring(_lastDataDir.Length));
                 if (v is System.Collections.IDictionary d) d.Clear();
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
             }
         }
+        _lastDataDir = DataDir;
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);
@@ -57,6 +62,8 @@ public sealed class GameRun : IDisposable
     public void Restart()
     {
         Player.Quit();
+        // What the quit sent reaches the server before the next launch asks it.
+        PlayerLoop.Step(Player.Frame);
         Launch();
     }
 

@@ -8,12 +8,19 @@ public class OnlineTests
     /// <summary>Agrees to the terms and logs in through the channel prompt the game shows.</summary>
     static void Login()
     {
-        Player.Tap("PopupStartGame._btnAgree");
+        Tap("PopupStartGame._btnAgree");
         Player.Wait(1f);
         Assert.Contains("Log in", Player.Show("PopupAlert"));
-        Player.Tap("PopupAlert.OnClickBtnYes");
+        Tap("PopupAlert.OnClickBtnYes");
         Player.Wait(1f);
         Assert.False(string.IsNullOrEmpty(PlayerPrefsManager.PlayerID));
+    }
+
+    /// <summary>A tap, then a frame, as the Player does.</summary>
+    static void Tap(string target, string arg = null)
+    {
+        Player.Tap(target, arg);
+        Player.Wait(Player.Frame);
     }
 
     static string Tip() { return Player.Show("PopupFloatingTips"); }
@@ -21,11 +28,11 @@ public class OnlineTests
     /// <summary>The guild entry of the chat popup: twice, as the first tap asks the server what guild the player has.</summary>
     static void OpenGuild()
     {
-        Player.Tap("GuildUIMenuRoot.btnGuildClick");
+        Tap("GuildUIMenuRoot.btnGuildClick");
         Player.Wait(0.5f);
-        Player.Tap("HPopupChat._btnGuildChat");
+        Tap("HPopupChat._btnGuildChat");
         Player.Wait(0.5f);
-        Player.Tap("HPopupChat._btnGuildChat");
+        Tap("HPopupChat._btnGuildChat");
         Player.Wait(0.5f);
     }
 
@@ -42,47 +49,60 @@ public class OnlineTests
                 owner.Restart();
                 Login();
                 OpenGuild();
-                Player.Tap("PopGuildUIList.btnCreateGuild");
-                Player.Tap("PopGuildUIList.lbCreateGuildName", "Cats");
-                Player.Tap("PopGuildUIList.btnCreateGui");
+                Tap("PopGuildUIList.btnCreateGuild");
+                Tap("PopGuildUIList.lbCreateGuildName", "Cats");
+                Tap("PopGuildUIList.btnCreateGui");
                 Assert.Contains("Not enough coins.", Tip());
                 server.SetSetting("GuildCreateGold", "0");
                 owner.Restart();
                 OpenGuild();
-                Player.Tap("PopGuildUIList.btnCreateGuild");
-                Player.Tap("PopGuildUIList.lbCreateGuildName", "Cats");
-                Player.Tap("PopGuildUIList.lbCreateGuildDes", "We like cats");
-                Player.Tap("PopGuildUIList.btnCreateGui");
+                Tap("PopGuildUIList.btnCreateGuild");
+                Tap("PopGuildUIList.lbCreateGuildName", "Cats");
+                Tap("PopGuildUIList.lbCreateGuildDes", "We like cats");
+                Tap("PopGuildUIList.btnCreateGui");
                 Assert.Contains("Name: Cats", Player.Show("PopupAlert"));
-                Player.Tap("PopupAlert.OnClickBtnYes");
+                Tap("PopupAlert.OnClickBtnYes");
                 Player.Wait(1f);
                 Assert.Contains("txtGuildNotice: Notice: We like cats", Player.Show("PopGuildUIMain"));
+                Tap("PopGuildUIMain.btnGuildChatClick");
+                Player.Wait(0.5f);
+                Tap("HPopupGuildChat._txtInput", "Hello all");
+                Tap("HPopupGuildChat._btnSend");
+                Player.Wait(6f);
+                var chat = Player.Show("HPopupGuildChat");
+                Assert.Contains("txtMsg: Hello all", chat);
+                Assert.Contains("_txtSend: 3S", chat);
+                Tap("HPopupGuildChat._txtInput", "Again");
+                Assert.Throws<ArgumentException>(() => Tap("HPopupGuildChat._btnSend"));
+                Player.Wait(4f);
+                Tap("HPopupGuildChat._btnSend");
+                Tap("HPopupGuildChat._btnClose");
 
                 member.Restart();
                 Login();
                 OpenGuild();
                 Assert.Contains("lbGuildName: Cats", Player.Show("PopGuildUIList"));
-                Player.Tap("PopGuildUIList.btnSearchGuild");
-                Player.Tap("PopGuildUIList.InputField", "Dogs");
-                Player.Tap("PopGuildUIList.btnSearch");
+                Tap("PopGuildUIList.btnSearchGuild");
+                Tap("PopGuildUIList.InputField", "Dogs");
+                Tap("PopGuildUIList.btnSearch");
                 Player.Wait(0.5f);
                 Assert.Contains("That guild does not exist.", Tip());
-                Player.Tap("PopGuildUIList.InputField", "cats");
-                Player.Tap("PopGuildUIList.btnSearch");
+                Tap("PopGuildUIList.InputField", "cats");
+                Tap("PopGuildUIList.btnSearch");
                 Player.Wait(0.5f);
-                Player.Tap("PopGuildUIList.btnJoinGuild");
+                Tap("PopGuildUIList.btnJoinGuild");
                 Player.Wait(0.5f);
-                Assert.Throws<ArgumentException>(() => Player.Tap("PopGuildUIList.btnJoinGuild"));
+                Assert.Throws<ArgumentException>(() => Tap("PopGuildUIList.btnJoinGuild"));
 
                 owner.Restart();
                 OpenGuild();
-                Player.Tap("PopGuildUIMain.btnGuildManageClick");
+                Tap("PopGuildUIMain.btnGuildManageClick");
                 Player.Wait(0.5f);
-                Player.Tap("PopGuildAuditItem.btnAgreeClick");
+                Tap("PopGuildAuditItem.btnAgreeClick");
                 Player.Wait(1f);
-                Player.Tap("PopGuildUIMain.btnEditNoticeClick");
-                Player.Tap("PopGuildUINoticeUpdate.inputNotice", "Meet on Sunday");
-                Player.Tap("PopGuildUINoticeUpdate.btnUpdateNoticeClick");
+                Tap("PopGuildUIMain.btnEditNoticeClick");
+                Tap("PopGuildUINoticeUpdate.inputNotice", "Meet on Sunday");
+                Tap("PopGuildUINoticeUpdate.btnUpdateNoticeClick");
                 Player.Wait(1f);
                 Assert.Contains("Members 2/30", Player.Show("PopGuildUIMain"));
 
@@ -91,15 +111,21 @@ public class OnlineTests
                 var main = Player.Show("PopGuildUIMain");
                 Assert.Contains("Notice: Meet on Sunday", main);
                 Assert.Contains("Members 2/30", main);
+                Tap("PopGuildUIMain.btnGuildChatClick");
+                Player.Wait(0.5f);
+                chat = Player.Show("HPopupGuildChat");
+                Assert.Contains("txtMsg: Again", chat);
+                Assert.Contains("joined the guild.", chat);
+                Tap("HPopupGuildChat._btnClose");
 
                 owner.Restart();
                 OpenGuild();
-                Player.Tap("PopGuildUMemeberInfoItem.btnKickClick");
-                Player.Tap("PopupAlert.OnClickBtnYes");
+                Tap("PopGuildUMemeberInfoItem.btnKickClick");
+                Tap("PopupAlert.OnClickBtnYes");
                 Player.Wait(1f);
-                Player.Tap("PopGuildUIMain.btnGuildManageClick");
-                Player.Tap("PopGuildUIManager.btnDestoryGuildClick");
-                Player.Tap("PopupAlert.OnClickBtnYes");
+                Tap("PopGuildUIMain.btnGuildManageClick");
+                Tap("PopGuildUIManager.btnDestoryGuildClick");
+                Tap("PopupAlert.OnClickBtnYes");
                 Player.Wait(1f);
                 OpenGuild();
                 Assert.True(((Popup)Player.Find("PopGuildUIList")).IsShow);
@@ -108,6 +134,267 @@ public class OnlineTests
                 Player.Wait(1f);
                 Assert.Contains("You were removed from Cats.", Tip());
             }
+        }
+    }
+
+    [Fact]
+    public void WeeklyScoreRanksThePlayerAndLastWeekPaysHearts()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            Login();
+            Assert.Throws<ArgumentException>(() => Tap("HApartmentMenuButton._btnRank"));
+            Singleton<HRankManager>.Instance.UpdateCurWeekCash(500);
+            Singleton<HBusinessShopManager>.Instance.UnlockShop();
+            Tap("HApartmentMenuButton._btnRank");
+            Player.Wait(1f);
+            var rank = Player.Show("UIRank");
+            Assert.Contains("txtMyRank: 1", rank);
+            Assert.Contains("txtMyCash: 500", rank);
+            Assert.Contains("txtGuildRank: Not ranked", rank);
+            Assert.Throws<ArgumentException>(() => Tap("UIRank.imgBox"));
+
+            Player.Quit();
+            run.Server.ClockOffsetSeconds = 7 * 86400;
+            run.Launch();
+            Tap("HApartmentMenuButton._btnRank");
+            Player.Wait(1f);
+            Assert.Contains("txtMyRank: Not ranked", Player.Show("UIRank"));
+            long hearts = Singleton<HApartmentManager>.Instance.heart;
+            Tap("UIRank.imgBox");
+            Assert.Equal(hearts + 500, Singleton<HApartmentManager>.Instance.heart);
+            Tap("UIRank.btnAdvertisement");
+            Player.Wait(1f);
+            Assert.Equal(hearts + 1000, Singleton<HApartmentManager>.Instance.heart);
+            Assert.Throws<ArgumentException>(() => Tap("UIRank.imgBox"));
+
+            Tap("UIRank.btnTitle");
+            Player.Wait(1f);
+            Assert.Throws<ArgumentException>(() => Tap("UIRankTitle.btnTitle2"));
+            Tap("UIRankTitle.btnTitle1");
+            Assert.NotEqual(0, PlayerPrefsExt.GetInt("rankTitle1"));
+            Assert.Throws<ArgumentException>(() => Tap("UIRankTitle.btnTitle1"));
+        }
+    }
+
+    [Fact]
+    public void FriendChatPostsLikesAndReplies()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            Login();
+            Tap("GuildUIMenuRoot.btnGuildClick");
+            Player.Wait(0.5f);
+            Tap("HPopupChat._btnSendFriend");
+            Assert.Contains("内容不能为空", Tip());
+            foreach (var text in new[] { "Anyone selling a gold cat?", "My garden is full of flowers" })
+            {
+                Tap("HPopupChat._btnAddChat");
+                Tap("HPopupChat._txtInputFriend", text);
+                Tap("HPopupChat._btnSendFriend");
+                Player.Wait(0.5f);
+            }
+            var feed = Player.Show("HPopupChat");
+            Assert.Contains("2/txtMsg: My garden is full of flowers", feed);
+            Assert.Contains("1/txtName: Cat Lover", feed);
+
+            Tap("HPopupChatItem._btnDotMsg");
+            Player.Wait(0.5f);
+            Tap("HPopupChatItem._btnDotMsg");
+            Assert.Contains("您已点赞过", Tip());
+            Tap("HPopupChatItem._btnRevertMsg");
+            Tap("HPopupChat._txtInputFriend", "Nice garden");
+            Tap("HPopupChat._btnSendFriend");
+            Player.Wait(0.5f);
+            feed = Player.Show("HPopupChat");
+            Assert.Contains("1/_txtDotMsgCount: 1", feed);
+            Assert.Contains("1/_txtRevertMsgCount: 1", feed);
+            Assert.Contains("2/_txtDotMsgCount: 0", feed);
+            Tap("HPopupChatItem._btnMoreRevert");
+            Player.Wait(0.5f);
+            Assert.Contains("txtMsg: Nice garden", Player.Show("HPopupChatRevert"));
+        }
+    }
+
+    [Fact]
+    public void ProfileNicknameAndAvatarAreChangedAndKept()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            Login();
+            Tap("HUserProfileButton._btnProfile");
+            Player.Wait(0.5f);
+            var profile = Player.Show("HPopupUserProfile");
+            Assert.Contains("_txtNickName: Cat Lover Lv.1", profile);
+            Assert.Contains("_txtID: " + PlayerPrefsManager.PlayerID, profile);
+            Assert.Contains("_txtGuildName: None", profile);
+            Assert.Contains("_txtMedal: Cat Trainee", profile);
+            Tap("HPopupUserProfile._btnModifyNickName");
+            Tap("HPopupModifyNickName._btnOK");
+            Assert.Contains("That is already your name.", Tip());
+            Tap("HPopupModifyNickName._txtNickName", "A name far too long for the server");
+            Tap("HPopupModifyNickName._btnOK");
+            Player.Wait(0.5f);
+            Assert.Contains("A nickname needs 1 to 20 characters.", Tip());
+            Tap("HPopupModifyNickName._txtNickName", "Whiskers");
+            Tap("HPopupModifyNickName._btnOK");
+            Player.Wait(0.5f);
+            Assert.Contains("Name changed.", Tip());
+            Tap("HPopupUserProfile._btnModifyAvatar");
+            Tap("HProfileSelectAvatarItem.OnClickItem");
+            Tap("HPopupModifyAvatar._btnOK");
+            Player.Wait(0.5f);
+            Assert.Equal(1, Singleton<HUserProfileManager>.Instance.profile.avatar);
+            PlayerPrefsManager.MaxLevel = 44;
+            Tap("HPopupUserProfile._btnModifyAvatar");
+            Tap("HProfileSelectAvatarItem.OnClickItem");
+            Tap("HPopupModifyAvatar._btnOK");
+            Player.Wait(0.5f);
+            Assert.Contains("Avatar changed.", Tip());
+            Assert.Equal(44, Singleton<HUserProfileManager>.Instance.profile.avatar);
+
+            run.Restart();
+            Assert.Contains("_txtNickName: Whiskers", Player.Show("HUserProfileButton"));
+            Tap("HUserProfileButton._btnProfile");
+            Assert.Contains("_txtNickName: Whiskers Lv.", Player.Show("HPopupUserProfile"));
+            Assert.Throws<ArgumentException>(() => Tap("HPopupUserProfile._btnModifyNickName"));
+        }
+    }
+
+    [Fact]
+    public void RedPacketPointsAreEarnedExchangedAndWithdrawn()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            Login();
+            Tap("MenuButton.btnRedBagYuButton");
+            Player.Wait(0.5f);
+            Tap("UIRedBagYu.btnGetScore");
+            Player.Wait(1f);
+            Tap("UIRedBagScore.btnGetScore");
+            Player.Wait(2f);
+            Tap("MenuButton._btnConversion");
+            Player.Wait(0.5f);
+            int score = Singleton<NetEarnedMgr>.Instance.netEarnedData.score;
+            Assert.InRange(score, 1, 100);
+            Assert.Contains("txtScore: " + score, Player.Show("UINetEarned"));
+            Tap("UINetEarnedItem.btnExchange");
+            Assert.Contains("积分不足", Tip());
+            Tap("UINetEarned.btnOpenTixianUI");
+            Assert.Contains("请先绑定微信", Tip());
+
+            Singleton<NetEarnedMgr>.Instance.CommintAdScore(600);
+            Player.Wait(0.5f);
+            Tap("UINetEarnedItem.btnExchange");
+            Player.Wait(0.5f);
+            Assert.Contains("txtMoney: 0.3", Player.Show("UINetEarned"));
+            Tap("UINetEarned.btnBindWX");
+            Player.Wait(0.5f);
+            Assert.Contains("txtWXNick: Guest", Player.Show("UINetEarned"));
+            Tap("UINetEarned.btnOpenTixianUI");
+            Tap("UINetEarned.btnTixianToWeixin");
+            Player.Wait(0.5f);
+            var shown = Player.Show("UINetEarned");
+            Assert.Contains("txtTixianSuccessMoney: ¥ 0.3", shown);
+            Assert.Contains("txtMoney: 0", shown);
+            Tap("UINetEarned.btnOpenTixianUI");
+            Assert.Contains("余额不足0.3元", Tip());
+        }
+    }
+
+    [Fact]
+    public void ServerSettingsTimeTablesAndSavesReachTheGame()
+    {
+        using (var server = new GameServer.Server())
+        {
+            server.Start();
+            server.SetSetting("login_enable", "0");
+            server.ClockOffsetSeconds = 2 * 86400;
+            var texts = System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "Table", "HLocalizationCN.json"));
+            server.PutConfig("HLocalizationCN.json", texts.Replace("Guilds are not available right now.", "The guild hall is closed."));
+            using (var run = new GameRun(server: server))
+            {
+                Tap("PopupStartGame._btnAgree");
+                Player.Wait(1f);
+                Assert.Null(Player.Find("PopupAlert"));
+                var drift = Singleton<UnbiasedTime>.Instance.Now() - DateTime.UtcNow.AddHours(8);
+                Assert.InRange(drift.TotalHours, 47.9, 48.1);
+                Tap("GuildUIMenuRoot.btnGuildClick");
+                Player.Wait(0.5f);
+                Tap("HPopupChat._btnGuildChat");
+                Assert.Contains("The guild hall is closed.", Tip());
+
+                server.SetSetting("login_enable", "1");
+                run.Restart();
+                Assert.Contains("Log in", Player.Show("PopupAlert"));
+                Tap("PopupAlert.OnClickBtnYes");
+                Player.Wait(1f);
+                Assert.Equal(0, PlayerPrefs.GetInt("CatCondoVersion"));
+                server.SetSetting("GuildEnable", "0");
+                run.Restart();
+                Assert.Equal(2, PlayerPrefs.GetInt("CatCondoVersion"));
+                Tap("GuildUIMenuRoot.btnGuildClick");
+                Player.Wait(0.5f);
+                Tap("HPopupChat._btnGuildChat");
+                Assert.Contains("The guild hall is closed.", Tip());
+            }
+        }
+    }
+
+    /// <summary>A server that answers every request with text that is not the client's encryption.</summary>
+    static System.Net.HttpListener Garbled(out string url)
+    {
+        int port = new System.Random().Next(20000, 60000);
+        url = "http://127.0.0.1:" + port;
+        var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add(url + "/");
+        listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (listener.IsListening)
+            {
+                try
+                {
+                    var c = listener.GetContext();
+                    var bytes = System.Text.Encoding.UTF8.GetBytes("not encrypted");
+                    c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    c.Response.Close();
+                }
+                catch (Exception) { return; }
+            }
+        });
+        return listener;
+    }
+
+    [Fact]
+    public void ClientErrorsShowTheirTips()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            Login();
+            string url;
+            using (var garbled = Garbled(out url))
+            {
+                Environment.SetEnvironmentVariable("GAME_SERVER", url);
+                Tap("HUserProfileButton._btnProfile");
+                Tap("HPopupUserProfile._btnModifyNickName");
+                Tap("HPopupModifyNickName._txtNickName", "Whiskers");
+                Tap("HPopupModifyNickName._btnOK");
+                Player.Wait(0.5f);
+                Assert.Contains("Could not change the name.", Tip());
+                Assert.Equal("Cat Lover", Singleton<HUserProfileManager>.Instance.profile.nickName);
+            }
+            run.Server.Stop();
+            Environment.SetEnvironmentVariable("GAME_SERVER", run.Server.BaseUrl);
+            Tap("HPopupModifyNickName._btnClose");
+            Tap("HPopupUserProfile._btnModifyAvatar");
+            Tap("HPopupModifyAvatar._btnOK");
+            Player.Wait(0.5f);
+            Assert.Contains("Could not change the avatar. Check the network.", Tip());
+            Singleton<HBusinessShopManager>.Instance.UnlockShop();
+            Tap("HApartmentMenuButton._btnRank");
+            Player.Wait(0.5f);
+            Assert.Null(Player.Find("UIRank"));
         }
     }
 }
