@@ -311,6 +311,7 @@ public class OnlineTests
             server.SetSetting("login_enable", "0");
             server.ClockOffsetSeconds = 2 * 86400;
             var texts = System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "Table", "HLocalizationCN.json"));
+            server.PutConfig("NoticeData.json", "{\"version\":3,\"all\":[{\"date\":\"2026-12-01\",\"url\":\"a\"},{\"date\":\"2026-12-08\",\"url\":\"b\"}]}");
             server.PutConfig("HLocalizationCN.json", texts.Replace("Guilds are not available right now.", "The guild hall is closed."));
             using (var run = new GameRun(server: server))
             {
@@ -337,6 +338,10 @@ public class OnlineTests
                 Player.Wait(0.5f);
                 Tap("HPopupChat._btnGuildChat");
                 Assert.Contains("The guild hall is closed.", Tip());
+                Assert.Equal("2026-12-08", Singleton<HNoticeManager>.Instance.all[1].date);
+                Assert.True(Singleton<HNoticeManager>.Instance.isTipEnable);
+                Singleton<HNoticeManager>.Instance.RecordTipVersion();
+                Assert.False(Singleton<HNoticeManager>.Instance.isTipEnable);
             }
         }
     }
