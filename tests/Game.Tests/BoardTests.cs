@@ -106,4 +106,60 @@ public class BoardTests
             Assert.Single(Board.Stands, s => Board.BoxOn(s) != null);
         }
     }
+
+    [Fact]
+    public void BoxesSpawnAndOpenIntoCatsThatMergeEarnAndLevelUp()
+    {
+        using (var run = new GameRun(online: true))
+        {
+            Board.Tutorial();
+            float timer = SpawnBox.Instance.SpawnTimer;
+            Player.Tap("SpawnBox.ButtonSpawnBox");
+            Assert.Equal(timer - 1f, SpawnBox.Instance.SpawnTimer, 1);
+            Player.Wait(PlayerPrefsManager.SpawnTime * 5f);
+            Assert.Equal(5, Board.Stands.Count(s => Board.BoxOn(s) != null));
+            Assert.Contains("TextSpawnTimer: " + PlayerPrefsManager.SpawnTime, Player.Show("SpawnBox"));
+            // A full board stops the countdown; a tap on the spawn button then counts for nothing.
+            Player.Tap("SpawnBox.ButtonSpawnBox");
+            Assert.Equal(PlayerPrefsManager.SpawnTime, SpawnBox.Instance.SpawnTimer, 1);
+
+            Board.OpenBoxes();
+            Assert.Equal(new[] { 1, 1, 1, 1, 1, 2 }, Board.Levels);
+            float money = GameInfo.Instance.Money;
+            Player.Wait(3.1f);
+            Assert.Equal(money + 3f * (5 * 2f + 4.4f), GameInfo.Instance.Money, 1);
+            Assert.Contains("TextMoneyEarn: 14.40", Player.Show("GameInfo"));
+
+            // A cat dropped on one of another level trades places with it.
+            Player.Press("CatStand_Default_1/CatSit", "CatStand_Default_6/CatSit");
+            Assert.Equal(new[] { 2, 1, 1, 1, 1, 1 }, Board.Levels);
+            Player.Press("CatStand_Default_2/CatSit", "CatStand_Default_3/CatSit");
+            Player.Press("CatStand_Default_4/CatSit", "CatStand_Default_5/CatSit");
+            Player.Wait(1f);
+            Assert.Equal(new[] { 2, 0, 2, 0, 2, 1 }, Board.Levels);
+            Assert.Contains("TextExpLeft: 3", Player.Show("GameInfo"));
+
+            Player.Press("CatStand_Default_1/CatSit", "CatStand_Default_3/CatSit"); Player.Wait(1f);
+            Assert.Equal(3, PlayerPrefsManager.MaxLevel);
+            Assert.Contains("TextName: Calico", Player.Show("PopupNewCat"));
+            // The crit score: the first press only hides the hand, the second plays a video.
+            Player.Tap("PopupNewCat.btnCritScore");
+            Assert.False(PopupNewCat.Instance.objHand.activeSelf);
+            Player.Tap("PopupNewCat.btnCritScore"); Player.Wait(1f);
+            Assert.False(PopupNewCat.Instance.IsShow);
+            Assert.Contains("积分", Player.Show("UICritScore"));
+            Player.Tap("UICritScore.btnClose"); Player.Wait(0.5f);
+
+            // Exp: 1 for each level-1 merge, 2 for the level-2 one; at 20 the player reaches level 2 and a stand.
+            Assert.Contains("TextExpLeft: 5", Player.Show("GameInfo"));
+            Board.GrowTo(5);
+            Assert.Contains("TextLevel: LV2", Player.Show("GameInfo"));
+            Assert.Equal(7, Board.Stands.Length);
+            Assert.NotNull(Player.FindPath("CatStand_Level_2/CatSit"));
+
+            var levels = Board.Levels;
+            run.Restart();
+            Assert.Equal(levels, Board.Levels);
+        }
+    }
 }

@@ -10,6 +10,7 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
+    static readonly System.Collections.Generic.Dictionary<FieldInfo, object> _initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
 
     public GameRun(bool online = false)
     {
@@ -43,6 +44,12 @@ public sealed class GameRun : IDisposable
                 var v = f.GetValue(null);
                 if (v is System.Collections.IDictionary d) d.Clear();
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
+                else if (!f.IsInitOnly && !t.Name.StartsWith("<") && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
+                {
+                    // Plain values (flags, counters) go back to what they held when first seen.
+                    if (_initial.TryGetValue(f, out var first)) f.SetValue(null, first);
+                    else _initial[f] = v;
+                }
             }
         }
         Player.Launch();
