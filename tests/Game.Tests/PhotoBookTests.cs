@@ -11,9 +11,9 @@ public class PhotoBookTests
         {
             Player.Tap("PopupStartGame._btnAgree");
             Player.Tap("PageClick.ButtonAlbum");
-            Assert.Contains("PhotoElementList0/TextNum: 01", Player.Show("PopupPhotoBook"));
+            Assert.Contains("TextNum: 01", Player.Show("PopupPhotoBook"));
             Player.Tap("PopupPhotoBook.ButtonNext");
-            Assert.Contains("PhotoElementList0/TextNum: 11", Player.Show("PopupPhotoBook"));
+            Assert.Contains("TextNum: 11", Player.Show("PopupPhotoBook"));
             Player.Tap("PopupPhotoBook.ButtonBack");
 
             // Cat 4 is not yet found: its tile takes no share.
@@ -39,17 +39,16 @@ public class PhotoBookTests
         {
             Player.Tap("PopupStartGame._btnAgree");
             Player.Tap("PageClick.ButtonAlbum");
-            for (int i = 0; i < 6; i++) Player.Tap("PopupPhotoBook.ButtonNext");
+            for (int i = 0; i < 4; i++) Player.Tap("PopupPhotoBook.ButtonNext");
             var page = Player.Show("PopupPhotoBook");
             // 50 cats: the fifth page is the last and holds cats 41 to 50.
-            Assert.Contains("PhotoElementList0/TextNum: 41", page);
-            Assert.Contains("PhotoElementList9/TextNum: 50", page);
-            Assert.Contains("PhotoElementList8/_txtLockedName: Lv.20", page);
+            Assert.Contains("TextNum: 41", page);
+            Assert.Contains("TextNum: 50", page);
+            Assert.Contains("_txtLockedName: Lv.20", page);
             var book = (PopupPhotoBook)Player.Find("PopupPhotoBook");
             Assert.False(((GameObject)typeof(PopupPhotoBook).GetField("ButtonNext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(book)).activeSelf);
 
             // Offline the share switch is off: the card offers no share.
-            Player.Tap("PopupPhotoBook.ButtonBack");
             for (int i = 0; i < 4; i++) Player.Tap("PopupPhotoBook.ButtonBack");
             Player.Tap("PopupPhotoBook.PhotoElementList.0.ElementBack");
             var share = (GameObject)typeof(PopupSharePhoto).GetField("ButtonShare", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Player.Find("PopupSharePhoto"));

@@ -19,9 +19,18 @@ public class SpecialTutorialTests
         PlayerPrefsManager.MaxLevel = maxLevel;
         Tutorials.Complete(HSpecialTutorialType.Board);
         Player.Wait(0.1f);
+        Relaunch(run);
+        return run;
+    }
+
+    static void Relaunch(GameRun run)
+    {
         run.Restart();
         Player.Wait(1f);
-        return run;
+        // The channel's login prompt comes first; hints wait until it is closed.
+        Assert.False(Overlay.IsShow);
+        Player.Tap("PopupAlert.OnClickBtnNo");
+        Player.Wait(0.5f);
     }
 
     [Fact]
@@ -40,7 +49,7 @@ public class SpecialTutorialTests
             Player.Wait(2.5f);
             Assert.Equal(1, PlayerPrefsManager.LuckyDrawNumber);
 
-            run.Restart();
+            Relaunch(run);
             Assert.False(Overlay.IsShow);
         }
     }
@@ -57,7 +66,7 @@ public class SpecialTutorialTests
             Assert.True(SingletonMono<PopupManager>.Instance.IsHPopupShown("PopupDailySign"));
             Assert.False(Overlay.IsShow);
 
-            run.Restart();
+            Relaunch(run);
             Assert.False(Overlay.IsShow);
         }
     }
@@ -69,7 +78,7 @@ public class SpecialTutorialTests
         {
             Assert.True(SingletonMono<PopupManager>.Instance.IsHPopupShown("PopupDailyVideo"));
             Assert.True(Tutorials.IsComplete(HSpecialTutorialType.DailyVideo));
-            run.Restart();
+            Relaunch(run);
             Assert.False(SingletonMono<PopupManager>.Instance.IsHPopupShown("PopupDailyVideo"));
         }
     }
@@ -88,9 +97,15 @@ public class SpecialTutorialTests
             Assert.Equal("_btnCatBringUp", Target().name);
             Assert.Contains("_txtTip: Your cat has grown up!", Player.Show("PopupSpecialTutorial"));
             // Showing the hint does not finish it: it comes back until the button is tapped.
-            run.Restart();
+            Relaunch(run);
             Assert.True(Overlay.IsShow);
             Assert.False(Tutorials.IsComplete(HSpecialTutorialType.BCatFeed_1));
+            Player.Tap("MenuButton._btnCatBringUp");
+            Player.Wait(0.5f);
+            Assert.True(Tutorials.IsComplete(HSpecialTutorialType.BCatFeed_1));
+            // The next step points at the cat in the bring-up scene.
+            Assert.Equal("CatItems0", Target().name);
+            Assert.Contains("_txtTip: You have a cat now. Let's feed it.", Player.Show("PopupSpecialTutorial"));
         }
     }
 
