@@ -83,29 +83,60 @@ public class SpecialTutorialTests
         }
     }
 
+    static void Step(string tap, string nextTarget)
+    {
+        Player.Tap(tap);
+        Player.Wait(0.3f);
+        Assert.Equal(nextTarget, Overlay.IsShow ? Target().name : null);
+    }
+
     [Fact]
-    public void ApartmentAndCatFeedHintsWaitForTheirButtons()
+    public void ApartmentHintsLeadFromTheRoomButtonToTheFirstTrip()
     {
         using (var run = SavedAt(5))
         {
             Assert.Equal("_btnApartment", Target().name);
-            Assert.True(Tutorials.IsRunning(HSpecialTutorialStep.Apartment));
             Assert.Contains("_txtTip: Open a new room.", Player.Show("PopupSpecialTutorial"));
+            Step("HCatSceneManager.GotoApartment", "furnitureCatBuyPrefab(Clone)");
+            Assert.Contains("_txtTip: Buy a bed for your cats.", Player.Show("PopupSpecialTutorial"));
+            // The first bed is free and finishes the apartment tutorial; its placement, check-in and trip follow.
+            Step("HApartmentFurniture:Furniture1._btnFurnitureBuy", "_conAdjustAce");
+            Assert.True(Tutorials.IsComplete(HSpecialTutorialType.Apartment));
+            Step("HAdjustFurnitureAce.OnClickBtnOK", "furnitureAddCatPrefab(Clone)");
+            Step("HApartmentFurniture:Furniture1._btnFurnitureAddCat", "Cat1");
+            Step("HApartmentCatElement:Cat1._btnItem", "_btnClose");
+            Step("HPopupApartmentCatBook._btnClose", "_btnTour");
+            Assert.Contains("_txtTip: Send a cat on a trip.", Player.Show("PopupSpecialTutorial"));
+            Step("HApartmentHomeUI.OnClickBtnTour", "_prefabTravelMainItem(Clone)");
+            Step("HTravelMainItem:#0._OnClick", "_btnTravel");
+            Step("HPopupTravelSelectCat.OnClickBtnTravel", null);
+            Assert.False(Tutorials.IsRunning());
+
+            Relaunch(run);
+            Assert.False(Overlay.IsShow);
         }
+    }
+
+    [Fact]
+    public void CatFeedHintsLeadFromTheMenuToFeedingAndTheCatBook()
+    {
         using (var run = SavedAt(15))
         {
             Assert.Equal("_btnCatBringUp", Target().name);
             Assert.Contains("_txtTip: Your cat has grown up!", Player.Show("PopupSpecialTutorial"));
             // Showing the hint does not finish it: it comes back until the button is tapped.
             Relaunch(run);
-            Assert.True(Overlay.IsShow);
-            Assert.False(Tutorials.IsComplete(HSpecialTutorialType.BCatFeed_1));
-            Player.Tap("MenuButton._btnCatBringUp");
-            Player.Wait(0.5f);
+            Assert.Equal("_btnCatBringUp", Target().name);
+            Step("MenuButton._btnCatBringUp", "CatItems0");
             Assert.True(Tutorials.IsComplete(HSpecialTutorialType.BCatFeed_1));
-            // The next step points at the cat in the bring-up scene.
-            Assert.Equal("CatItems0", Target().name);
             Assert.Contains("_txtTip: You have a cat now. Let's feed it.", Player.Show("PopupSpecialTutorial"));
+            Step("CatBringUpSceneCatItem:CatItems0.btnCat", "btnBringUpByHeart");
+            Assert.Contains("_txtTip: Tap here to feed your cat.", Player.Show("PopupSpecialTutorial"));
+            Step("CatBringUpSceneCatWorkMenu.btnBringUpByHeart", "btnCatIllus");
+            Assert.True(Tutorials.IsComplete(HSpecialTutorialType.BCatFeed_2));
+            Assert.Contains("_txtTip: Tap here to see more about your cats.", Player.Show("PopupSpecialTutorial"));
+            Step("CatBringUpUI.btnCatIllus", null);
+            Assert.False(Tutorials.IsRunning());
         }
     }
 
