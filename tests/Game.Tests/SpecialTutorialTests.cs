@@ -141,6 +141,46 @@ public class SpecialTutorialTests
     }
 
     [Fact]
+    public void GardenHintsLeadToTheFirstPlantAndTheFirstFlower()
+    {
+        using (var run = new GameRun())
+        {
+            // A saved game with the living room and garden furnished and both gardens open.
+            Player.Tap("PopupStartGame._btnAgree");
+            Tutorials.Complete(HSpecialTutorialType.Board);
+            Tutorials.Complete(HSpecialTutorialType.Apartment);
+            var apartment = Singleton<HApartmentManager>.Instance;
+            foreach (var id in new[] { 1, 2, 3, 4, 100, 101, 102, 103, 104 }) apartment.EquipFurniture(id, 0, 0);
+            apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.Garden, false);
+            apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.GardenExtend, false);
+            Player.Wait(0.1f);
+            run.Restart();
+
+            Player.Tap("HCatSceneManager.GotoApartment");
+            Step("HApartmentHomeUI.OnClickBtnGarden", "conPlants");
+            Assert.Contains("_txtTip: Plant a seed in the garden.", Player.Show("PopupSpecialTutorial"));
+            Assert.True(Tutorials.IsComplete(HSpecialTutorialType.Plant));
+            Step("HApartmentPlant:Pot1._imgFlowerpot", "PopupSowPlant(Clone)");
+            Player.Tap("HSowPlantSeedItem:#1.gameObject");
+            Step("HPopupSowPlant.OnClickBtnPlant", null);
+
+            // The extended garden first tells what it is for; the seed hint follows its close.
+            Step("HApartmentHomeUI.OnClickBtnGardenExtend", null);
+            Step("PopupAlertTips._btnClose", "_btnSeedShop");
+            Assert.Contains("_txtTip: Buy a seed.", Player.Show("PopupSpecialTutorial"));
+            Step("HApartmentHomeUI.OnClickBtnSeedShop", "FlowerPlantShopItem(Clone)");
+            var hearts = apartment.heart;
+            Step("HFlowerPlantShopItem:#0.OnClickBtnBuy", "ButtonX");
+            Assert.Equal(hearts, apartment.heart);
+            Assert.True(Tutorials.IsComplete(HSpecialTutorialType.FlowerPlant));
+            Player.Tap("HPopupFlowerPlantShop.OnClickBtnClose");
+            Step("HApartmentFlowerPlant:FlowerPot1._imgFlowerpot", "_btnPlant");
+            Step("HPopupSowFlowerPlant.OnClickBtnPlant", null);
+            Assert.False(Tutorials.IsRunning());
+        }
+    }
+
+    [Fact]
     public void FinishedTutorialsAreSavedOnceAndTheOldFlagFinishesTheBoard()
     {
         using (var run = new GameRun())
