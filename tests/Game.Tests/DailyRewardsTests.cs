@@ -65,12 +65,12 @@ public class DailyRewardsTests
             Player.Tap("PopupPhotoBook.AchievementButton");
             Player.Wait(1f);
             Assert.Contains("CatLevel/TextProgress: 1/10", Player.Show("NewPopupAchievement"));
-            Player.Tap("AchievementItem.ButtonReward");
+            Player.Tap("AchievementItem:CatLevel.ButtonReward");
             Assert.Equal(0f, Money);
 
             SingletonMono<GameInfo>.Instance.Money += 2000000;
             PlayerPrefsManager.MaxLevel = 12;
-            Player.Tap("AchievementItem.ButtonReward");
+            Player.Tap("AchievementItem:CatLevel.ButtonReward");
             Click(Item<AchievementItem>("Wealth"), "ButtonReward");
             Click(Item<AchievementItem>("Home"), "ButtonReward");
             Player.Wait(1f);
@@ -102,7 +102,7 @@ public class DailyRewardsTests
             Assert.True(Go(medals[0], "ButtonWear").activeSelf);
             Assert.False(Go(medals[1], "ButtonWear").activeSelf);
 
-            Player.Tap("MedalItem.ButtonWear");
+            Player.Tap("MedalItem[0].ButtonWear");
             Player.Wait(1f);
             Assert.Contains("_achievementTxt: Cat Friend", Player.Show("HPopupMedal"));
             Assert.Contains("_txtTrophy: Cat Friend", Player.Show("MenuButton"));
@@ -154,14 +154,14 @@ public class DailyRewardsTests
             Player.Wait(1f);
             Assert.Contains("BuyCat/_txtProgress: 0/5", Player.Show("PopupDailyTask"));
             for (int i = 0; i < 4; i++) HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.BuyCat);
-            Player.Tap("DailyTaskElement.OnClickBtnReceive");
+            Player.Tap("DailyTaskElement:BuyCat.OnClickBtnReceive");
             Player.Tap("PopupDoubleReward.OnClickBtnVideo");
             Player.Wait(1f);
             Assert.Equal(0f, Money);
 
             HDailyTaskManager.Instance.IncProgress(HDailyTaskManager.Type.BuyCat);
             Assert.Contains("BuyCat/_txtProgress: 5/5", Player.Show("PopupDailyTask"));
-            Player.Tap("DailyTaskElement.OnClickBtnReceive");
+            Player.Tap("DailyTaskElement:BuyCat.OnClickBtnReceive");
             Assert.Contains("_txtReward: 600.0 x2", Player.Show("PopupDoubleReward"));
             Player.Tap("PopupDoubleReward.OnClickBtnVideo");
             Player.Wait(1f);
@@ -187,7 +187,7 @@ public class DailyRewardsTests
             Player.Wait(1f);
             Player.Tap("PopupDailySign._btnDailyTaskGroup");
             Player.Wait(1f);
-            Player.Tap("DailyOnlineTaskElement.beginTask");
+            Player.Tap("DailyOnlineTaskElement:Task0.beginTask");
             var task = Item<DailyOnlineTaskElement>("Task0");
             Assert.False(Go(task, "_BtnGet").activeSelf);
             Assert.True(Go(task, "_txtTaskIng").activeSelf);
@@ -195,7 +195,7 @@ public class DailyRewardsTests
             Away(run, 301);
             Assert.True(Go(task, "_BtnGet").activeSelf);
             float before = Money;
-            Player.Tap("DailyOnlineTaskElement.getReward");
+            Player.Tap("DailyOnlineTaskElement:Task0.getReward");
             Player.Wait(0.1f);
             Assert.Equal(before + 2000f, Money);
             Assert.Contains("Reward0/_txtTitle: x2000", Player.Show("PopupOnlineReward"));
