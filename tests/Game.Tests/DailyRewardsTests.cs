@@ -215,7 +215,8 @@ public class DailyRewardsTests
         using (var run = Start())
         {
             BoardProgress(6);
-            Assert.Throws<ArgumentException>(() => Player.Tap("DirectHeartButton._btnDirectHeart"));
+            // No cat lives in the apartment yet: the direct heart button is hidden.
+            Assert.False(Player.Find("DirectHeartButton").gameObject.activeSelf);
             Player.Tap("MenuButton._btnDailyVideo");
             Player.Wait(1f);
             var video = (HPopupDailyVideo)Player.Find("HPopupDailyVideo");
