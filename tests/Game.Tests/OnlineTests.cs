@@ -155,6 +155,7 @@ public class OnlineTests
             Assert.Throws<ArgumentException>(() => Tap("UIRank.imgBox"));
 
             Player.Quit();
+            PlayerLoop.Step(Player.Frame);
             run.Server.ClockOffsetSeconds = 7 * 86400;
             run.Launch();
             Tap("HApartmentMenuButton._btnRank");
