@@ -63,6 +63,8 @@ public sealed class GameRun : IDisposable
     public void Restart()
     {
         Player.Quit();
+        // What the quit sent reaches the server before the next launch asks it.
+        PlayerLoop.Step(Player.Frame);
         Launch();
     }
 
