@@ -8,6 +8,8 @@ static class Board
     public static void Tutorial()
     {
         Player.Tap("PopupStartGame._btnAgree"); Player.Wait(1f);
+        // Online, the channel's login prompt comes up too; the player closes it.
+        if (Player.Find("PopupAlert") != null) { Player.Tap("PopupAlert.OnClickBtnNo"); Player.Wait(0.5f); }
         Player.Tap("PopupTutorial.ButtonNext"); Player.Wait(1f);
         Player.Tap("PopupTutorial.ImageClickStep2"); Player.Wait(1f);
         Player.Tap("PopupTutorial.ImageClickStep3"); Player.Wait(1f);
@@ -76,6 +78,7 @@ public class BoardTests
         using (var run = new GameRun(online: true))
         {
             Player.Tap("PopupStartGame._btnAgree"); Player.Wait(1f);
+            Player.Tap("PopupAlert.OnClickBtnNo"); Player.Wait(0.5f);
             Assert.Contains("Welcome", Player.Show("PopupTutorial"));
             Player.Tap("PopupTutorial.ButtonNext"); Player.Wait(1f);
             Assert.Contains("Tap the box", Player.Show("PopupTutorial"));

@@ -10,7 +10,8 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
-    static string _previousDir;
+    static string _previousDir, _firstDir;
+    static readonly System.Collections.Generic.Dictionary<FieldInfo, object> _initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
     bool _ownsServer;
 
     /// <summary>A server given is shared with other runs (other players' devices) and left running.</summary>
@@ -42,18 +43,24 @@ public sealed class GameRun : IDisposable
                 if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Singleton<>) || b.GetGenericTypeDefinition() == typeof(SingletonMono<>)))
                     b.GetProperty("Instance").SetValue(null, null);
             if (t.IsGenericTypeDefinition) continue;
-            // Paths that statics built from an earlier run's data folder point at the new one, as a new process would.
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly && f.FieldType == typeof(string) && f.GetValue(null) is string path && _previousDir != null && path.StartsWith(_previousDir))
-                    f.SetValue(null, DataDir + path.Substring(_previousDir.Length));
-            foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (f.IsLiteral) continue;
                 var v = f.GetValue(null);
                 if (v is System.Collections.IDictionary d) d.Clear();
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
+                else if (!f.IsInitOnly && !t.Name.StartsWith("<") && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
+                {
+                    // Plain values (flags, counters) go back to what they held when first seen; paths built
+                    // from an earlier run's data folder point at this one.
+                    if (_initial.TryGetValue(f, out var first)) f.SetValue(null, v = first);
+                    else _initial[f] = v;
+                    foreach (var dir in new[] { _firstDir, _previousDir })
+                        if (v is string path && dir != null && path.StartsWith(dir)) { f.SetValue(null, DataDir + path.Substring(dir.Length)); break; }
+                }
             }
         }
+        _firstDir = _firstDir ?? DataDir;
         _previousDir = DataDir;
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
