@@ -137,7 +137,7 @@ public class ApartmentTests
 
             Player.Tap("PopupManager.ShowPopupOrnamentBook");
             Player.Wait(0.1f);
-            Player.Tap("OrnamentElement:OrnamentCat1._imgFlowerOrnament.imgIcon");
+            Player.Tap("PopupOrnamentBook._elements[0]._imgFlowerOrnament.imgIcon");
             Player.Tap("HSelectFlowerOrnamentItem:#1.gameObject");
             Player.Tap("HPopupSelectFlowerOrnament.OnClickBtnOK");
             Assert.Equal(1, Singleton<HFlowerPlantManager>.Instance.GetCatEquipedFlower(1));

@@ -38,33 +38,39 @@ public class BusinessTests
     [Fact]
     public void PlantJobSowsReapsSpeedsUpAndUpgradesABed()
     {
-        using (var run = new GameRun())
+        // The garden stays locked until the owner cat is grown.
+        using (new GameRun())
         {
             Tap("PopupStartGame._btnAgree");
-            Tap("MenuButton._OnClickBtnCatBringUp");
+            Tap("HBoardHomeUI._btnMenuItem");
+            Assert.Contains("not interactable", Assert.Throws<System.ArgumentException>(() => Tap("HPopupMenuItem._btnBPlant")).Message);
+        }
+        using (var run = StartWith(false, () => GrownCats()))
+        {
             Tap("HBoardHomeUI._btnMenuItem");
             Tap("HPopupMenuItem._btnBPlant");
             Assert.Equal(HCatSceneManager.Mode.Business, HCatSceneManager.Instance.mode);
             Assert.Contains("_txtFlag: Garden Lv.2", Player.Show("HBusinessBed[1]"));
-            Tap("HBusinessBed._OnClickBed");
+            Tap("HBusinessBed[0]._OnClickBed");
             Assert.Contains("_txtName: Carnation Lv.1", Player.Show("HPopupBPlantSow"));
-            Tap("HBPlantSowItem._btnPlant");
+            Tap("HBPlantSowItem[0]._btnPlant");
             Player.Wait(1f);
-            Assert.Contains("Ready to harvest", Player.Show("HBusinessBed"));
-            Tap("HBusinessBed._OnClickBed");
+            Assert.Contains("Ready to harvest", Player.Show("HBusinessBed[0]"));
+            Tap("HBusinessBed[0]._OnClickBed");
             int reaped = HBusinessPlantManager.Instance.GetPlantState(10001).quantity;
             Assert.InRange(reaped, 4, 7);
 
-            Tap("HBusinessBed._OnClickBed");
-            Tap("HBPlantSowItem._btnPlant");
+            int hearts = Hearts; // the grown cat has given its first petting hearts by now
+            Tap("HBusinessBed[0]._OnClickBed");
+            Tap("HBPlantSowItem[0]._btnPlant");
             Player.Wait(1f);
-            Assert.Contains("_txtHeart: 297", Player.Show("HBusinessPlantHomeUI"));
-            Tap("HBusinessBed._OnClickBed");
+            Assert.Contains("_txtHeart: " + (hearts - 3), Player.Show("HBusinessPlantHomeUI"));
+            Tap("HBusinessBed[0]._OnClickBed");
             Assert.Contains("_txtTitle: Carnation is growing", Player.Show("HPopupBPlantAccMature"));
             Tap("HPopupBPlantAccMature.OnClickBtnBuy");
             Tap("HPopupBPlantAccMature._btnBedLevelup");
             Player.Wait(1f);
-            Assert.Contains("_txtHeart: 192", Player.Show("HBusinessPlantHomeUI"));
+            Assert.Contains("_txtHeart: " + (hearts - 108), Player.Show("HBusinessPlantHomeUI"));
             Assert.Equal(2, HBusinessPlantManager.Instance.GetBedState(1001).level);
 
             Tap("HBusinessPlantHomeUI._btnBook");
@@ -81,7 +87,9 @@ public class BusinessTests
     [Fact]
     public void ShopJobOpensShelvesSellsToGuestsAndBuysFurniture()
     {
-        using (StartWith(true, () => { PlayerPrefsExt.SetString("BusinessPlant", ThreeFlowers); GrownCats(); }))
+        // Shop level 2 (100 exp), where furniture level-ups are offered.
+        const string level2 = "{\"plantExp\":0,\"plantLevel\":1,\"shopExp\":100,\"shopLevel\":2}";
+        using (StartWith(true, () => { PlayerPrefsExt.SetString("BusinessPlant", ThreeFlowers); PlayerPrefsExt.SetString("Business", level2); GrownCats(); }))
         {
             Tap("HCatSceneManager.GotoBusiness", "0");
             Tap("HBusinessPlantScene._btnShop");
@@ -93,26 +101,26 @@ public class BusinessTests
 
             Tap("HBusinessShopRack._OnClickRack");
             Assert.Contains("_txtName: Tulip", Player.Show("HPopupBRackUpperShelf"));
-            Tap("HBPlantUpperShelfItem._btnUpperShelf");
+            Tap("HBPlantUpperShelfItem[0]._btnUpperShelf");
             Assert.Contains("_txtCount: x10", Player.Show("HBusinessShopRack"));
             Assert.Equal(2, HBusinessPlantManager.Instance.GetPlantState(10001).quantity);
 
             // Guests come, ask for carnations, pay in hearts; the heart guest pays for a video.
             int hearts = Hearts;
-            for (int i = 0; i < 60 && !(((Popup)Player.Find("PopupAdsHeartComfirm")).IsShow && HBusinessManager.Instance.shopExp > 0); i++)
+            for (int i = 0; i < 60 && !(((Popup)Player.Find("PopupAdsHeartComfirm")).IsShow && HBusinessManager.Instance.shopExp > 100); i++)
             {
                 Player.Wait(4f);
                 Tap("HBusinessShopHomeUI._btnGather");
                 foreach (var g in Object.FindObjectsOfType<ShopGuest>()) g.OnSelfClick();
             }
-            Assert.True(HBusinessManager.Instance.shopExp > 0);
+            Assert.True(HBusinessManager.Instance.shopExp > 100);
             Assert.True(HBusinessShopManager.Instance.GetRackState(1).plantCount < 10);
             Assert.True(Hearts > hearts);
-            Assert.Contains("txtBonusCount: +200", Player.Show("PopupAdsHeartComfirm"));
+            Assert.Contains("txtBonusCount: +300", Player.Show("PopupAdsHeartComfirm"));
             hearts = Hearts;
             Tap("PopupAdsHeartComfirm.OnOKButtonClick");
             Player.Wait(0.5f);
-            Assert.True(Hearts >= hearts + 200);
+            Assert.True(Hearts >= hearts + 300);
 
             Tap("HBusinessShopHomeUI._btnEquip");
             Assert.Contains("Flower Sign Lv.1", Player.Show("HPopupBShopFurnitureBook"));
@@ -126,9 +134,10 @@ public class BusinessTests
             Tap("HPopupBShopFurnitureDetail._btnLevelUp");
             Assert.Equal(2, HBusinessShopManager.Instance.GetFurnitureState(1).level);
             Assert.InRange(Hearts, hearts - 400, hearts - 380);
+            HApartmentManager.Instance.IncreaseHeart(300 - Hearts); // fewer than the sign's 400-heart level-up
             Tap("HBShopFurnitureBookItem[4].OnClick");
             Tap("HPopupBShopFurnitureDetail._btnLevelUp");
-            Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips"));
+            Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips:PopupFloatingTips(Clone)")); // not a guest's tip
             Assert.Equal(1, HBusinessShopManager.Instance.GetFurnitureState(9).level);
 
             Tap("HBusinessMaster[1]._btnCat");
@@ -171,14 +180,14 @@ public class BusinessTests
             Assert.Contains("Locked", Player.Show("PopupFloatingTips"));
 
             Assert.Equal(200, Hearts);
-            Tap("CatBringUpSceneCatItem.OnCatClick");
+            Tap("CatBringUpSceneCatItem[0].OnCatClick");
             for (int i = 0; i < 6; i++) Tap("CatBringUpSceneCatWorkMenu.btnBringUpByHeart");
             Assert.Contains("No tries left today.", Player.Show("PopupFloatingTips"));
             Assert.Equal(120, Hearts);
             for (int i = 0; i < 3; i++) { Tap("CatBringUpSceneCatWorkMenu.btnGoBringUp"); Player.Wait(0.2f); }
             Assert.True(CatBringUpManager.Instance.GetOwnerCat().IsGrowUped);
 
-            Tap("CatBringUpSceneCatItem.OnCatClick");
+            Tap("CatBringUpSceneCatItem[0].OnCatClick");
             Tap("CatBringUpSceneCatWorkMenu[1].btnGoLevelInfo");
             Assert.Contains("_levelCatTxt: Mochi LV.1", Player.Show("PopupCatLevelUpgrade"));
             for (int i = 0; i < 3; i++) Tap("PopupCatLevelUpgrade._norSpeedLevelBtn");
@@ -190,12 +199,12 @@ public class BusinessTests
             Tap("HCatSceneManager.GotoBusiness", "0");
             Tap("CatWorkPlace.OnClickAddCatBtn");
             Assert.Contains("gardenSkillDes: Planting costs 5% less", Player.Show("PopupCatWorkMenu"));
-            Tap("CatChooseItem.hireBtn");
+            Tap("CatChooseItem[0].hireBtn");
             Assert.Contains("Working in the garden", Player.Show("PopupCatWorkMenu"));
             Assert.Equal(5, CatBringUpManager.Instance.GetFeatureValue(HCatSceneManager.BusinessSceneType.Default, CatBringUpSkillType.PlantGoldReduce));
             int hearts = Hearts;
-            Tap("HBusinessBed._OnClickBed");
-            Tap("HBPlantSowItem._btnPlant");
+            Tap("HBusinessBed[0]._OnClickBed");
+            Tap("HBPlantSowItem[0]._btnPlant");
             Assert.Equal(hearts - 2, Hearts); // 3 hearts less 5%, in whole hearts
         }
     }

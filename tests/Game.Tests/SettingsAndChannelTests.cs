@@ -300,7 +300,8 @@ public class SettingsAndChannelTests
             // Once the Halloween cat was finished, leftover pumpkins are dropped without hearts.
             OldSave(run, "\"Pumpkin\":30,\"HalloweenCatProgress\":100");
             Assert.Null(Player.Find("HPopupPumkinRecovery"));
-            Assert.Equal(hearts, Singleton<HApartmentManager>.Instance.heart);
+            // The finished cat is grown: the cat scene's first tick gives its petting hearts, the pumpkins none.
+            Assert.Equal(hearts + Singleton<CatBringUpManager>.Instance.catLevelByCatID(1).produceHeartCount, Singleton<HApartmentManager>.Instance.heart);
             Assert.Equal(0f, PlayerPrefsManager.Pumpkin);
         }
     }
