@@ -41,14 +41,15 @@ static class Board
                 Player.Press(cats[i].name + "/CatSit", cats[i + 1].name + "/CatSit");
                 Player.Wait(1f);
                 Dismiss();
-                return true;
+                return Board.Levels.Count(l => l > 0) < cats.Length;
             }
         return false;
     }
 
-    /// <summary>Closes what a merge may open: the new-cat popup, the shop tip and the new-stand tip.</summary>
+    /// <summary>Closes what a merge or a video may open: the new-cat popup, the shop tip, the new-stand tip, the red-bag score.</summary>
     public static void Dismiss()
     {
+        if (PopupManager.Instance.IsHPopupShown("UIRedBagScore")) Player.Tap("UIRedBagScore.btnClose");
         if (PopupNewCat.Instance.IsShow) Player.Tap("PopupNewCat.ButtonClose");
         if (PopupManager.Instance.IsPopupShown("PopupShopTipsScript")) Player.Tap("PopupManager.PopupShopTipsScript.ButtonShop");
         if (PopupShop.Instance.IsShow) Player.Tap("PopupShop.ButtonClose");
