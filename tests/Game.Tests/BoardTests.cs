@@ -50,6 +50,7 @@ static class Board
     public static void Dismiss()
     {
         if (PopupManager.Instance.IsHPopupShown("UIRedBagScore")) Player.Tap("UIRedBagScore.btnClose");
+        if (PopupManager.Instance.IsPopupShown("Popup2XMoneyActiveScript")) Player.Tap("PopupManager.Popup2XMoneyActiveScript._btnOk");
         if (PopupNewCat.Instance.IsShow) Player.Tap("PopupNewCat.ButtonClose");
         if (PopupManager.Instance.IsPopupShown("PopupShopTipsScript")) Player.Tap("PopupManager.PopupShopTipsScript.ButtonShop");
         if (PopupShop.Instance.IsShow) Player.Tap("PopupShop.ButtonClose");
