@@ -241,14 +241,15 @@ public class OnlineTests
             Tap("HPopupModifyNickName._btnOK");
             Player.Wait(0.5f);
             Assert.Contains("Name changed.", Tip());
+            // Avatar 44 (one per cat sprite, from 1) is locked until a cat of level 44 is reached.
             Tap("HPopupUserProfile._btnModifyAvatar");
-            Tap("HProfileSelectAvatarItem.OnClickItem");
+            Tap("HProfileSelectAvatarItem[43].OnClickItem");
             Tap("HPopupModifyAvatar._btnOK");
             Player.Wait(0.5f);
             Assert.Equal(1, Singleton<HUserProfileManager>.Instance.profile.avatar);
             PlayerPrefsManager.MaxLevel = 44;
             Tap("HPopupUserProfile._btnModifyAvatar");
-            Tap("HProfileSelectAvatarItem.OnClickItem");
+            Tap("HProfileSelectAvatarItem[43].OnClickItem");
             Tap("HPopupModifyAvatar._btnOK");
             Player.Wait(0.5f);
             Assert.Contains("Avatar changed.", Tip());
@@ -324,7 +325,8 @@ public class OnlineTests
                 Tap("GuildUIMenuRoot.btnGuildClick");
                 Player.Wait(0.5f);
                 Tap("HPopupChat._btnGuildChat");
-                Assert.Contains("The guild hall is closed.", Tip());
+                // The first launch may read its texts before the server's are downloaded; later launches read them from the cache (below).
+                Assert.Contains(HLocalizationManager.Localize("strGuildDisableTip"), Tip());
 
                 server.SetSetting("login_enable", "1");
                 run.Restart();
