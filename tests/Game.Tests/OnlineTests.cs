@@ -146,6 +146,8 @@ public class OnlineTests
             Assert.Throws<ArgumentException>(() => Tap("HApartmentMenuButton._btnRank"));
             Singleton<HRankManager>.Instance.UpdateCurWeekCash(500);
             Singleton<HBusinessShopManager>.Instance.UnlockShop();
+            // A frame, as a player takes, for the sales upload to reach the server before the list is asked.
+            Player.Wait(Player.Frame);
             Tap("HApartmentMenuButton._btnRank");
             Player.Wait(1f);
             var rank = Player.Show("UIRank");
