@@ -148,6 +148,9 @@ public static class Player
         // A disabled or non-interactable button ignores the touch; other handlers on the object still get it.
         bool pressable = button != null && button.enabled && button.interactable;
         if (button != null && !pressable && handlers.Length == 0) throw new ArgumentException(target + " is not interactable");
+        // Pointer events reach an object only through a graphic that takes raycasts.
+        var graphics = go.GetComponents<Graphic>();
+        if (!pressable && graphics.Length > 0 && graphics.All(g => !g.raycastTarget)) throw new ArgumentException(target + " takes no touch");
         if (pressable) button.onClick.Invoke();
         var data = new PointerEventData(EventSystem.current) { pointerPress = go };
         foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
