@@ -10,6 +10,7 @@ public sealed class GameRun : IDisposable
 {
     public readonly string DataDir = Path.Combine(Path.GetTempPath(), "catgame-test-" + Guid.NewGuid().ToString("N"));
     GameServer.Server _server;
+    static string _lastDir;
     static readonly System.Collections.Generic.Dictionary<FieldInfo, object> _initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
 
     public GameRun(bool online = false)
@@ -44,14 +45,19 @@ public sealed class GameRun : IDisposable
                 var v = f.GetValue(null);
                 if (v is System.Collections.IDictionary d) d.Clear();
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
-                else if (!f.IsInitOnly && !t.Name.StartsWith("<") && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
+                else if (!f.IsInitOnly && !t.Name.StartsWith("<") && f.FieldType.IsValueType)
                 {
                     // Plain values (flags, counters) go back to what they held when first seen.
                     if (_initial.TryGetValue(f, out var first)) f.SetValue(null, first);
                     else _initial[f] = v;
                 }
+                // A path in the last data folder points into this one.
+                else if (!f.IsInitOnly && v is string path && _lastDir != null && path.StartsWith(_lastDir)) f.SetValue(null, DataDir + path.Substring(_lastDir.Length));
             }
         }
+        _lastDir = DataDir;
+        // The ad controller's single instance keeps when the last video ended, on a clock that restarts here.
+        typeof(PrironorAdController).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(typeof(PrironorAdController), true));
         Player.Launch();
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().buildIndex == 0; i++) PlayerLoop.Step(Player.Frame);
         Player.Wait(1f);
