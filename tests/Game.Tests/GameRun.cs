@@ -60,6 +60,8 @@ public sealed class GameRun : IDisposable
                 }
             }
         }
+        // The ad controller is made once per process, with the type.
+        typeof(PrironorAdController).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(typeof(PrironorAdController), true));
         _firstDir = _firstDir ?? DataDir;
         _previousDir = DataDir;
         Player.Launch();
