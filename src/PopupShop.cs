@@ -99,7 +99,8 @@ public class PopupShop : Popup
         AddClickEvent(ButtonGift, OnClickEvent);
         AddClickEvent(ButtonClose, OnClickEvent); 
         AddClickEvent(ButtonFreeGift, OnClickEvent);
-        AddClickEvent(ButtonDiscount.gameObject, OnClickEvent);
+        // A Button: disabled while its video cools down, it takes no click.
+        ButtonDiscount.onClick.AddListener(() => OnClickEvent(ButtonDiscount.gameObject));
 
         SpawnShopElement();
         SetShpElementData();

@@ -133,7 +133,7 @@ public static class Player
     static void Touch(object value, string target, string arg)
     {
         var go = value as GameObject ?? (value as Component)?.gameObject ?? throw new ArgumentException(target + " is not a button");
-        if (arg != null && (value as InputField ?? go.GetComponent<InputField>()) is InputField input)
+        if (arg != null && (value as InputField ?? go.GetComponents<InputField>().FirstOrDefault()) is InputField input)
         {
             // Typed in, then the edit ends.
             input.text = arg;
@@ -142,9 +142,11 @@ public static class Player
         }
         // A hidden object takes no touch.
         if (!go.activeSelf) throw new ArgumentException(target + " is not shown");
-        var button = value as Button ?? go.GetComponent<Button>();
+        // GetComponents: a placeholder prefab would add a missing component to answer GetComponent.
+        var button = value as Button ?? go.GetComponents<Button>().FirstOrDefault();
         var handlers = go.GetComponents<IEventSystemHandler>();
-        if (button == null && handlers.Length == 0) throw new ArgumentException(target + " is not a button");
+        // Nothing on the object takes a touch: it does nothing.
+        if (button == null && handlers.Length == 0) return;
         // A disabled or non-interactable button ignores the touch; other handlers on the object still get it.
         bool pressable = button != null && button.enabled && button.interactable;
         if (button != null && !pressable && handlers.Length == 0) throw new ArgumentException(target + " is not interactable");
