@@ -55,7 +55,8 @@ public class BoostAndOfflineTests
             run.Launch();
             Assert.True(PopupManager.Instance.IsPopupShown("PopupBackEarnScript"));
             float earn = GameInfo.Instance.Money - before;
-            Assert.InRange(earn, 3600 * rate * 0.2f, 3660 * rate * 0.2f + 50f);
+            // The server's clock counts whole seconds, so the hour may come out a second short.
+            Assert.InRange(earn, 3599 * rate * 0.2f, 3660 * rate * 0.2f + 50f);
             Assert.Contains("TextGet: " + SystemTools.ToUnitString(earn).Substring(0, 3), Player.Show("PopupBackEarn"));
             Player.Tap("PopupBackEarn.ButtonWatch"); Player.Wait(1f);
             Assert.InRange(GameInfo.Instance.Money, before + earn * 2f, before + earn * 2f + 50f);
