@@ -221,6 +221,7 @@ public class PopupManager : SingletonMono<PopupManager>
 
 	public void ShowPopupRateUs()
 	{
+		PopupRateUsScript.ShowRateUs();
 	}
 
 	public void ShowPopupQuitGame()

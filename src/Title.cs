@@ -79,6 +79,14 @@ public class Title : MonoBehaviour
         yield return new WaitUntil(() => isSynced);
         Singleton<PlayerPrefsExt>.Instance.isDataLoaded = true;
 
+        // A new player's tutorial route is fixed once from the config: 0 starts on the board, 1 in
+        // the apartment, where the board's tutorial unlocks it.
+        HSpecialTutorialManager tutorials = Singleton<HSpecialTutorialManager>.Instance;
+        if (string.IsNullOrEmpty(PlayerPrefsManager.SpecialTutorial))
+        {
+            tutorials.ConfirmRoute(Singleton<HConfigManager>.Instance.GetOrDefault("tutorial_route", 0));
+        }
+
         _LoadGame();
     }
 

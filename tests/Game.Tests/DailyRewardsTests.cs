@@ -261,8 +261,13 @@ public class DailyRewardsTests
             Assert.InRange(Money, 12000f, 36000f);
             Assert.Equal(1, HAdShareStateManager.Instance.state.countGoldBox);
 
+            // A minute into the game the floating coin button crosses the screen; a tap offers its reward.
             float before = Money;
-            SingletonMono<PopupManager>.Instance.ShowHPopup("PopupFloatingReward", HFloatingManager.Type.DirectCoin);
+            var floating = (RectTransform)Player.Find("FloatingButton:FloatingCoin").transform;
+            float x = floating.anchoredPosition.x;
+            for (int i = 0; i < 70 && floating.anchoredPosition.x == x; i++) Player.Wait(1f);
+            Assert.NotEqual(x, floating.anchoredPosition.x);
+            Player.Tap("FloatingButton:FloatingCoin");
             Player.Wait(0.1f);
             Assert.Contains("_txtCount: 2.000万", Player.Show("PopupFloatingReward"));
             Player.Tap("PopupFloatingReward._btnPlay");

@@ -14,10 +14,11 @@ public sealed class GameRun : IDisposable
     static readonly System.Collections.Generic.Dictionary<FieldInfo, object> _initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
     bool _ownsServer;
 
-    /// <summary>A server given is shared with other runs (other players' devices) and left running.</summary>
-    public GameRun(bool online = false, GameServer.Server server = null)
+    /// <summary>A server given is shared with other runs (other players' devices) and left running; files the device already holds are written by before.</summary>
+    public GameRun(bool online = false, GameServer.Server server = null, Action<string> before = null)
     {
         Directory.CreateDirectory(DataDir);
+        before?.Invoke(DataDir);
         _server = server;
         if (online && server == null)
         {

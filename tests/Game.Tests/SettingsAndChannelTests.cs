@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -66,9 +67,18 @@ public class SettingsAndChannelTests
     [Fact]
     public void RateUsIsSavedOnlyWhenAcceptedAndQuitGoesThroughTheDevice()
     {
-        using (Agreed())
+        using (var run = Agreed())
         {
-            Player.Tap("PopupRateUs.ShowRateUs");
+            // Two level-12 cats saved on the board: merged, the new cat 13 asks for a rating.
+            HSpecialTutorialManager.Instance.Complete(HSpecialTutorialType.Board);
+            PlayerPrefsManager.MaxLevel = 12;
+            PlayerPrefsManager.StandState = new List<PlayerPrefsManager.StandStateStruct> { new(2, 0, 12), new(2, 0, 12) };
+            run.Restart();
+            Player.Press(Board.Stands[0].name + "/CatSit", Board.Stands[1].name + "/CatSit");
+            Player.Wait(1f);
+            Assert.Equal(13, PlayerPrefsManager.MaxLevel);
+            Player.Tap("PopupNewCat.ButtonClose");
+            Assert.True(((Popup)Player.Find("PopupRateUs")).IsShow);
             Player.Tap("PopupRateUs.ButtonLater");
             Assert.False(PlayerPrefsManager.IsRateUs);
             Assert.False(((Popup)Player.Find("PopupRateUs")).IsShow);

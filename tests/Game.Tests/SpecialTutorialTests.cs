@@ -118,6 +118,46 @@ public class SpecialTutorialTests
     }
 
     [Fact]
+    public void ApartmentFirstRouteOpensTheBoardAfterTwoFurnitures()
+    {
+        // A new player whose config, cached from the CDN, picks the apartment-first route.
+        var config = System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "Table", "ConfigData.json")).Replace("\"tutorial_route\":0", "\"tutorial_route\":1");
+        using (var run = new GameRun(before: dir => System.IO.File.WriteAllText(System.IO.Path.Combine(dir, Application.version + "_ConfigData.json"), config)))
+        {
+            Player.Tap("PopupStartGame._btnAgree");
+            Player.Wait(1f);
+            Assert.Equal(1, Tutorials.route);
+            Assert.Equal(HCatSceneManager.Mode.Apartment, HCatSceneManager.Instance.mode);
+            Assert.False(((Popup)Player.Find("PopupTutorial")).IsShow);
+            // The apartment's own hints come first; the board stays shut until two pieces of furniture are bought.
+            Assert.Equal("furnitureCatBuyPrefab(Clone)", Target().name);
+            Player.Tap("HCatSceneManager.GotoBoard");
+            Assert.Contains("Buy two pieces of furniture to open the board.", Player.Show("PopupFloatingTips"));
+            Assert.Equal(HCatSceneManager.Mode.Apartment, HCatSceneManager.Instance.mode);
+            Step("HApartmentFurniture:Furniture1._btnFurnitureBuy", "_conAdjustAce");
+            Step("HAdjustFurnitureAce.OnClickBtnOK", "furnitureAddCatPrefab(Clone)");
+            Step("HApartmentFurniture:Furniture1._btnFurnitureAddCat", "Cat1");
+            Step("HApartmentCatElement:Cat1._btnItem", "_btnClose");
+            Step("HPopupApartmentCatBook._btnClose", "_btnTour");
+            Step("HApartmentHomeUI.OnClickBtnTour", "_prefabTravelMainItem(Clone)");
+            Step("HTravelMainItem:#0._OnClick", "_btnTravel");
+            Step("HPopupTravelSelectCat.OnClickBtnTravel", null);
+            Player.Tap("HPopupTravel.OnClickBtnClose");
+            Player.Tap("HApartmentFurniture:Furniture2._btnFurnitureBuy");
+            Player.Tap("HBuyFurniture.OnClickBtnBuy");
+            Step("HAdjustFurnitureAce.OnClickBtnOK", "_btnBoard");
+            Assert.Contains("_txtTip: The board is open. Tap to play.", Player.Show("PopupSpecialTutorial"));
+            Step("HCatSceneManager.GotoBoard", null);
+            Assert.Equal(HCatSceneManager.Mode.Default, HCatSceneManager.Instance.mode);
+            Assert.True(((Popup)Player.Find("PopupTutorial")).IsShow);
+
+            // The route stays with the player.
+            run.Restart();
+            Assert.Equal(1, Tutorials.route);
+        }
+    }
+
+    [Fact]
     public void CatFeedHintsLeadFromTheMenuToFeedingAndTheCatBook()
     {
         using (var run = SavedAt(15))

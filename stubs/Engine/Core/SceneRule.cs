@@ -113,6 +113,7 @@ namespace UnityEngine
                 if (part != null)
                     foreach (var p in part.Properties())
                     {
+                        if (p.Name == "children") { foreach (JObject c in p.Value) Child(c, typeof(GameObject), (Component)owner, null); continue; }
                         var prop = owner.GetType().GetProperty(p.Name) ?? throw new InvalidOperationException("View value " + p.Name + " not on " + owner.GetType().Name);
                         prop.SetValue(owner, FromView(p.Value, prop.PropertyType, owner as Component, p.Name));
                     }
