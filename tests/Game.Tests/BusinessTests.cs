@@ -84,6 +84,47 @@ public class BusinessTests
         }
     }
 
+    static string Hint()
+    {
+        var overlay = PopupSpecialTutorial.Instance;
+        return overlay != null && overlay.IsShow ? ((GameObject)typeof(PopupSpecialTutorial).GetField("_target", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(overlay)).name : null;
+    }
+
+    [Fact]
+    public void PlantAndShopHintsLeadToTheFirstSowingAndTheShopCat()
+    {
+        using (StartWith(false, () => GrownCats()))
+        {
+            Tap("HCatSceneManager.GotoBusiness", "0");
+            Assert.Equal("_beds0", Hint());
+            Assert.Contains("_txtTip: Tap the bed to plant.", Player.Show("PopupSpecialTutorial"));
+            Tap("HBusinessBed[0]._OnClickBed");
+            Assert.Equal("_btnPlant", Hint());
+            Tap("HBPlantSowItem[0]._btnPlant");
+            Player.Wait(1f);
+            Assert.Equal("_btnBook", Hint());
+            Tap("HBusinessPlantHomeUI._btnBook");
+            Assert.False(HSpecialTutorialManager.Instance.IsRunning());
+        }
+        // With three flowers in stock the shop's hints follow: the way there, then the shop cat, then the shelf.
+        using (StartWith(true, () => { PlayerPrefsExt.SetString("BusinessPlant", ThreeFlowers); GrownCats(); }))
+        {
+            Tap("HCatSceneManager.GotoBusiness", "0");
+            Assert.Equal("_btnShop", Hint());
+            Assert.Contains("_txtTip: Go to the flower shop.", Player.Show("PopupSpecialTutorial"));
+            Tap("HBusinessPlantScene._btnShop");
+            Assert.Null(Hint());
+            for (int i = 0; i < 10; i++) { Tap("HPopupUnlockShopDialog._btnWatch"); Player.Wait(0.2f); }
+            Assert.Equal("_btnAdd", Hint());
+            Tap("HBusinessShopScene._master._btnAdd");
+            Assert.Contains("The shop cat is ready to work.", Player.Show("PopupAlert"));
+            Tap("PopupAlert.OnClickBtnYes");
+            Assert.True(HSpecialTutorialManager.Instance.IsComplete(HSpecialTutorialType.BShop));
+            Player.Wait(2.5f);
+            Assert.Contains("_txtTip: Put flowers on the shelf.", Player.Show("PopupSpecialTutorial"));
+        }
+    }
+
     [Fact]
     public void ShopJobOpensShelvesSellsToGuestsAndBuysFurniture()
     {
