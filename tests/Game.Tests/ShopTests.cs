@@ -38,11 +38,24 @@ public class ShopTests
             Assert.Equal(tabbies + 2, Board.Levels.Count(l => l == 2));
             Assert.Equal(2, PlayerPrefsManager.BuyTimes[1]);
             Assert.Contains("TextCost: 319.2", Player.Show("ShopElement[0]"));
-            // The next cat is still locked: a tap on it buys nothing.
-            Assert.Contains("TextName: ?????", Player.Show("ShopElement[1]"));
+            // The first cat still locked (which one depends on the levels the boxes gave): a tap on it buys nothing.
+            int locked = Enumerable.Range(1, 40).First(i => Player.Show("ShopElement[" + i + "]").Contains("TextName: ?????"));
             money = GameInfo.Instance.Money;
-            Player.Tap("ShopElement[1].ClickBuy");
+            Player.Tap("ShopElement[" + locked + "].ClickBuy");
             Assert.Equal(money, GameInfo.Instance.Money);
+
+            // The free gift places a box and starts the two-hour video gift clock; a video takes half an hour off.
+            // Two tabbies merged leave a stand free for it.
+            Player.Tap("PopupShop.ButtonClose");
+            var tabby = Board.Stands.Where(s => Board.CatOn(s)?.Level == 2).ToArray();
+            Player.Press(tabby[0].name + "/CatSit", tabby[1].name + "/CatSit");
+            Player.Tap("PageClick.ButtonShop");
+            Assert.Contains("GiftStatus: 立即领取", Player.Show("PopupShop"));
+            Player.Tap("PopupShop.ButtonGift");
+            Assert.Contains(Board.Stands, s => Board.BoxOn(s)?.BoxType == 2);
+            Assert.Contains("GiftStatus: 加速打开", Player.Show("PopupShop"));
+            Player.Tap("PopupShop.ButtonGift"); Player.Wait(1f);
+            Assert.InRange(GameSystem.Instance.VideoGiftTime, 7200 - 1800 - 3, 7200 - 1800);
 
             // The discount: a video takes 30% off every price for five minutes.
             Player.Tap("PopupShop.ButtonDiscount"); Player.Wait(1f);
@@ -51,19 +64,6 @@ public class ShopTests
             Player.Wait(310f);
             Assert.Equal(319.2f, ((ShopElement)Player.Find("ShopElement[0]")).Cost, 0);
             Assert.Throws<ArgumentException>(() => Player.Tap("PopupShop.ButtonDiscount"));
-
-            // The free gift places a box and starts the two-hour video gift clock; a video takes half an hour off.
-            Player.Tap("PopupShop.ButtonClose");
-            Board.Dismiss();
-            Board.OpenBoxes();
-            while (Board.MergeOnce()) { }
-            Player.Tap("PageClick.ButtonShop");
-            Assert.Contains("GiftStatus: 立即领取", Player.Show("PopupShop"));
-            Player.Tap("PopupShop.ButtonGift");
-            Assert.Contains(Board.Stands, s => Board.BoxOn(s)?.BoxType == 2);
-            Assert.Contains("GiftStatus: 加速打开", Player.Show("PopupShop"));
-            Player.Tap("PopupShop.ButtonGift"); Player.Wait(1f);
-            Assert.InRange(GameSystem.Instance.VideoGiftTime, 7200 - 1800 - 3, 7200 - 1800);
         }
     }
 }
