@@ -109,7 +109,7 @@ namespace UnityEngine
             _pendingJson = null;
             if (owner.GetType().Assembly == Engine)
             {
-                // An engine part of a view's object: the values it held, such as an image's sprite.
+                // An engine part of a view's object: the values it held, such as an image's sprite, and the objects under it ("children").
                 if (part != null)
                     foreach (var p in part.Properties())
                     {
