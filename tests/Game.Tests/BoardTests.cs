@@ -29,6 +29,7 @@ static class Board
         {
             Player.Press(s.name + "/BoxSit");
             if (PopupManager.Instance.IsPopupShown("PopupSlotBoxScript")) { Player.Wait(2f); Player.Tap("PopupManager.PopupSlotBoxScript._btnReceive"); }
+            if (PopupManager.Instance.IsPopupShown("_popupOrnamentSlotBoxScript")) { Player.Wait(2f); Player.Tap("PopupOrnamentSlotBox._btnClose"); }
         }
         Player.Wait(0.5f);
     }

@@ -58,8 +58,12 @@ public class UpgradeBoxTests
             Player.Tap("PopupUpgradeBox.ButtonClose");
             Board.Dismiss();
             Board.OpenBoxes();
+            // Merges make room: every box now on the board came after the upgrade.
+            while (Board.MergeOnce()) { }
             Player.Wait(PlayerPrefsManager.SpawnTime * 3f);
-            Assert.All(Board.Stands.Select(Board.BoxOn).Where(b => b != null), b => Assert.True(b.SpawnLevel >= 2));
+            var boxes = Board.Stands.Select(Board.BoxOn).Where(b => b != null).ToArray();
+            Assert.NotEmpty(boxes);
+            Assert.All(boxes, b => Assert.True(b.SpawnLevel >= 2));
         }
     }
 }
