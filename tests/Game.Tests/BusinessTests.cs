@@ -84,25 +84,19 @@ public class BusinessTests
         }
     }
 
-    static string Hint()
-    {
-        var overlay = PopupSpecialTutorial.Instance;
-        return overlay != null && overlay.IsShow ? ((GameObject)typeof(PopupSpecialTutorial).GetField("_target", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(overlay)).name : null;
-    }
-
     [Fact]
     public void PlantAndShopHintsLeadToTheFirstSowingAndTheShopCat()
     {
         using (StartWith(false, () => GrownCats()))
         {
             Tap("HCatSceneManager.GotoBusiness", "0");
-            Assert.Equal("_beds0", Hint());
+            Assert.Equal("_beds0", SpecialTutorialTests.Hint());
             Assert.Contains("_txtTip: Tap the bed to plant.", Player.Show("PopupSpecialTutorial"));
             Tap("HBusinessBed[0]._OnClickBed");
-            Assert.Equal("_btnPlant", Hint());
+            Assert.Equal("_btnPlant", SpecialTutorialTests.Hint());
             Tap("HBPlantSowItem[0]._btnPlant");
             Player.Wait(1f);
-            Assert.Equal("_btnBook", Hint());
+            Assert.Equal("_btnBook", SpecialTutorialTests.Hint());
             Tap("HBusinessPlantHomeUI._btnBook");
             Assert.False(HSpecialTutorialManager.Instance.IsRunning());
         }
@@ -110,12 +104,12 @@ public class BusinessTests
         using (StartWith(true, () => { PlayerPrefsExt.SetString("BusinessPlant", ThreeFlowers); GrownCats(); }))
         {
             Tap("HCatSceneManager.GotoBusiness", "0");
-            Assert.Equal("_btnShop", Hint());
+            Assert.Equal("_btnShop", SpecialTutorialTests.Hint());
             Assert.Contains("_txtTip: Go to the flower shop.", Player.Show("PopupSpecialTutorial"));
             Tap("HBusinessPlantScene._btnShop");
-            Assert.Null(Hint());
+            Assert.Null(SpecialTutorialTests.Hint());
             for (int i = 0; i < 10; i++) { Tap("HPopupUnlockShopDialog._btnWatch"); Player.Wait(0.2f); }
-            Assert.Equal("_btnAdd", Hint());
+            Assert.Equal("_btnAdd", SpecialTutorialTests.Hint());
             Tap("HBusinessShopScene._master._btnAdd");
             Assert.Contains("The shop cat is ready to work.", Player.Show("PopupAlert"));
             Tap("PopupAlert.OnClickBtnYes");

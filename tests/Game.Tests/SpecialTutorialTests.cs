@@ -11,6 +11,9 @@ public class SpecialTutorialTests
         return (GameObject)typeof(PopupSpecialTutorial).GetField("_target", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Overlay);
     }
 
+    /// <summary>The name of what the hand points at, or null while no hint is shown.</summary>
+    internal static string Hint() { return Overlay.IsShow ? Target().name : null; }
+
     /// <summary>A saved game past the board tutorial whose best cat is the given level, started anew.</summary>
     static GameRun SavedAt(int maxLevel)
     {
@@ -87,7 +90,7 @@ public class SpecialTutorialTests
     {
         Player.Tap(tap);
         Player.Wait(0.3f);
-        Assert.Equal(nextTarget, Overlay.IsShow ? Target().name : null);
+        Assert.Equal(nextTarget, Hint());
     }
 
     [Fact]
