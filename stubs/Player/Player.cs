@@ -17,8 +17,8 @@ public static class Player
     {
         new[] { "HUnityCallbacks", "SplashScreen", "Title" },
         new[] { "GameSystem", "SpawnBox", "MenuButton", "GuildUIMenuRoot", "UIRedBag", "UINetEarned", "PopupNewCat", "PopupTutorial",
-            "PopupShop", "CatObjectGroup", "HCanvasShare", "DailyVideoHeartRewardButton", "DirectHeartButton", "HBusinessHomeUI", "HBusinessShopHomeUI",
-            "HApartmentHomeUI", "HApartmentSceneGroup", "HBusinessSceneGroup", "HBoardHomeUI", "HApartmentMenuButton", "ToBeContinueButton",
+            "PopupShop", "CatObjectGroup", "HCanvasShare", "DailyVideoHeartRewardButton", "DirectHeartButton", "HBoardHomeUI", "HBusinessHomeUI", "HBusinessShopHomeUI",
+            "HApartmentHomeUI", "HApartmentSceneGroup", "HBusinessSceneGroup", "HApartmentMenuButton", "ToBeContinueButton",
             "HUserProfileButton", "NotificationManager", "OpenVerifyIDPanel" },
     };
 
@@ -86,12 +86,21 @@ public static class Player
     /// </summary>
     public static object Tap(string target, string arg = null)
     {
+        // A touch lands in a frame: what the last one showed has started by then.
+        PlayerLoop.Step(Frame);
         var parts = target.Split('.');
         object obj = Find(parts[0]) ?? throw new ArgumentException("No live " + parts[0]);
         for (int i = 1; i < parts.Length; i++)
         {
             var part = parts[i];
-            if (i == parts.Length - 1 && obj.GetType().GetMethods(All).Any(m => m.Name == part)) return Call(obj, part, arg);
+            if (i == parts.Length - 1 && obj.GetType().GetMethods(All).Any(m => m.Name == part))
+            {
+                // A button bound in the scene sits on what is shown: the component's object, and a popup's MainGroup.
+                var shown = obj is Component c && c.gameObject.activeInHierarchy
+                    && !(obj.GetType().GetField("MainGroup", All) is FieldInfo main && main.GetValue(obj) is GameObject group && !group.activeInHierarchy);
+                if (obj is Component && !shown) throw new ArgumentException(target + " is not shown");
+                return Call(obj, part, arg);
+            }
             obj = Member(obj, part) ?? throw new ArgumentException("No " + string.Join(".", parts, 0, i + 1));
         }
         Touch(obj, target, arg);
@@ -133,6 +142,8 @@ public static class Player
     static void Touch(object value, string target, string arg)
     {
         var go = value as GameObject ?? (value as Component)?.gameObject ?? throw new ArgumentException(target + " is not a button");
+        // An object that is hidden, under a hidden parent, or not in the scene takes no touch.
+        if (!go.activeInHierarchy) throw new ArgumentException(target + " is not shown");
         if (arg != null && (value as InputField ?? go.GetComponents<InputField>().FirstOrDefault()) is InputField input)
         {
             // Typed in, then the edit ends.
@@ -140,8 +151,6 @@ public static class Player
             input.onEndEdit.Invoke(arg);
             return;
         }
-        // A hidden object takes no touch.
-        if (!go.activeSelf) throw new ArgumentException(target + " is not shown");
         // GetComponents: a placeholder prefab would add a missing component to answer GetComponent.
         var button = value as Button ?? go.GetComponents<Button>().FirstOrDefault();
         var handlers = go.GetComponents<IEventSystemHandler>();

@@ -12,6 +12,20 @@ public class ApartmentTests
         Player.Wait(0.5f);
     }
 
+    /// <summary>A saved game with the living room and garden furnished and both gardens open, started anew in the garden.</summary>
+    internal static void EnterGarden(GameRun run)
+    {
+        Player.Tap("PopupStartGame._btnAgree");
+        foreach (var id in new[] { 1, 2, 3, 4, 100, 101, 102, 103, 104 }) Apartment.EquipFurniture(id, 0, 0);
+        Apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.Garden, false);
+        Apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.GardenExtend, false);
+        Player.Wait(0.1f);
+        run.Restart();
+        Player.Tap("HCatSceneManager.GotoApartment");
+        Player.Tap("HApartmentHomeUI.OnClickBtnGarden");
+        Player.Wait(0.5f);
+    }
+
     static void Buy(int id, int ace = 0)
     {
         Player.Tap("HApartmentFurniture:Furniture" + id + "._btnFurnitureBuy");
@@ -67,9 +81,9 @@ public class ApartmentTests
     [Fact]
     public void SowingAPlantAndSpeedingItUpWithAVideo()
     {
-        using (new GameRun(online: true))
+        using (var run = new GameRun(online: true))
         {
-            Enter();
+            EnterGarden(run);
             Player.Tap("HApartmentPlant:Pot1._imgFlowerpot");
             Player.Tap("HSowPlantSeedItem:#1.gameObject");
             Player.Tap("HPopupSowPlant.OnClickBtnPlant");
@@ -88,9 +102,9 @@ public class ApartmentTests
     [Fact]
     public void BuyingSowingAndUprootingAFlower()
     {
-        using (new GameRun())
+        using (var run = new GameRun())
         {
-            Enter();
+            EnterGarden(run);
             Player.Tap("HApartmentHomeUI.OnClickBtnSeedShop");
             Player.Tap("HFlowerPlantShopItem:#0.OnClickBtnBuy");
             Assert.Equal(1, Singleton<HFlowerPlantManager>.Instance.GetSeedState(1).count);
@@ -147,9 +161,9 @@ public class ApartmentTests
     [Fact]
     public void APlantPaysWhenGrownAndThenEveryHeartDuration()
     {
-        using (new GameRun())
+        using (var run = new GameRun())
         {
-            Enter();
+            EnterGarden(run);
             Player.Tap("HApartmentPlant:Pot2._imgFlowerpot");
             Player.Tap("HPopupSowPlant.OnClickBtnPlant");
             var hearts = Apartment.heart;

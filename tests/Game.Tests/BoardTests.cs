@@ -148,9 +148,7 @@ public class BoardTests
             Player.Press("CatStand_Default_1/CatSit", "CatStand_Default_3/CatSit"); Player.Wait(1f);
             Assert.Equal(3, PlayerPrefsManager.MaxLevel);
             Assert.Contains("TextName: Calico", Player.Show("PopupNewCat"));
-            // The crit score: the first press only hides the hand, the second plays a video.
-            Player.Tap("PopupNewCat.btnCritScore");
-            Assert.False(PopupNewCat.Instance.objHand.activeSelf);
+            // The crit score: the tutorial's close ended the hand guide, so the press plays a video.
             Player.Tap("PopupNewCat.btnCritScore"); Player.Wait(1f);
             Assert.False(PopupNewCat.Instance.IsShow);
             Assert.Contains("积分", Player.Show("UICritScore"));

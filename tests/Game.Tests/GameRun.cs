@@ -37,7 +37,7 @@ public sealed class GameRun : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("GAME_SERVER", _server?.BaseUrl);
         PlayerLoop.Reset();
-        // A new process starts with empty statics: singletons gone, static tables and lists empty.
+        // A new process starts with empty statics: singletons gone, static tables, lists and events empty.
         foreach (var t in typeof(HTabel<>).Assembly.GetTypes())
         {
             for (var b = t.BaseType; b != null; b = b.BaseType)
@@ -50,9 +50,9 @@ public sealed class GameRun : IDisposable
                 var v = f.GetValue(null);
                 if (v is System.Collections.IDictionary d) d.Clear();
                 else if (v is System.Collections.IList l && !l.IsFixedSize) l.Clear();
-                else if (!f.IsInitOnly && !t.Name.StartsWith("<") && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
+                else if (!f.IsInitOnly && !t.Name.StartsWith("<") && (f.FieldType.IsValueType || f.FieldType == typeof(string) || typeof(Delegate).IsAssignableFrom(f.FieldType)))
                 {
-                    // Plain values (flags, counters) go back to what they held when first seen; paths built
+                    // Plain values (flags, counters) and events go back to what they held when first seen; paths built
                     // from an earlier run's data folder point at this one.
                     if (_initial.TryGetValue(f, out var first)) f.SetValue(null, v = first);
                     else _initial[f] = v;

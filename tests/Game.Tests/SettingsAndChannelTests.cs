@@ -82,7 +82,13 @@ public class SettingsAndChannelTests
             Player.Tap("PopupRateUs.ButtonLater");
             Assert.False(PlayerPrefsManager.IsRateUs);
             Assert.False(((Popup)Player.Find("PopupRateUs")).IsShow);
-            Player.Tap("PopupRateUs.ShowRateUs");
+            // Two level-19 cats merged into cat 20 ask again.
+            PlayerPrefsManager.MaxLevel = 19;
+            PlayerPrefsManager.StandState = new List<PlayerPrefsManager.StandStateStruct> { new(2, 0, 19), new(2, 0, 19) };
+            run.Restart();
+            Player.Press(Board.Stands[0].name + "/CatSit", Board.Stands[1].name + "/CatSit");
+            Player.Wait(1f);
+            Player.Tap("PopupNewCat.ButtonClose");
             Player.Tap("PopupRateUs.ButtonSure");
             Assert.True(PlayerPrefsManager.IsRateUs);
 
@@ -91,8 +97,6 @@ public class SettingsAndChannelTests
             Application.quitting += onQuit;
             try
             {
-                Player.Tap("PopupQuitGame.ButtonNo");
-                Assert.False(quit);
                 Player.Tap("PopupManager.ShowPopupQuitGame");
                 Assert.False(quit);
                 Player.Wait(0.1f);

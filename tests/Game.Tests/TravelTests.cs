@@ -15,8 +15,6 @@ public class TravelTests
 
     static void CheckInCat1()
     {
-        Player.Tap("PopupStartGame._btnAgree");
-        Player.Wait(1f);
         Player.Tap("HCatSceneManager.GotoApartment");
         Player.Wait(0.1f);
         Player.Tap("HApartmentFurniture:Furniture1._btnFurnitureBuy");
@@ -73,6 +71,8 @@ public class TravelTests
     {
         using (new GameRun(online: true))
         {
+            Player.Tap("PopupStartGame._btnAgree");
+            Player.Wait(1f);
             CheckInCat1();
             Travel.states.completeStories.Add(101);
             Travel.TrggerTravel(1, 1);

@@ -120,6 +120,17 @@ namespace UnityEngine
                 return;
             }
             var json = ReadView(view);
+            // A popup's parts sit under its MainGroup, the group it shows and hides, hidden until the code shows it.
+            var main = owner is Component ? MainGroupField(owner.GetType()) : null;
+            if (main != null && main.GetValue(owner) == null)
+            {
+                var root = ((Component)owner).gameObject;
+                // Part of a placeholder prefab, it answers for what it held as the prefab does.
+                var group = new GameObject("MainGroup") { _placeholder = root._placeholder };
+                group.transform.SetParent(root.transform, false);
+                group.SetActive(false);
+                main.SetValue(owner, group);
+            }
             if (json != null) ApplyView(owner, json, owner as Component);
             if (part != null) ApplyView(owner, part, owner as Component);
             // A reference a view sets to null stays empty, as "None" in the editor.
@@ -128,7 +139,20 @@ namespace UnityEngine
                 if (f.GetValue(owner) == null && !none.Contains(f.Name)) f.SetValue(owner, Default(f.FieldType, f.Name, owner, 0));
         }
 
-        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with" };
+        static FieldInfo MainGroupField(Type t)
+        {
+            var f = GameFields(t).FirstOrDefault(g => g.Name == "MainGroup");
+            return f != null && f.FieldType == typeof(GameObject) ? f : null;
+        }
+
+        /// <summary>Where a component's parts are created: under its MainGroup where it has one in the scene, else under its own object.</summary>
+        static Transform PartRoot(Component owner)
+        {
+            var main = owner.GetType().Assembly == Engine ? null : MainGroupField(owner.GetType())?.GetValue(owner) as GameObject;
+            return main != null && !main._isAsset ? main.transform : owner.transform;
+        }
+
+        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with", "in", "at" };
 
         static void ApplyView(object target, JObject json, Component tree)
         {
@@ -146,14 +170,22 @@ namespace UnityEngine
         }
 
         // An object given in a view is a child of the owner's object carrying that component, as a scene or prefab holds its parts:
-        // "name" (else the field's name, with its index in a list, else the class's), "class", "active", "also"/"with" (more components), the rest its values.
+        // "name" (else the field's name, with its index in a list, else the class's), "class", "active", "also"/"with" (more components),
+        // "in" (the path of the object it sits in, under the owner's parts), the rest its values. "at" names instead the path of an
+        // object already there: the field is that object, or its component of the field's type (one object read as a button and its image).
         static object Child(JObject json, Type type, Component owner, string name)
         {
             var cls = (string)json["class"];
             var ct = cls != null ? ClassNamed(cls) : type;
+            if (json["at"] != null)
+            {
+                var at = PartRoot(owner).Find((string)json["at"]) ?? throw new InvalidOperationException("View path " + json["at"] + " not under " + owner.name);
+                return type == typeof(GameObject) ? at.gameObject : (object)(at.GetComponent(ct) ?? at.gameObject.AddComponent(ct));
+            }
             var go = new GameObject((string)json["name"] ?? name ?? ct.Name);
             if (json["active"]?.Type == JTokenType.Boolean && !(bool)json["active"]) go.SetActive(false);
-            if (owner != null) go.transform.SetParent(owner.transform, false);
+            var parent = owner == null ? null : json["in"] != null ? PartRoot(owner).Find((string)json["in"]) : PartRoot(owner);
+            if (owner != null) go.transform.SetParent(parent ?? throw new InvalidOperationException("View path " + json["in"] + " not under " + owner.name), false);
             else go._isAsset = go._placeholder = true;
             foreach (var more in (json["also"] ?? json["with"] ?? new JArray())) go.AddComponent(ClassNamed((string)more));
             if (ct == typeof(GameObject)) return go;
@@ -208,7 +240,7 @@ namespace UnityEngine
                     if (live != null && !(owner is Component oc && oc.gameObject._isAsset)) return live;
                 }
                 var child = new GameObject(name);
-                var parent = (owner as Component)?.transform;
+                var parent = owner is Component oc2 ? PartRoot(oc2) : null;
                 if (parent != null) child.transform.SetParent(parent, false);
                 else child._isAsset = child._placeholder = true;
                 return child.AddComponent(type);
