@@ -75,8 +75,9 @@ public class BusinessTests
 
             Tap("HBusinessPlantHomeUI._btnBook");
             Assert.Contains("Stock: " + reaped, Player.Show("HPopupBPlantBook"));
-            Tap("HBPlantBookItem[1]._btnUnlock");
-            Assert.Contains("Not enough coins.", Player.Show("PopupFloatingTips"));
+            // The tulip waits for garden level 2: its unlock button is hidden with its price.
+            Assert.Contains("_txtLevelLocked: Needs garden Lv.2", Player.Show("HBPlantBookItem[1]"));
+            Assert.Throws<System.ArgumentException>(() => Tap("HBPlantBookItem[1]._btnUnlock"));
             Assert.Null(HBusinessPlantManager.Instance.GetPlantState(10002));
 
             run.Restart();

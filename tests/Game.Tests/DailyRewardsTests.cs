@@ -274,7 +274,9 @@ public class DailyRewardsTests
             Player.Wait(1f);
             Assert.Equal(before + 20000f, Money);
 
-            Player.Wait(151f);
+            // The bag drops every 150 seconds and is taken only while it is shown.
+            Assert.Throws<ArgumentException>(() => Player.Tap("UIRedBag.btnPlay"));
+            for (int i = 0; i < 200 && !UIRedBag.Instance.root.activeSelf; i++) Player.Wait(1f);
             Player.Tap("UIRedBag.btnPlay");
             Player.Wait(1f);
             var score = int.Parse(Player.Show("UIRedBagYu").Split('\n').First(l => l.Contains("lbGetScoreUp")).Split(": ")[1]);
