@@ -154,6 +154,10 @@ public class OnlineTests
             Assert.Contains("txtMyRank: 1", rank);
             Assert.Contains("txtMyCash: 500", rank);
             Assert.Contains("txtGuildRank: Not ranked", rank);
+            Tap("UIRank.btnTips");
+            var tips = Player.Show("UIRank");
+            Assert.Contains("tips/items0/BG/HeartValue: 500\nPopupRank(Clone)/MainGroup/tips/items0/BgRank/LbRank: 1\n", tips);
+            Assert.Contains("tips/items6/BG/HeartValue: 10\nPopupRank(Clone)/MainGroup/tips/items6/BgRank/LbRank: 101+", tips);
             Assert.Throws<ArgumentException>(() => Tap("UIRank.imgBox"));
 
             Player.Quit();
@@ -244,12 +248,14 @@ public class OnlineTests
             Player.Wait(0.5f);
             Assert.Contains("Name changed.", Tip());
             // Avatar 44 (one per cat sprite, from 1) is locked until a cat of level 44 is reached.
+            Tap("HUserProfileButton._btnProfile");
             Tap("HPopupUserProfile._btnModifyAvatar");
             Tap("HProfileSelectAvatarItem[43].OnClickItem");
             Tap("HPopupModifyAvatar._btnOK");
             Player.Wait(0.5f);
             Assert.Equal(1, Singleton<HUserProfileManager>.Instance.profile.avatar);
             PlayerPrefsManager.MaxLevel = 44;
+            Tap("HUserProfileButton._btnProfile");
             Tap("HPopupUserProfile._btnModifyAvatar");
             Tap("HProfileSelectAvatarItem[43].OnClickItem");
             Tap("HPopupModifyAvatar._btnOK");
@@ -303,6 +309,12 @@ public class OnlineTests
             Assert.Contains("txtMoney: 0", shown);
             Tap("UINetEarned.btnOpenTixianUI");
             Assert.Contains("余额不足0.3元", Tip());
+
+            // A new launch knows the points only from the server, asked for when the panel opens.
+            run.Restart();
+            Tap("MenuButton._btnConversion");
+            Player.Wait(0.5f);
+            Assert.Contains("txtScore: " + score, Player.Show("UINetEarned"));
         }
     }
 
@@ -397,6 +409,7 @@ public class OnlineTests
             run.Server.Stop();
             Environment.SetEnvironmentVariable("GAME_SERVER", run.Server.BaseUrl);
             Tap("HPopupModifyNickName._btnClose");
+            Tap("HUserProfileButton._btnProfile");
             Tap("HPopupUserProfile._btnModifyAvatar");
             Tap("HPopupModifyAvatar._btnOK");
             Player.Wait(0.5f);

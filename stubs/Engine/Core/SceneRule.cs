@@ -149,7 +149,7 @@ namespace UnityEngine
         static Transform PartRoot(Component owner)
         {
             var main = owner.GetType().Assembly == Engine ? null : MainGroupField(owner.GetType())?.GetValue(owner) as GameObject;
-            return main != null && !main._isAsset ? main.transform : owner.transform;
+            return main != null && main.transform.IsChildOf(owner.transform) ? main.transform : owner.transform;
         }
 
         static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with", "in", "at" };
@@ -188,7 +188,12 @@ namespace UnityEngine
             if (owner != null) go.transform.SetParent(parent ?? throw new InvalidOperationException("View path " + json["in"] + " not under " + owner.name), false);
             else go._isAsset = go._placeholder = true;
             foreach (var more in (json["also"] ?? json["with"] ?? new JArray())) go.AddComponent(ClassNamed((string)more));
-            if (ct == typeof(GameObject)) return go;
+            if (ct == typeof(GameObject) || typeof(Transform).IsAssignableFrom(ct))
+            {
+                // A plain object: the objects under it.
+                foreach (JObject inner in json["children"] ?? new JArray()) Child(inner, typeof(GameObject), go.transform, null);
+                return type == typeof(GameObject) ? go : (object)go.transform;
+            }
             _pendingJson = new JObject(json.Properties().Where(p => !ObjectKeys.Contains(p.Name)));
             var c = go.GetComponent(ct) ?? go.AddComponent(ct);
             _pendingJson = null;
