@@ -92,6 +92,8 @@ public class BoardTests
             Assert.Equal(new[] { 0, 0, 0, 0, 1, 1 }, Board.Levels);
             Player.Wait(1f);
             Assert.Contains("Drag a cat", Player.Show("PopupTutorial"));
+            // The new-cat popup is not up yet: its close skips nothing.
+            Assert.Throws<System.ArgumentException>(() => Player.Tap("PopupNewCat.ButtonClose"));
             Player.Press("CatStand_Default_5/CatSit", "CatStand_Default_6/CatSit"); Player.Wait(1f);
             Assert.Equal(new[] { 0, 0, 0, 0, 0, 2 }, Board.Levels);
             Assert.True(PopupNewCat.Instance.IsShow);

@@ -216,6 +216,9 @@ public class BusinessTests
             Assert.Contains("Locked", Player.Show("PopupFloatingTips"));
 
             Assert.Equal(200, Hearts);
+            // The first cat is bought already: its buy menu is hidden with the button.
+            Assert.Throws<System.ArgumentException>(() => Tap("CatBringUpSceneCatItem[0].btnBuyCat"));
+            Assert.Equal(200, Hearts);
             Tap("CatBringUpSceneCatItem[0].OnCatClick");
             for (int i = 0; i < 6; i++) Tap("CatBringUpSceneCatWorkMenu.btnBringUpByHeart");
             Assert.Contains("No tries left today.", Player.Show("PopupFloatingTips"));
@@ -230,7 +233,9 @@ public class BusinessTests
             Assert.Contains("_levelCatTxt: Mochi LV.2", Player.Show("PopupCatLevelUpgrade"));
         }
 
-        using (StartWith(false, () => { GrownCats(2, 4); PlayerPrefsExt.SetString("BusinessPlant", "{\"bedVideos\":[],\"beds\":[{\"bedId\":1001,\"level\":1}],\"plants\":[{\"id\":10001,\"level\":1}],\"isSowed\":true}"); }))
+        // Work places open at garden level 3.
+        const string level3 = "{\"plantExp\":160,\"plantLevel\":3,\"shopExp\":0,\"shopLevel\":1}";
+        using (StartWith(false, () => { GrownCats(2, 4); PlayerPrefsExt.SetString("Business", level3); PlayerPrefsExt.SetString("BusinessPlant", "{\"bedVideos\":[],\"beds\":[{\"bedId\":1001,\"level\":1}],\"plants\":[{\"id\":10001,\"level\":1}],\"isSowed\":true}"); }))
         {
             Tap("HCatSceneManager.GotoBusiness", "0");
             Tap("CatWorkPlace.OnClickAddCatBtn");
@@ -242,6 +247,14 @@ public class BusinessTests
             Tap("HBusinessBed[0]._OnClickBed");
             Tap("HBPlantSowItem[0]._btnPlant");
             Assert.Equal(hearts - 2, Hearts); // 3 hearts less 5%, in whole hearts
+            // Reaped once: the bed is empty after it.
+            int stock = HBusinessPlantManager.Instance.GetPlantState(10001).quantity;
+            TravelTests.Later(120);
+            Tap("HBusinessBed[0]._OnClickBed");
+            int reaped = HBusinessPlantManager.Instance.GetPlantState(10001).quantity - stock;
+            Assert.InRange(reaped, 1, 10);
+            Tap("HBusinessBed[0]._OnClickBed");
+            Assert.Equal(stock + reaped, HBusinessPlantManager.Instance.GetPlantState(10001).quantity);
         }
     }
 

@@ -30,6 +30,9 @@ public class OrnamentTests
             Assert.DoesNotContain(Ornaments.ornamentIds, Ornaments.IsOwned);
             Player.Tap("PopupOrnamentSlotBox._btnClose");
             Assert.Equal(2, new[] { 101, 102 }.Sum(id => Ornaments.GetOwnedOrnament(id)?.totalCount ?? 0));
+            // Closed, the box pays no more.
+            Assert.Throws<System.ArgumentException>(() => Player.Tap("PopupOrnamentSlotBox._btnClose"));
+            Assert.Equal(2, new[] { 101, 102 }.Sum(id => Ornaments.GetOwnedOrnament(id)?.totalCount ?? 0));
 
             Player.Wait(0.1f);
             run.Restart();

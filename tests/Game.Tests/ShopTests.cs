@@ -13,6 +13,9 @@ public class ShopTests
         using (var run = new GameRun(online: true))
         {
             Board.Tutorial();
+            // Below a level-5 cat the shop button is locked, and a closed shop's gift takes no tap.
+            Assert.Throws<ArgumentException>(() => Player.Tap("PageClick.ButtonShop"));
+            Assert.Throws<ArgumentException>(() => Player.Tap("PopupShop.ButtonGift"));
             Board.GrowTo(5);
             Player.Wait(60f);
             // A board full of boxes has no room for a bought cat: nothing is charged.
