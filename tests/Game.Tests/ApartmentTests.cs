@@ -12,8 +12,8 @@ public class ApartmentTests
         Player.Wait(0.5f);
     }
 
-    /// <summary>A saved game with the living room and garden furnished and both gardens open, started anew in the garden.</summary>
-    internal static void EnterGarden(GameRun run)
+    /// <summary>A saved game with the living room and garden furnished and both gardens open, started anew.</summary>
+    internal static void FurnishedGardens(GameRun run)
     {
         Player.Tap("PopupStartGame._btnAgree");
         foreach (var id in new[] { 1, 2, 3, 4, 100, 101, 102, 103, 104 }) Apartment.EquipFurniture(id, 0, 0);
@@ -21,6 +21,11 @@ public class ApartmentTests
         Apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.GardenExtend, false);
         Player.Wait(0.1f);
         run.Restart();
+    }
+
+    static void EnterGarden(GameRun run)
+    {
+        FurnishedGardens(run);
         Player.Tap("HCatSceneManager.GotoApartment");
         Player.Tap("HApartmentHomeUI.OnClickBtnGarden");
         Player.Wait(0.5f);

@@ -188,16 +188,10 @@ public class SpecialTutorialTests
     {
         using (var run = new GameRun())
         {
-            // A saved game with the living room and garden furnished and both gardens open.
-            Player.Tap("PopupStartGame._btnAgree");
             Tutorials.Complete(HSpecialTutorialType.Board);
             Tutorials.Complete(HSpecialTutorialType.Apartment);
+            ApartmentTests.FurnishedGardens(run);
             var apartment = Singleton<HApartmentManager>.Instance;
-            foreach (var id in new[] { 1, 2, 3, 4, 100, 101, 102, 103, 104 }) apartment.EquipFurniture(id, 0, 0);
-            apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.Garden, false);
-            apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.GardenExtend, false);
-            Player.Wait(0.1f);
-            run.Restart();
 
             Player.Tap("HCatSceneManager.GotoApartment");
             Step("HApartmentHomeUI.OnClickBtnGarden", "conPlants");
