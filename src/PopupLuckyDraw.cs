@@ -113,6 +113,8 @@ public class PopupLuckyDraw : Popup
         {
             PrironorAdController.GetInstance().CheckAndShowVideoAd(AD_BLOCKID_INDEX.Lottery, () =>
             {
+                // GetHeartLottery rolls the day's heart amounts only before DoLottery stamps the day.
+                Singleton<HAdShareStateManager>.Instance.GetHeartLottery();
                 Singleton<HAdShareStateManager>.Instance.DoLottery();
                 SingletonMono<GameSystem>.Instance.StartLuckyDrawVideoTime();
                 StartCoroutine(_Spin());

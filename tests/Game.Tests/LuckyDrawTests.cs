@@ -5,35 +5,41 @@ using Xunit;
 
 public class LuckyDrawTests
 {
+    static long Hearts { get { return Singleton<HApartmentManager>.Instance.heart; } }
+
     [Fact]
-    public void DialTurnsFreeOnceThenForAVideoWithItsClock()
+    public void DialOpensFromTheBoardAtALevel7CatAndEachVideoSpinPaysItsPrize()
     {
         using (var run = new GameRun(online: true))
         {
             Board.Tutorial();
-            // The board's dial button stays hidden until a level-7 cat; the apartment menu's lottery button opens it.
+            // The board's dial button stays hidden until a level-7 cat; a save at level 7 shows it.
             Assert.Throws<ArgumentException>(() => Player.Tap("PageClick.ButtonLuckyDraw"));
-            Player.Tap("PopupManager.ShowPopupLuckyDraw");
-            Assert.True(((Popup)Player.Find("PopupLuckyDraw")).IsShow);
+            PlayerPrefsManager.MaxLevel = 7;
+            run.Restart();
+            Player.Tap("PopupAlert.OnClickBtnNo"); Player.Wait(0.5f);
+            Player.Tap("PageClick.ButtonLuckyDraw");
             float money = GameInfo.Instance.Money;
             Player.Tap("PopupLuckyDraw._btnDial"); Player.Wait(2.5f);
-            // The first spin lands on coins; closing the double-reward popup pays them once.
+            // The first spin is free and lands on coins; closing the double-reward popup pays them once.
             Assert.True(PopupManager.Instance.IsHPopupShown("PopupDoubleReward"));
             Player.Tap("PopupDoubleReward.OnClickBtnClose");
             Assert.True(GameInfo.Instance.Money > money);
-            Assert.Equal(1, PlayerPrefsManager.LuckyDrawNumber);
 
-            // The next spin plays a video, then the dial waits five seconds.
-            Player.Tap("PopupLuckyDraw._btnDial"); Player.Wait(1f);
-            Assert.InRange(GameSystem.Instance.LuckyDrawVideoTime, 1, 5);
-            Player.Wait(2f);
-            Board.Dismiss();
-            Assert.Equal(2, PlayerPrefsManager.LuckyDrawNumber);
-            Assert.Throws<ArgumentException>(() => Player.Tap("PopupLuckyDraw._btnDial"));
-            Player.Wait(5f);
-            if (PopupManager.Instance.IsHPopupShown("PopupDoubleReward")) Player.Tap("PopupDoubleReward.OnClickBtnClose");
-            Player.Tap("PopupLuckyDraw._btnDial"); Player.Wait(3f);
-            Assert.Equal(3, PlayerPrefsManager.LuckyDrawNumber);
+            // Each later spin plays a video and then locks the dial for five seconds; spins go on until one pays hearts.
+            long hearts = Hearts;
+            while (Hearts == hearts)
+            {
+                Assert.InRange(PlayerPrefsManager.LuckyDrawNumber, 1, 19);
+                Player.Tap("PopupLuckyDraw._btnDial"); Player.Wait(2.5f);
+                Assert.Throws<ArgumentException>(() => Player.Tap("PopupLuckyDraw._btnDial"));
+                Board.Dismiss();
+                if (PopupManager.Instance.IsHPopupShown("PopupDoubleReward")) Player.Tap("PopupDoubleReward.OnClickBtnClose");
+                Player.Wait(3f);
+            }
+            var dial = Player.Show("PopupLuckyDraw");
+            Assert.Contains("_txtReward: " + (Hearts - hearts), dial);
+            Assert.Contains("_txtCount: " + (21 - PlayerPrefsManager.LuckyDrawNumber) + "/20", dial);
         }
     }
 }
