@@ -34,6 +34,15 @@ public class Title : MonoBehaviour
         Singleton<NetEarnedMgr>.Instance.AddScoreConfig();
         yield return new WaitUntil(() => isTimeSynced);
 
+        // With a player id the server copy is reconciled before the managers below load the save;
+        // without one there is nothing to sync.
+        bool isSynced = string.IsNullOrEmpty(PlayerPrefsManager.PlayerID);
+        if (!isSynced)
+        {
+            Singleton<PlayerPrefsExt>.Instance.LoadFromServer(isSuccess => isSynced = true);
+        }
+        yield return new WaitUntil(() => isSynced);
+
         // Each table from its cached CDN copy, else the built-in one; texts and config first.
         IEnumerator[] loads =
         {
@@ -68,15 +77,6 @@ public class Title : MonoBehaviour
         {
             yield return StartCoroutine(load);
         }
-
-        // With a player id the server copy is reconciled before play; without one there is
-        // nothing to sync.
-        bool isSynced = string.IsNullOrEmpty(PlayerPrefsManager.PlayerID);
-        if (!isSynced)
-        {
-            Singleton<PlayerPrefsExt>.Instance.LoadFromServer(isSuccess => isSynced = true);
-        }
-        yield return new WaitUntil(() => isSynced);
         Singleton<PlayerPrefsExt>.Instance.isDataLoaded = true;
 
         // A new player's tutorial route is fixed once from the config: 0 starts on the board, 1 in

@@ -359,6 +359,13 @@ public class OnlineTests
                 Assert.True(Singleton<HNoticeManager>.Instance.isTipEnable);
                 Singleton<HNoticeManager>.Instance.RecordTipVersion();
                 Assert.False(Singleton<HNoticeManager>.Instance.isTipEnable);
+
+                // A second device that holds only the account id: its first session plays the server's save.
+                Singleton<HApartmentManager>.Instance.IncreaseHeart(4710);
+                run.Restart();
+                var device = Newtonsoft.Json.JsonConvert.SerializeObject(new { strings = new { CatCondoData = "{\"_sks\":[\"PlayerID\"],\"_svs\":[\"" + PlayerPrefsManager.PlayerID + "\"]}" } });
+                using (new GameRun(server: server, before: dir => System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "PlayerPrefs.json"), device)))
+                    Assert.Contains("_txtHeart: 5010", Player.Show("HApartmentHomeUI"));
             }
         }
     }
