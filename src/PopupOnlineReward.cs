@@ -29,8 +29,9 @@ public class PopupOnlineReward : HPopup
         }
         PrironorAdController.GetInstance().CheckAndShowVideoAd(0, () => {
             int count = rewarditems.Count;
-            // These ids grant rewards: 0 adds money and 2 adds hearts, both by the given count. 1
-            // and 3 spawn one box each, whatever the count. Other ids grant nothing.
+            // The ids HDailyOnlineTaskManager.GetReward writes: 0 adds money and 1 adds hearts, both
+            // by the given count. 2 and 3 spawn one box each (type 3, type 1), whatever the count.
+            // Other ids grant nothing.
             for (int i = 0; i < count; i++)
             {
                 switch (rewarditems[i].id)
@@ -39,10 +40,10 @@ public class PopupOnlineReward : HPopup
                         SingletonMono<GameInfo>.Instance.Money += rewarditems[i].count;
                         break;
                     case 1:
-                        SpawnBox.Instance.CloneBox(new int[] { 3 });
+                        Singleton<HApartmentManager>.Instance.IncreaseHeart((long)rewarditems[i].count);
                         break;
                     case 2:
-                        Singleton<HApartmentManager>.Instance.IncreaseHeart((long)rewarditems[i].count);
+                        SpawnBox.Instance.CloneBox(new int[] { 3 });
                         break;
                     case 3:
                         SpawnBox.Instance.CloneBox(new int[] { 1 });

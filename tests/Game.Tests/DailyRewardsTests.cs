@@ -210,6 +210,32 @@ public class DailyRewardsTests
     }
 
     [Fact]
+    public void DoublingThe15MinuteTaskGivesItsBoxAgain()
+    {
+        using (var run = Start())
+        {
+            // Before the board tutorial ends no spawned box takes the stands.
+            PlayerPrefsManager.MaxLevel = 9;
+            Player.Wait(0.1f);
+            Player.Tap("MenuButton._btnDailySign");
+            Player.Wait(1f);
+            Player.Tap("PopupDailySign._btnDailyTaskGroup");
+            Player.Wait(1f);
+            Player.Tap("DailyOnlineTaskElement:Task1.beginTask");
+            Away(run, 901);
+            Func<int> boxes = () => Board.Stands.Count(s => Board.BoxOn(s)?.BoxType == 3);
+            long hearts = Singleton<HApartmentManager>.Instance.heart;
+            Player.Tap("DailyOnlineTaskElement:Task1.getReward");
+            Player.Wait(0.1f);
+            Assert.Equal(1, boxes());
+            Player.Tap("PopupOnlineReward.doubleBtn");
+            Player.Wait(1f);
+            Assert.Equal(2, boxes());
+            Assert.Equal(hearts, Singleton<HApartmentManager>.Instance.heart);
+        }
+    }
+
+    [Fact]
     public void DailyVideoAndShareAreWatchedThenClaimable()
     {
         using (var run = Start())
