@@ -444,7 +444,7 @@ public class Cat : MonoBehaviour
             // 20170804 add 内购礼包（金币双倍）
             SingletonMono<GameInfo>.Instance.Money += (float)(totalGet * (PlayerPrefsManager.DoubleMoneyTime > 0 ? 2 : 1)) * Singleton<HFloatingManager>.Instance.GetDurationCoinMultiply();
 
-            // The floating coin effect spawns only in Shake mode. It shows totalGet before the
+            // The floating coin effect spawns only on the board (Mode.Default). It shows totalGet before the
             // double and multiplier factors are applied.
             if (SingletonMono<HCatSceneManager>.Instance != null && SingletonMono<HCatSceneManager>.Instance.mode == HCatSceneManager.Mode.Default)
             {
