@@ -148,7 +148,7 @@ namespace UnityEngine
         /// <summary>Where a component's parts are created: under its MainGroup where it has one in the scene, else under its own object.</summary>
         static Transform PartRoot(Component owner)
         {
-            var main = owner.GetType().Assembly == Engine ? null : MainGroupField(owner.GetType())?.GetValue(owner) as GameObject;
+            var main = MainGroupField(owner.GetType())?.GetValue(owner) as GameObject;
             return main != null && main.transform.IsChildOf(owner.transform) ? main.transform : owner.transform;
         }
 
