@@ -99,12 +99,22 @@ public static class Player
                 var shown = obj is Component c && c.gameObject.activeInHierarchy
                     && !(obj.GetType().GetField("MainGroup", All) is FieldInfo main && main.GetValue(obj) is GameObject group && !group.activeInHierarchy);
                 if (obj is Component && !shown) throw new ArgumentException(target + " is not shown");
+                // A method the scene bound to buttons is reached through one of them that is shown.
+                var bound = Resources.FindObjectsOfTypeAll(typeof(Button)).Cast<Button>().Where(b => BindsTo(b, obj, part)).ToArray();
+                if (bound.Length > 0 && !bound.Any(b => b.gameObject.activeInHierarchy)) throw new ArgumentException(target + " is not shown");
                 return Call(obj, part, arg);
             }
             obj = Member(obj, part) ?? throw new ArgumentException("No " + string.Join(".", parts, 0, i + 1));
         }
         Touch(obj, target, arg);
         return null;
+    }
+
+    static bool BindsTo(Button button, object target, string method)
+    {
+        for (int i = 0; i < button.onClick.GetPersistentEventCount(); i++)
+            if (button.onClick.GetPersistentTarget(i) == (UnityEngine.Object)target && button.onClick.GetPersistentMethodName(i) == method) return true;
+        return false;
     }
 
     static object Member(object obj, string part)

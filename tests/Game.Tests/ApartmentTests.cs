@@ -110,7 +110,11 @@ public class ApartmentTests
         using (var run = new GameRun())
         {
             EnterGarden(run);
-            Player.Tap("HApartmentHomeUI.OnClickBtnSeedShop");
+            // The seed shop is in the back garden.
+            Assert.Throws<System.ArgumentException>(() => Player.Tap("HApartmentHomeUI.OnClickBtnSeedShop"));
+            Player.Tap("HApartmentHomeUI.OnClickBtnGardenExtend");
+            Player.Wait(0.5f);
+            Player.Tap("HApartmentHomeUI._btnSeedShop");
             Player.Tap("HFlowerPlantShopItem:#0.OnClickBtnBuy");
             Assert.Equal(1, Singleton<HFlowerPlantManager>.Instance.GetSeedState(1).count);
 

@@ -85,6 +85,8 @@ public class BoardTests
             Assert.Contains("Welcome", Player.Show("PopupTutorial"));
             Player.Tap("PopupTutorial.ButtonNext"); Player.Wait(1f);
             Assert.Contains("Tap the box", Player.Show("PopupTutorial"));
+            // The tutorial hides the board's upgrade and spawn buttons until its last step.
+            Assert.Throws<System.ArgumentException>(() => Player.Tap("PageClick.ButtonUpgrade"));
             Player.Tap("PopupTutorial.ImageClickStep2"); Player.Wait(1f);
             Player.Tap("PopupTutorial.ImageClickStep3"); Player.Wait(0.2f);
             // Dragging while the step's hint is still up moves nothing.
@@ -105,6 +107,9 @@ public class BoardTests
 
             Assert.True(HSpecialTutorialManager.Instance.IsComplete(HSpecialTutorialType.Board));
             Assert.False(((Popup)Player.Find("PopupTutorial")).IsShow);
+            Player.Tap("PageClick.ButtonUpgrade");
+            Assert.True(PopupManager.Instance.IsPopupShown("PopupUpgradeBoxScript"));
+            Player.Tap("PopupUpgradeBox.ButtonClose");
             Player.Wait(PlayerPrefsManager.SpawnTime);
             Assert.Single(Board.Stands, s => Board.BoxOn(s) != null);
 

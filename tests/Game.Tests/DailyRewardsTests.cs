@@ -245,12 +245,15 @@ public class DailyRewardsTests
             Assert.False(Player.Find("DirectHeartButton").gameObject.activeSelf);
             Player.Tap("MenuButton._btnDailyVideo");
             Player.Wait(1f);
-            var video = (HPopupDailyVideo)Player.Find("HPopupDailyVideo");
-            Assert.False(Go(video, "_btnReceive").activeSelf);
-            Player.Tap("HPopupDailyVideo.OnClickBtnWatch");
+            // Receive waits for the video.
+            Assert.Throws<ArgumentException>(() => Player.Tap("HPopupDailyVideo.OnClickBtnReceive"));
+            Player.Tap("HPopupDailyVideo._btnWatch");
             Player.Wait(1f);
             Assert.True(HAdShareStateManager.Instance.state.watchedDailyVideo);
-            Assert.True(Go(video, "_btnReceive").activeSelf);
+            Assert.Throws<ArgumentException>(() => Player.Tap("HPopupDailyVideo._btnWatch"));
+            var money = SingletonMono<GameInfo>.Instance.Money;
+            Player.Tap("HPopupDailyVideo._btnReceive");
+            Assert.True(SingletonMono<GameInfo>.Instance.Money > money);
 
             Assert.Throws<ArgumentException>(() => Player.Tap("MenuButton._btnDailyShare"));
             SingletonMono<PopupManager>.Instance.ShowHPopup("PopupDailyShare");

@@ -152,7 +152,8 @@ public class SettingsAndChannelTests
             Assert.False(SingletonMono<PopupManager>.Instance.IsHPopupShown("PopupAlertClose"));
             Player.Tap("PopupManager.ShowPopupOption");
             Player.Wait(0.5f);
-            Assert.True(Field<GameObject>(Player.Find("PopupOption"), "_btnVerifyID").activeSelf);
+            Player.Tap("PopupOption._btnVerifyID");
+            Assert.False(((Popup)Player.Find("PopupOption")).IsShow);
         }
     }
 
@@ -174,7 +175,7 @@ public class SettingsAndChannelTests
             PlayerPrefsManager.MaxLevel = 3;
             verify.CheckAndShowLogin();
             Assert.True(popups.IsHPopupShown("PopupAlertClose"));
-            Assert.False(Field<GameObject>(Player.Find("PopupAlert"), "_btnNo").activeSelf);
+            Assert.Throws<ArgumentException>(() => Player.Tap("PopupAlert.OnClickBtnNo"));
             Player.Tap("PopupAlert.OnClickBtnYes");
             Player.Wait(0.2f);
             Assert.False(string.IsNullOrEmpty(PlayerPrefsManager.PlayerID));
@@ -210,7 +211,7 @@ public class SettingsAndChannelTests
             Player.Wait(1.5f);
             Assert.True(popups.IsHPopupShown("PopupVerifyID"));
             var form = Player.Find("PopupVerifyID");
-            Assert.False(Field<GameObject>(form, "_ButtonXObj").activeSelf);
+            Assert.Throws<ArgumentException>(() => Player.Tap("PopupVerifyID.OnClickBtnClose"));
 
             Player.Tap("PopupVerifyID._txtCard", "110101199001011234");
             Player.Tap("PopupVerifyID.OnClickBtnSubmit");
@@ -232,9 +233,8 @@ public class SettingsAndChannelTests
             Player.Wait(1.5f);
             Assert.False(popups.IsHPopupShown("PopupVerifyID"));
             Player.Tap("HUnityCallbacks.onGameTimeLimitGoToVerifyID", "{\"DATA\":\"Verify\",\"ID\":\"2\"}");
-            Assert.True(Field<GameObject>(form, "_ButtonXObj").activeSelf);
             Assert.Equal("", Field<InputField>(form, "_txtName").text);
-            Player.Tap("PopupVerifyID.OnClickBtnClose");
+            Player.Tap("PopupVerifyID._ButtonXObj");
             Assert.False(popups.IsHPopupShown("PopupVerifyID"));
         }
     }
@@ -247,12 +247,11 @@ public class SettingsAndChannelTests
             Player.Tap("HUnityCallbacks.onGameTimeLimit", "{\"DATA\":\"You have played 90 minutes today.\",\"ID\":\"2\"}");
             Assert.Contains("_txtContent: You have played 90 minutes today.", Player.Show("PopupDialog"));
             Assert.Equal(0f, Time.timeScale);
-            Assert.True(Field<GameObject>(Player.Find("PopupDialog"), "_ButtonCloseObj").activeSelf);
-            Player.Tap("PopupDialog.OnClickBtnClose");
+            Player.Tap("PopupDialog._ButtonCloseObj");
             Assert.Equal(1f, Time.timeScale);
 
             Player.Tap("HUnityCallbacks.onGameTimeLimit", "{\"DATA\":\"Time is up.\",\"ID\":\"1\"}");
-            Assert.False(Field<GameObject>(Player.Find("PopupDialog"), "_ButtonCloseObj").activeSelf);
+            Assert.Throws<ArgumentException>(() => Player.Tap("PopupDialog._ButtonCloseObj"));
             bool quit = false;
             Action onQuit = () => quit = true;
             Application.quitting += onQuit;

@@ -152,7 +152,7 @@ namespace UnityEngine
             return main != null && main.transform.IsChildOf(owner.transform) ? main.transform : owner.transform;
         }
 
-        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with", "in", "at" };
+        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "class", "name", "active", "also", "with", "in", "at", "click", "of" };
 
         static void ApplyView(object target, JObject json, Component tree)
         {
@@ -173,10 +173,23 @@ namespace UnityEngine
         // "name" (else the field's name, with its index in a list, else the class's), "class", "active", "also"/"with" (more components),
         // "in" (the path of the object it sits in, under the owner's parts), the rest its values. "at" names instead the path of an
         // object already there: the field is that object, or its component of the field's type (one object read as a button and its image).
-        static object Child(JObject json, Type type, Component owner, string name)
+        // "click" names the method of the view's component that the scene bound to the object's button. "of" names another
+        // component's field ("Class.field") whose object this field shares.
+        static object Child(JObject json, Type type, Component owner, string name, Component binder = null)
         {
+            binder = binder ?? owner;
             var cls = (string)json["class"];
             var ct = cls != null ? ClassNamed(cls) : type;
+            if (json["of"] != null)
+            {
+                // One scene object that two components point at: the object another component's field holds, that component made
+                // as its own class first uses it where the scene has none yet.
+                var of = ((string)json["of"]).Split('.');
+                var holder = ClassNamed(of[0]);
+                var live = (Component)Resources.FindObjectsOfTypeAll(holder).FirstOrDefault() ?? new GameObject(holder.ToString()).AddComponent(holder);
+                var held = holder.GetField(of[1], Reflect.All).GetValue(live);
+                return type == typeof(GameObject) ? (held as Component)?.gameObject ?? held : (held as GameObject)?.GetComponent(type) ?? held;
+            }
             if (json["at"] != null)
             {
                 var at = PartRoot(owner).Find((string)json["at"]) ?? throw new InvalidOperationException("View path " + json["at"] + " not under " + owner.name);
@@ -188,10 +201,11 @@ namespace UnityEngine
             if (owner != null) go.transform.SetParent(parent ?? throw new InvalidOperationException("View path " + json["in"] + " not under " + owner.name), false);
             else go._isAsset = go._placeholder = true;
             foreach (var more in (json["also"] ?? json["with"] ?? new JArray())) go.AddComponent(ClassNamed((string)more));
+            if (json["click"] != null) (go.GetComponent<UI.Button>() ?? go.AddComponent<UI.Button>()).onClick.AddPersistent(binder, (string)json["click"]);
             if (ct == typeof(GameObject) || typeof(Transform).IsAssignableFrom(ct))
             {
                 // A plain object: the objects under it.
-                foreach (JObject inner in json["children"] ?? new JArray()) Child(inner, typeof(GameObject), go.transform, null);
+                foreach (JObject inner in json["children"] ?? new JArray()) Child(inner, typeof(GameObject), go.transform, null, binder);
                 return type == typeof(GameObject) ? go : (object)go.transform;
             }
             _pendingJson = new JObject(json.Properties().Where(p => !ObjectKeys.Contains(p.Name)));
@@ -314,6 +328,8 @@ namespace UnityEngine
                         var ft = f.FieldType;
                         if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft))
                             f.SetValue(dst, Copy(f.GetValue(src), map));
+                        else if (f.GetValue(src) is Events.UnityEventBase e && f.GetValue(dst) is Events.UnityEventBase de)
+                            de.CopyPersistent(e, o => (Object)Copy(o, map));
                     }
                     else if (IsSerialized(f)) f.SetValue(dst, Copy(f.GetValue(src), map));
                 }
