@@ -255,7 +255,7 @@ namespace UnityEngine
                 if (type.IsAbstract) return null;
                 if (type.Assembly != Engine)
                 {
-                    var live = PlayerLoop.Objects.Where(g => !g._destroyed && !g._isAsset).SelectMany(g => g._components).FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
+                    var live = Resources.FindObjectsOfTypeAll(type).FirstOrDefault();
                     if (live != null && !(owner is Component oc && oc.gameObject._isAsset)) return live;
                 }
                 var child = new GameObject(name);
