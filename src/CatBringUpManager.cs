@@ -248,6 +248,10 @@ public class CatBringUpManager : Singleton<CatBringUpManager>
             {
                var catLv = catLevelByCatID(catData.id);
                // catLv is null when the cat's current level has no row in the level table.
+               if (catLv == null)
+               {
+                   continue;
+               }
                if (catLv.gardenSkillType == skillType)
                {
                    value += catLv.gardenSkillParam;
@@ -540,7 +544,7 @@ public class CatBringUpManager : Singleton<CatBringUpManager>
             if (saveData.GrowUpPercent >= 100)
             {
                 var catLevel = catLevelByCatID(i);
-                allHeart += (seconds * catLevel.produceHeartCount) / 6.0f;
+                if (catLevel != null) allHeart += (seconds * catLevel.produceHeartCount) / 6.0f;
                 // Resets each grown cat's fondle timer to now, so offline time is not counted
                 // twice.
                 catData.fondleHeartTime = now;

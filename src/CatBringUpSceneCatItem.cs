@@ -316,7 +316,7 @@ public class CatBringUpSceneCatItem : MonoBehaviour
         if (nowTime - catBringUpData.fondleHeartTime >= 6)
         {
             CatBringLevelUpData catLevel = Singleton<CatBringUpManager>.Instance.catLevelByCatID(ID);
-            int productNum = catLevel.produceHeartCount;
+            int productNum = catLevel == null ? 0 : catLevel.produceHeartCount;
             if (productNum > 0)
             {
                 Singleton<HApartmentManager>.Instance.IncreaseHeart(productNum);
