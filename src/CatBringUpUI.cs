@@ -30,6 +30,15 @@ public class CatBringUpUI : MonoBehaviour
         UpdateContent();
     }
 
+    void OnDestroy()
+    {
+        PlayerPrefsManager.onMoneyUpdated -= UpdateContent;
+        PlayerPrefsManager.onUserDataUpdated -= UpdateContent;
+        Singleton<HApartmentManager>.Instance.onHeartUpdated -= UpdateContent;
+        SingletonMono<HCatSceneManager>.Instance.onModeChanged -= Instance_onModeChanged;
+        Singleton<HSpecialTutorialManager>.Instance.onTutorialStep -= Instance_onTutorialStep;
+    }
+
 	void _OnClickBtnIntroduct()
 	{
 		SingletonMono<MusicManager>.Instance.PlaySound(SoundName.Buttons);
