@@ -71,6 +71,12 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 		_UpdateBackground();
 	}
 
+	private void OnDestroy()
+	{
+		Singleton<HBGManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
+		Singleton<OrnamentManager>.Instance.onOrnametUpdated -= Instance_onOrnametUpdated;
+	}
+
 	private void Instance_onOrnametUpdated()
 	{
 		SingletonMono<CatObjectGroup>.Instance.CheckEarn();
