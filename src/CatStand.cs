@@ -257,7 +257,7 @@ public class CatStand : MonoBehaviour
 			}
 			if (_themeGroups[i].MaskSprite != null)
 			{
-				_themeGroups[i].MaskSprite.sortingOrder = StandSprite.sortingOrder + 1;
+				_themeGroups[i].MaskSprite.sortingOrder = Mathf.RoundToInt(CatStandTransform.localPosition.y * 100f) + 1;
 			}
 			if (_themeGroups[i].StandFrontSprite != null)
 			{
