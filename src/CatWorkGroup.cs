@@ -39,6 +39,12 @@ public class CatWorkGroup : MonoBehaviour
         _UpdateContent();
     }
 
+    private void OnDestroy()
+    {
+        Singleton<CatBringUpManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
+        Singleton<HBusinessManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
+    }
+
     /// <summary>
     /// Both managers raise this event; refreshes are skipped outside business mode.
     /// </summary>
