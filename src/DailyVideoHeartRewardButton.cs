@@ -22,10 +22,16 @@ public class DailyVideoHeartRewardButton : MonoBehaviour
 	private void Start()
 	{
 		this._btnWatch.onClick.AddListener(new UnityEngine.Events.UnityAction(this._OnClick));
-		// These handlers are added here and never removed.
+		// These handlers are added here and removed in OnDestroy.
 		Singleton<HApartmentManager>.Instance.onStateUpdated += this.Instance_onStateUpdated;
 		Singleton<HAdShareStateManager>.Instance.onAdShareStateUpdated += this.Instance_onAdShareStateUpdated;
 		this._UpdateContent();
+	}
+
+	private void OnDestroy()
+	{
+		Singleton<HApartmentManager>.Instance.onStateUpdated -= this.Instance_onStateUpdated;
+		Singleton<HAdShareStateManager>.Instance.onAdShareStateUpdated -= this.Instance_onAdShareStateUpdated;
 	}
 
 	private bool _IsEnable()
