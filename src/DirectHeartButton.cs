@@ -41,6 +41,12 @@ public class DirectHeartButton : MonoBehaviour
 		base.gameObject.SetActive(this._IsEnable());
 	}
 
+	private void OnDestroy()
+	{
+		Singleton<HApartmentManager>.Instance.onStateUpdated -= this.Instance_onStateUpdated;
+		Singleton<HAdShareStateManager>.Instance.onAdShareStateUpdated -= this.Instance_onAdShareStateUpdated;
+	}
+
 	private bool _IsEnable()
 	{
 		return Singleton<HApartmentManager>.Instance.furnituresState.Count < Singleton<HApartmentManager>.Instance.furnitures.Length && Singleton<HApartmentManager>.Instance.furnituresState.Exists((HFurnitureStateItem it) => it.catId > 0);
