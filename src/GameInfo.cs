@@ -156,6 +156,11 @@ public class GameInfo : SingletonMono<GameInfo> {
         StartCoroutine(_UpdateTextMoneyEarnColor());
     }
 
+    private void OnDestroy()
+    {
+        Singleton<HFloatingManager>.Instance.onFloatingDurationUpdated -= Instance_onFloatingDurationUpdated;
+    }
+
     private void Instance_onFloatingDurationUpdated()
     {
         // Each update starts another coroutine; any earlier one keeps running until its own time
