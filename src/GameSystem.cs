@@ -172,15 +172,15 @@ public class GameSystem : SingletonMono<GameSystem>
 
         Application.targetFrameRate = 60;
 
-        // Recovery runs before MathBackEarn, so offline earnings read the double-money seconds
+        // MathBackEarn runs before recovery, so offline earnings read the double-money seconds
         // still stored in prefs, not the value just reduced.
+        MathBackEarn();
         CheckRecoverDoubleMoney();
         CheckRecoverAutoCombine();
         CheckRecoverVideoGiftTime();
         CheckRecoverFreeGiftTime();
         CheckUpgradeSpawnTime();
         CheckRecoverLuckyDrawVideoTime();
-        MathBackEarn();
         CheckPumkin();
         SingletonMono<MusicManager>.Instance.PlayBGM(BGMName.Stage1, true);
         // Marks that saved values have been written at least once.
@@ -579,9 +579,9 @@ public class GameSystem : SingletonMono<GameSystem>
         }
 
         int TimeSpanSecondTotal = (int)new TimeSpan(Singleton<UnbiasedTime>.Instance.Now().Ticks - PlayerPrefsManager.LeaveTime.Ticks).TotalSeconds;
-        // Unlike the other timers, this one is not clamped here; the running countdown sets it to
-        // 0 at its next tick.
+        // Subtracts the time away, then clamps negatives to 0 like the other timers.
         FreeGiftTime -= TimeSpanSecondTotal;
+        if (FreeGiftTime <= 0) FreeGiftTime = 0;
     }
 
     private void CheckRecoverFreeGiftTime()
