@@ -110,11 +110,11 @@ public class GuildManager : Singleton<GuildManager> {
 		_addCommonProperty (upCmd);
 		
 		// The response data is stored before the code is checked, so a code of 108 still replaces
-		// the cached info with whatever the server sent.
+		// the cached info with whatever the server sent, or with a fresh empty info when it sent none.
 		Singleton<HClientManager>.Instance.Send<MyGuildInfo> ("/app/Guild/My", upCmd, (isSuccess, down) => {
 			if(isSuccess)
 			{
-				_myGuildInfo = down.data;
+				_myGuildInfo = down.data ?? new MyGuildInfo () { guild_id = (down.code == 108) ? 0 : int.MinValue };
 				Idsky.Debug.LogError("_myGuildInfo, id:" + _myGuildInfo.guild_id + "   name: " + _myGuildInfo.guild_name);
 				if(down.code == 0)
 				{
@@ -133,7 +133,7 @@ public class GuildManager : Singleton<GuildManager> {
 					
 					isExistNewMessage = false;
 					
-					// Goes through the property, which is the freshly assigned response data, not
+					// Goes through the property, which is the freshly assigned info, not
 					// the object created in the constructor.
 					MyGuildInfo.MyGuildInfoTip = down.msg;
 					
