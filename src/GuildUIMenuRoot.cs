@@ -24,6 +24,13 @@ public class GuildUIMenuRoot : MonoBehaviour
 		PlayerPrefsManager.onUserDataUpdated += PlayerPrefsManager_onUserDataUpdated;
 	}
 
+	void OnDestroy()
+	{
+		Singleton<GuildManager>.Instance.onNewMessageEvent -= Instance_onNewMessageEvent;
+		Singleton<GuildManager>.Instance.eventOnMyGuildInfoResponse -= Instance_eventOnMyGuildInfoResponse;
+		PlayerPrefsManager.onUserDataUpdated -= PlayerPrefsManager_onUserDataUpdated;
+	}
+
 	private void Instance_onNewMessageEvent()
 	{
 		_refreshAuditData();
