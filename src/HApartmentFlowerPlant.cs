@@ -51,10 +51,16 @@ public class HApartmentFlowerPlant : MonoBehaviour
         _btnPlant = _imgPlant.GetComponent<HButton>();
         _btnPlant.onClick += _btnPlant_onClick;
 
-        // Subscribed in Awake and never removed here, so the singleton keeps a reference to this
-        // component after it is destroyed.
+        // Subscribed in Awake and removed in OnDestroy, so the singleton does not keep a reference
+        // to this component after it is destroyed.
         Singleton<HFlowerPlantManager>.Instance.onStateUpdated += Instance_onStateUpdated;
         Singleton<HSpecialTutorialManager>.Instance.onTutorialStep += Instance_onTutorialStep;
+    }
+
+    private void OnDestroy()
+    {
+        Singleton<HFlowerPlantManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
+        Singleton<HSpecialTutorialManager>.Instance.onTutorialStep -= Instance_onTutorialStep;
     }
 
     private void Instance_onTutorialStep(HSpecialTutorialStep arg1, object arg2)
