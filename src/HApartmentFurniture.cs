@@ -76,12 +76,14 @@ public class HApartmentFurniture : MonoBehaviour, IPointerDownHandler, IPointerU
 	}
 
 	/// <summary>
-	/// Only onFurnitureStateChanged is unsubscribed; the onModeChanged and onHeartUpdated handlers
-	/// stay registered after this object is destroyed.
+	/// The onFurnitureStateChanged, onModeChanged and onHeartUpdated handlers are unsubscribed
+	/// when this object is destroyed.
 	/// </summary>
 	private void OnDestroy()
     {
         Singleton<HApartmentManager>.Instance.onFurnitureStateChanged -= Instance_onFurnitureStateChanged;
+        SingletonMono<HCatSceneManager>.Instance.onModeChanged -= Instance_onModeChanged;
+        Singleton<HApartmentManager>.Instance.onHeartUpdated -= Instance_onHeartUpdated;
     }
     private float _time;
     private Vector3 _posMouseDown;
@@ -218,8 +220,9 @@ public class HApartmentFurniture : MonoBehaviour, IPointerDownHandler, IPointerU
             component.material.SetFloat("_Brightness", 1.2f);
 
             // _sequence is shared by both images, so it only points to the one created last;
-            // _HideOutline kills that sequence once per call.
+            // each sequence also targets its material, which _HideOutline kills by target.
             _sequence = DOTween.Sequence();
+            _sequence.SetTarget(component.material);
             _sequence.Append(component.material.DOFloat(0.8f, "_Brightness", 1f).SetEase(Ease.InOutQuad));
             _sequence.Append(component.material.DOFloat(1.2f, "_Brightness", 1f).SetEase(Ease.InOutQuad));
             _sequence.SetLoops(-1);
@@ -234,6 +237,8 @@ public class HApartmentFurniture : MonoBehaviour, IPointerDownHandler, IPointerU
         if (outline != null)
         {
             Object.Destroy(outline);
+            DOTween.Kill(component.material);
+            Object.Destroy(component.material);
         }
         
         // Clearing the material puts the image back on the default UI material, which also ends
