@@ -35,9 +35,14 @@ public class HApartmentPlant : MonoBehaviour
     {
         _RegisterOnClickEvent(_imgPlant, _OnClickPlant);
         _RegisterOnClickEvent(_imgFlowerpot, _OnClickFlowerpot);
-        // Subscribed and never removed, so updates continue to reach this object for as long as
-        // the manager keeps the handler.
+        // Subscribed here and removed in OnDestroy, so updates reach this object only while it
+        // exists.
         Singleton<HPlantManager>.Instance.onStateUpdated += Instance_onStateUpdated;
+    }
+
+    void OnDestroy()
+    {
+        Singleton<HPlantManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
     }
 
     private void Instance_onStateUpdated()
