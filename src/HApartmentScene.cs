@@ -44,6 +44,11 @@ public class HApartmentScene : MonoBehaviour {
 		_nextBubbleDuration = UnityEngine.Random.Range(10f, 15f) + 7f;
 	}
 
+	private void OnDestroy() {
+		Singleton<HApartmentManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
+		SingletonMono<HCatSceneManager>.Instance.onModeChanged -= Instance_onModeChanged;
+	}
+
 	private int _SortFurniture(HApartmentFurniture x, HApartmentFurniture y) {
 		var p1 = Singleton<HApartmentManager>.Instance.GetFurnitureData(x.id).position;
 		var p2 = Singleton<HApartmentManager>.Instance.GetFurnitureData(y.id).position;
@@ -149,7 +154,7 @@ public class HApartmentScene : MonoBehaviour {
 			var furnitures = Singleton<HApartmentManager>.Instance.furnituresState;
 			// A furniture id divided by 100 gives its room type. For example, id 203 belongs to
 			// room 2. The travelling cat is excluded.
-			furnitures = furnitures.FindAll(it=>(it.id / 100 == sceneHeader && it.catId > 0 && it.catId != Singleton<HTravelManager>.Instance.states.catId));
+			furnitures = furnitures.FindAll(it=>(it.id / 100 == sceneHeader && it.catId > 0 && it.catId != Singleton<HTravelManager>.Instance.states.catId && _cats.ContainsKey(it.id)));
 			if (furnitures.Count > 0) {
 				var rndIndex = UnityEngine.Random.Range(0, furnitures.Count);
 				_cats[furnitures[rndIndex].id].ShowBubble();
