@@ -273,9 +273,8 @@ public class HBusinessBed : MonoBehaviour
         if (bedState != null && bedState.plantId > 0)
         {
             int step = HBusinessPlantManager.Instance.GetBedPlantStep(bedState);
-            // The growth sprite uses bedState.level while the plant data below uses
-            // bedState.plantLevel.
-            _imgPlant.sprite = HBusinessPlantManager.Instance.GetPlantPhoto(bedState.plantId, bedState.level, step);
+            // The growth sprite and the plant data below both use bedState.plantLevel.
+            _imgPlant.sprite = HBusinessPlantManager.Instance.GetPlantPhoto(bedState.plantId, bedState.plantLevel, step);
             _imgPlant.SetNativeSize();
 
             var data = HBusinessPlantManager.Instance.GetPlantData(bedState.plantId, bedState.plantLevel);
