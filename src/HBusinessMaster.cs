@@ -107,12 +107,15 @@ public class HBusinessMaster: MonoBehaviour
 				case HCatSceneManager.BusinessSceneType.Shop:
                     if (Singleton<HSpecialTutorialManager>.Instance.IsComplete(HSpecialTutorialType.BShop)) {
                         _skeleton.gameObject.SetActive(true);
+                        _btnAdd.transform.DOKill();
                         _btnAdd.gameObject.SetActive(false);
                     } else {
                         _skeleton.gameObject.SetActive(false);
                         _btnAdd.gameObject.SetActive(true);
                         // The pulse loops forever (-1 loops, yoyo between scale 1 and 1.5 over one
                         // second each way).
+                        _btnAdd.transform.DOKill();
+                        _btnAdd.transform.localScale = Vector3.one;
                         _btnAdd.transform.DOScale(Vector3.one * 1.5f, 1f).SetEase(Ease.InOutSine)
                                 .SetLoops(-1, LoopType.Yoyo);
 

@@ -236,6 +236,7 @@ namespace DG.Tweening
             });
         }
 
+        public static void DOKill(this Component target) { DOTween.Kill(target); }
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) { return V(t, () => t.localScale, v => t.localScale = v, endValue, duration); }
         public static Tweener DOScale(this Transform t, float endValue, float duration) { return t.DOScale(new Vector3(endValue, endValue, endValue), duration); }
         public static Tweener DOScaleX(this Transform t, float endValue, float duration)
