@@ -39,8 +39,8 @@ public class HBusinessPlantHomeUI : MonoBehaviour
 
 	void Start()
 	{
-		// Subscriptions are never removed here, so the managers keep this object referenced after
-		// it is destroyed.
+		// Subscriptions are removed in OnDestroy, so the managers do not keep this object referenced
+		// after it is destroyed.
 		Singleton<HBusinessManager>.Instance.onStateUpdated += Instance_onStateUpdated;
 		Singleton<HApartmentManager>.Instance.onHeartUpdated += Instance_onHeartUpdated;
 		PlayerPrefsManager.onMoneyUpdated += PlayerPrefsManager_onMoneyUpdated;
@@ -51,6 +51,14 @@ public class HBusinessPlantHomeUI : MonoBehaviour
 		_btnAccMatureAll.onClick.AddListener(_OnClickBtnAccMature);
 		// Initial fill, since the update events only fire on later changes.
 		_UpdateTopBar();
+	}
+
+	void OnDestroy()
+	{
+		Singleton<HBusinessManager>.Instance.onStateUpdated -= Instance_onStateUpdated;
+		Singleton<HApartmentManager>.Instance.onHeartUpdated -= Instance_onHeartUpdated;
+		PlayerPrefsManager.onMoneyUpdated -= PlayerPrefsManager_onMoneyUpdated;
+		Singleton<HAdShareStateManager>.Instance.onAdShareStateUpdated -= Instance_onAdShareStateUpdated;
 	}
 
 	void Instance_onAdShareStateUpdated()
