@@ -158,6 +158,9 @@ public class HBusinessShopScene : HBusinessScene
         shopGuestsInQueue.Add(getShopGuest);
     }
 
+    Coroutine _upperShelfTutorialRoutine;
+    EventSystem _blockedEventSystem;
+
     Dictionary<int, Queue<ShopGuest>> guestPool = new Dictionary<int, Queue<ShopGuest>>();
     List<ShopGuest> shopGuestsInQueue = new List<ShopGuest>();
 
@@ -247,9 +250,9 @@ public class HBusinessShopScene : HBusinessScene
         }
         _master.UpdateContent();
 
-        if (Singleton<HSpecialTutorialManager>.Instance.IsRunning(HSpecialTutorialStep.BShopUpperShelf))
+        if (Singleton<HSpecialTutorialManager>.Instance.IsRunning(HSpecialTutorialStep.BShopUpperShelf) && _upperShelfTutorialRoutine == null)
         {
-            StartCoroutine(_DelayShowUpperShelfTutorial());
+            _upperShelfTutorialRoutine = StartCoroutine(_DelayShowUpperShelfTutorial());
         }
     }
 
@@ -260,10 +263,23 @@ public class HBusinessShopScene : HBusinessScene
     private IEnumerator _DelayShowUpperShelfTutorial()
     {
         EventSystem es = EventSystem.current;
+        _blockedEventSystem = es;
         es.enabled = false;
         yield return new WaitForSeconds(2f);
         es.enabled = true;
+        _blockedEventSystem = null;
+        _upperShelfTutorialRoutine = null;
         PopupSpecialTutorial.Instance.ShowHand(_furnitures[0].gameObject, new Vector3(60, -40, 0f), "tutorial_bshop_uppershelf", Vector3.up * 400);
+    }
+
+    private void OnDisable()
+    {
+        if (_blockedEventSystem != null)
+        {
+            _blockedEventSystem.enabled = true;
+        }
+        _blockedEventSystem = null;
+        _upperShelfTutorialRoutine = null;
     }
 
     protected override void _OnSecond()
