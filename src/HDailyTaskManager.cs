@@ -227,8 +227,8 @@ public class HDailyTaskManager : Singleton<HDailyTaskManager>
         state.level = level;
         state.conditionValue = 0;
         // The reward is fixed when the tier starts: the table reward times the earn rate,
-        // truncated to int, so later earn changes do not affect it.
-        state.reward = (int)(data.reward * multiply);
+        // capped at int.MaxValue and truncated to int, so later earn changes do not affect it.
+        state.reward = (int)Math.Min((double)data.reward * multiply, int.MaxValue);
         state.isComplete = false;
 
         if (type == Type.UnlockAdvanceCat)
