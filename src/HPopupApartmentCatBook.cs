@@ -65,6 +65,7 @@ public class HPopupApartmentCatBook : HPopup
         {
             _furnitureIndex = 0;
         }
+        _pageIndex = 0;
         _UpdateContent();
         if (Singleton<HSpecialTutorialManager>.Instance.IsRunning(HSpecialTutorialStep.Apartment_Book))
         {
