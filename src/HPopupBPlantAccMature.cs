@@ -184,7 +184,7 @@ public class HPopupBPlantAccMature : HPopup
 		}
 
 		var step = Singleton<HBusinessPlantManager>.Instance.GetBedPlantStep(bedState);
-		_imgIcon.sprite = Singleton<HBusinessPlantManager>.Instance.GetPlantPhoto(bedState.plantId, bedState.level, step);
+		_imgIcon.sprite = Singleton<HBusinessPlantManager>.Instance.GetPlantPhoto(bedState.plantId, bedState.plantLevel, step);
 		_imgIcon.SetNativeSize();
 
 		// The flag makes the particle effect play once per opening, not every second after
