@@ -336,10 +336,14 @@ public class HPopupTravel : HPopup
         _imgAvatar.sprite = SingletonMono<AllCatSprite>.Instance.GetCatSprite(catId);
 
         List<int> ornaments = Singleton<OrnamentManager>.Instance.GetCatOrnament(catId);
+        for (int i = 0; i < _imgAvatarOrnaments.Length; ++i)
+        {
+            _imgAvatarOrnaments[i].enabled = false;
+        }
         if (ornaments != null)
         {
             // Fills only as many slots as both the ornament list and the image array allow; other
-            // slots are not touched here.
+            // slots stay hidden.
             for (int i = 0; i < Mathf.Min(ornaments.Count, _imgAvatarOrnaments.Length); ++i)
             {
                 OrnamentData temp = Singleton<OrnamentManager>.Instance.GetOrnament(ornaments[i]);
