@@ -38,10 +38,14 @@ public class HTravelSelectCatItem : MonoBehaviour
         _imgCatIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetCatSprite(_catId);
 
         List<int> ornamentIds = Singleton<OrnamentManager>.Instance.GetCatOrnament(catId);
+        for (int i = 0; i < _imgCatOrnaments.Length; i++)
+        {
+            _imgCatOrnaments[i].enabled = false;
+        }
         if (ornamentIds != null)
         {
             // Only as many ornaments as there are image slots are drawn. Slots beyond the owned
-            // count keep their previous state when items are reused.
+            // count stay hidden when items are reused.
             for (int i = 0; i < Mathf.Min(ornamentIds.Count, _imgCatOrnaments.Length); i++)
             {
                 OrnamentData ornaData = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentIds[i]);
