@@ -21,13 +21,20 @@ public class HUserProfileButton : MonoBehaviour
     void Start()
     {
         _btnProfile.onClick.AddListener(_OnClickBtnProfile);
-		// These handlers are added in Start and never removed here, so the events keep a reference
-		// to this component.
+		// These handlers are added in Start and removed in OnDestroy, so the events do not keep a
+		// reference to this component.
 		PlayerPrefsManager.onUserDataUpdated += _UpdateContent;
         Singleton<HUserProfileManager>.Instance.onProfileUpdated += _UpdateContent;
         Singleton<HAchievementManager>.Instance.onStateUpdated += _UpdateContent;
 		// Called once directly because the events only fire on later changes.
 		_UpdateContent();
+    }
+
+    void OnDestroy()
+    {
+        PlayerPrefsManager.onUserDataUpdated -= _UpdateContent;
+        Singleton<HUserProfileManager>.Instance.onProfileUpdated -= _UpdateContent;
+        Singleton<HAchievementManager>.Instance.onStateUpdated -= _UpdateContent;
     }
 
 	private void _OnClickBtnProfile()
