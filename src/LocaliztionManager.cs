@@ -23,9 +23,9 @@ public class LocaliztionManager : Singleton<LocaliztionManager> {
             {
                 
                 foreach(var textData in data.LocaliztionData){
-                    // Entries are appended to the static table; a second load, or a fallback after
-                    // CheckLoad already filled it, throws on a duplicate ID.
-                    LocalizationTable.Add(textData.ID, textData);
+                    // Entries are written into the static table; a second load, or a load after
+                    // CheckLoad already filled it, replaces rows with the same ID.
+                    LocalizationTable[textData.ID] = textData;
                 }
 
             } else {
@@ -46,7 +46,7 @@ public class LocaliztionManager : Singleton<LocaliztionManager> {
         if (ta != null) {
             var localizationList = JsonUtility.FromJson<AllLocaliztion>(ta.text);
             foreach(var textData in localizationList.LocaliztionData){
-                LocalizationTable.Add(textData.ID, textData);
+                LocalizationTable[textData.ID] = textData;
             }
         }
     }
