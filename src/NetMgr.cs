@@ -147,9 +147,16 @@ public class HCallbackHelper
         {
             if (t > _timeoutCallbacks[i].timeoutTime)
             {
-                if (_dynamicCallbacks.ContainsKey(_timeoutCallbacks[i].id))
+                var timeoutId = _timeoutCallbacks[i].id;
+
+                // The timeout entry is dropped even if the callback was already answered and
+                // removed.
+                _timeoutCallbacks.RemoveAt(i);
+
+                if (_dynamicCallbacks.ContainsKey(timeoutId))
                 {
-                    var callback = _dynamicCallbacks[_timeoutCallbacks[i].id];
+                    var callback = _dynamicCallbacks[timeoutId];
+                    _dynamicCallbacks.Remove(timeoutId);
                     if (callback != null)
                     {
                         var data = new JsonData();
@@ -157,13 +164,7 @@ public class HCallbackHelper
                         data["REASON"] = "Timeout";
                         callback.Call(data);
                     }
-
-                    _dynamicCallbacks.Remove(_timeoutCallbacks[i].id);
                 }
-
-                // The timeout entry is dropped even if the callback was already answered and
-                // removed.
-                _timeoutCallbacks.RemoveAt(i);
             }
         }
     }
