@@ -94,14 +94,23 @@ public class PageClick : SingletonMono<PageClick>
         ChangeShopState(PlayerPrefsManager.MaxLevel >= 6);
         _UpdateContent();
 
-        // These subscriptions are never removed in this class, so each source keeps a reference to
-        // this object after it is destroyed.
+        // These subscriptions are removed in OnDestroy, so no source keeps a reference to this
+        // object after it is destroyed.
         PlayerPrefsManager.onUserDataUpdated += PlayerPrefsManager_onUserDataUpdated;
         HBGManager.Instance.onStateUpdated += Instance_onStateUpdated;
         HSwitchManager.Instance.onSwitchUpdated += Instance_onSwitchUpdated;
         HCatSceneManager.Instance.onModeChanged += Instance_onModeChanged;
         HAchievementManager.Instance.onStateUpdated += Instance_onStateUpdated;
         SetHandStateAuto(false);
+    }
+
+    private void OnDestroy()
+    {
+        PlayerPrefsManager.onUserDataUpdated -= PlayerPrefsManager_onUserDataUpdated;
+        HBGManager.Instance.onStateUpdated -= Instance_onStateUpdated;
+        HSwitchManager.Instance.onSwitchUpdated -= Instance_onSwitchUpdated;
+        HCatSceneManager.Instance.onModeChanged -= Instance_onModeChanged;
+        HAchievementManager.Instance.onStateUpdated -= Instance_onStateUpdated;
     }
 
     /// <summary>
