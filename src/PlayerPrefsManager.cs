@@ -276,10 +276,11 @@ public class PlayerPrefsManager
             // against it starts at zero.
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
             
-            // The value is stored with DateTime.ToString() and read back with DateTime.Parse, so
-            // the stored text must stay in a form Parse accepts.
-            return DateTime.Parse(PlayerPrefsExt.GetString("LeaveTime",
-                Singleton<UnbiasedTime>.Instance.Now().ToString()));
+            // The value is stored with DateTime.ToString() and read back with DateTime.TryParse;
+            // text that does not parse in the current culture falls back to the current time.
+            DateTime leaveTime;
+            return DateTime.TryParse(PlayerPrefsExt.GetString("LeaveTime",
+                Singleton<UnbiasedTime>.Instance.Now().ToString()), out leaveTime) ? leaveTime : Singleton<UnbiasedTime>.Instance.Now();
         }
         set
         {
@@ -295,8 +296,9 @@ public class PlayerPrefsManager
         get
         {
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
-            return DateTime.Parse(PlayerPrefsExt.GetString("ShopVideoGiftDate",
-                Singleton<UnbiasedTime>.Instance.Now().ToString()));
+            DateTime shopVideoGiftDate;
+            return DateTime.TryParse(PlayerPrefsExt.GetString("ShopVideoGiftDate",
+                Singleton<UnbiasedTime>.Instance.Now().ToString()), out shopVideoGiftDate) ? shopVideoGiftDate : Singleton<UnbiasedTime>.Instance.Now();
         }
         set
         {
@@ -460,8 +462,9 @@ public class PlayerPrefsManager
         get
         {
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
-            return DateTime.Parse(PlayerPrefsExt.GetString("LuckyDrawDate",
-                Singleton<UnbiasedTime>.Instance.Now().ToString()));
+            DateTime luckyDrawDate;
+            return DateTime.TryParse(PlayerPrefsExt.GetString("LuckyDrawDate",
+                Singleton<UnbiasedTime>.Instance.Now().ToString()), out luckyDrawDate) ? luckyDrawDate : Singleton<UnbiasedTime>.Instance.Now();
         }
         set
         {
@@ -725,8 +728,9 @@ public class PlayerPrefsManager
         {
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
             
-            return DateTime.Parse(PlayerPrefsExt.GetString("CloseTime", 
-                Singleton<UnbiasedTime>.Instance.Now().ToString()));
+            DateTime closeTime;
+            return DateTime.TryParse(PlayerPrefsExt.GetString("CloseTime", 
+                Singleton<UnbiasedTime>.Instance.Now().ToString()), out closeTime) ? closeTime : Singleton<UnbiasedTime>.Instance.Now();
         }
         set
         {
