@@ -52,16 +52,21 @@ public class PopGuildUIList : HPopup{
 	//搜索出的公会ID
 	private int searchGuildId;
 
+	private bool listenersAdded = false;
+
 	/// <summary>
 	/// Order matters: listeners are attached before the first page request so the scroll listener
 	/// exists when results arrive.
 	/// </summary>
 	public override void Show(object data){
 		curPageIndex = 0;
-		// AddListener adds and never replaces, so each Show adds another handler to every button
-		// and to the scroll event.
-		BtnClick();
-		AddListen ();
+		// AddListener adds and never replaces, so handlers are attached to every button and to the
+		// scroll event only on the first Show.
+		if (!listenersAdded) {
+			listenersAdded = true;
+			BtnClick();
+			AddListen ();
+		}
 		MoveInScreen();
 		UpdateContent();
 	}
