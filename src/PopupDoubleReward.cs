@@ -11,6 +11,7 @@ public class PopupDoubleReward : HPopup
 	public override void Show(object data)
 	{
 		MoveInScreen();
+		_isShareAction = false;
 		_data = (data as Data);
 		// An empty title shows the title image in place of the text.
 		if (string.IsNullOrEmpty(_data.title))
@@ -56,13 +57,14 @@ public class PopupDoubleReward : HPopup
 		SingletonMono<MusicManager>.Instance.PlaySound(SoundName.Buttons);
 		if (_data != null)
 		{
+			_isShareAction = true;
 			HCanvasShare.Show(HCanvasShare.Type.Common, 0, _data.shareDlogParam, null, null);
 		}
 	}
 
 	/// <summary>
-	/// Closes as doubled when the app resumes after a share, once _isShareAction is set; nothing
-	/// shown here sets it.
+	/// Closes as doubled when the app resumes after a share, once _isShareAction is set; the share
+	/// button sets it.
 	/// </summary>
 	private void OnApplicationPause(bool pause)
 	{
