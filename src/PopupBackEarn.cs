@@ -60,6 +60,10 @@ public class PopupBackEarn : Popup
 				return guest.require <= flowerCountOnShelves && guest.require > 0;
 			}));
 			BFlowerShopGuest_Requirement randomShopGuestReqByWeight = Singleton<ShopGuestManager>.Instance.getRandomShopGuestReqByWeight(affordableGuests);
+			if (randomShopGuestReqByWeight == null)
+			{
+				break;
+			}
 			int require = randomShopGuestReqByWeight.require;
 			int[,] soldPlants = new int[require, 2];
 			bool wantsLockedFlower = false;

@@ -326,6 +326,8 @@ public class ShopGuestManager : Singleton<ShopGuestManager>
 
         // A new guest goes straight to buying if there is room, otherwise to the end of the queue.
         var newReq = GetGuestReq();
+        if (newReq == null)
+            return;
         if (guestInBuying.Count < MaxGuestInShopBuying)
         {
             newReq.ReqState = enumBFlowerShopGuest_ReqState.InBuying;
@@ -446,6 +448,9 @@ public class ShopGuestManager : Singleton<ShopGuestManager>
             targetReq.RandomGuestAvator();
         }
 
+        if (targetReq == null)
+            return null;
+
         // Only one heart guest exists at a time; the countdown only runs while there is none.
         if (IsAdsHeartGuestEnable &&
             AdsHeartGuestQueueIndex <= 0 && HeartShopGuestReq == null)
@@ -469,10 +474,10 @@ public class ShopGuestManager : Singleton<ShopGuestManager>
     public BFlowerShopGuest_Requirement getRandomShopGuestReqByWeight(BFlowerShopGuest_Requirement[] allAvaileGuest)
     {
         BFlowerShopGuest_Requirement targetReq = null;
-        if (allAvaileGuest != null)
+        if (allAvaileGuest != null && allAvaileGuest.Length > 0)
         {
             var totalWeight = 0;
-            // Default if the loop never matches; an empty array makes this index throw.
+            // Default if the loop never matches; an empty array never reaches here.
             targetReq = allAvaileGuest[0];
             for (int i = 0; i < allAvaileGuest.Length; i++)
                 totalWeight += allAvaileGuest[i].weight;
