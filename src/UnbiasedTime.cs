@@ -17,7 +17,7 @@ public class UnbiasedTime : Singleton<UnbiasedTime>
     /// <summary>
     /// Epoch plus a fixed +8 hour offset give local time in UTC+8 whatever the device time zone is.
     /// </summary>
-    public static DateTime Epoch = Convert.ToDateTime("1/1/1970 0:00:00 AM");
+    public static DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0);
     public static TimeSpan timeZone = new TimeSpan(8, 0, 0);
 
     private long _serverSynTimestamp;
@@ -25,8 +25,8 @@ public class UnbiasedTime : Singleton<UnbiasedTime>
 
     public long GetElapsedRealtime()
     {// 获取开机时间
-        // TickCount is a 32-bit millisecond count that wraps after about 24.9 days of uptime.
-        return System.Environment.TickCount / 1000;
+        // Stopwatch timestamp is a 64-bit monotonic count, so it does not wrap in practice.
+        return System.Diagnostics.Stopwatch.GetTimestamp() / System.Diagnostics.Stopwatch.Frequency;
     }
 
     public long nativeNow
@@ -93,8 +93,8 @@ public class UnbiasedTime : Singleton<UnbiasedTime>
         timestamp = PlayerPrefs.GetString(SERVER_SYN_TIMESTAMP, "0");
         long.TryParse(timestamp, out _serverSynTimestamp);//app最后打开同步的服务器
         
-        // On first run, or when the cache is unparsable, falls back to the device clock.
-        if (_serverSynTimestamp == 0 || _localSynTimestamp == 0)
+        // On first run, when the cache is unparsable, or after a reboot, falls back to the device clock.
+        if (_serverSynTimestamp == 0 || _localSynTimestamp == 0 || _localSynTimestamp > GetElapsedRealtime())
         {
             _serverSynTimestamp = _GetCurrentUnix();
             _localSynTimestamp = GetElapsedRealtime();
