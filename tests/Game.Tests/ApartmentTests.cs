@@ -84,6 +84,32 @@ public class ApartmentTests
     }
 
     [Fact]
+    public void TheCatBookOpensEachFurnitureOnItsFirstPage()
+    {
+        using (var run = new GameRun())
+        {
+            Player.Tap("PopupStartGame._btnAgree");
+            foreach (var id in new[] { 1, 2, 3, 4, 101, 102 }) Apartment.EquipFurniture(id, 0, 0);
+            Apartment.UnlockApartmentScene(HCatSceneManager.ApartmentSceneType.Garden, false);
+            Player.Wait(0.1f);
+            run.Restart();
+            Player.Tap("HCatSceneManager.GotoApartment");
+            Player.Tap("HApartmentHomeUI.OnClickBtnGarden");
+            Player.Wait(0.5f);
+            Player.Tap("HApartmentHomeUI.OnClickBtnBook");
+            Player.Wait(0.2f);
+            // Furniture 101 takes seven cats, so its book has a second page; 102 takes six.
+            Player.Tap("HPopupApartmentCatBook._btnNext");
+            Player.Wait(0.1f);
+            Assert.Throws<System.ArgumentException>(() => Player.Tap("HApartmentCatElement:Cat2._btnItem"));
+            Player.Tap("HPopupApartmentCatBook._furnitures[1].imgItem");
+            Player.Wait(0.1f);
+            Assert.True(((UnityEngine.Component)Player.Find("HApartmentCatElement:Cat6")).gameObject.activeInHierarchy);
+            Assert.Throws<System.ArgumentException>(() => Player.Tap("HPopupApartmentCatBook._btnBack"));
+        }
+    }
+
+    [Fact]
     public void SowingAPlantAndSpeedingItUpWithAVideo()
     {
         using (var run = new GameRun(online: true))

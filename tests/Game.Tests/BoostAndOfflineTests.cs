@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -61,6 +62,56 @@ public class BoostAndOfflineTests
             Player.Tap("PopupBackEarn.ButtonWatch"); Player.Wait(1f);
             Assert.InRange(GameInfo.Instance.Money, before + earn * 2f, before + earn * 2f + 50f);
             Assert.True(PopupManager.Instance.IsPopupShown("PopupBackEarnDoubleTipsScript"));
+
+            // Double money still running when the game closed doubles the seconds it had left, at the rate before.
+            Board.Dismiss();
+            Player.Tap("PageClick.ButtonDoubleMoney");
+            Player.Tap("PopupDoubleMoney.ButtonDoIt"); Player.Wait(1f);
+            Board.Dismiss();
+            Player.Wait(3f);
+            float doubled = GameSystem.Instance.DoubleMoneyTime;
+            before = GameInfo.Instance.Money;
+            Player.Quit();
+            // What the quit sent reaches the server before it moves on.
+            PlayerLoop.Step(Player.Frame);
+            run.Server.ClockOffsetSeconds = 7200;
+            run.Launch();
+            earn = GameInfo.Instance.Money - before;
+            Assert.InRange(earn, (3594 + doubled) * rate * 0.2f, (3660 + doubled) * rate * 0.2f + 50f);
+
+            // The free gift, ready before the app went to the background, stays ready after it.
+            Assert.Equal(0, GameSystem.Instance.FreeGiftTime);
+            run.Server.ClockOffsetSeconds += 300;
+            Player.Pause(true); Player.Wait(0.1f);
+            Player.Pause(false); Player.Wait(1f);
+            Assert.Equal(0, GameSystem.Instance.FreeGiftTime);
         }
+    }
+
+    [Fact]
+    public void TheBoardComesBackAfterTheDeviceRegionChanged()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            using (var run = new GameRun(online: true))
+            {
+                Board.Tutorial();
+                Player.Wait(PlayerPrefsManager.SpawnTime * 5f);
+                Board.OpenBoxes();
+                var levels = Board.Levels.ToArray();
+                // A day past the twelfth, so the month-first date saved under one region cannot be read day-first.
+                var now = DateTime.UtcNow;
+                run.Server.ClockOffsetSeconds = (long)(new DateTime(now.Year, now.Month, 15, 12, 0, 0) - now).TotalSeconds;
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                run.Restart();
+                Player.Quit();
+                PlayerLoop.Step(Player.Frame);
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                run.Launch();
+                Assert.Equal(levels, Board.Levels);
+            }
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 }

@@ -82,6 +82,10 @@ public class OnlineTests
                 Login();
                 OpenGuild();
                 Assert.Contains("lbGuildName: Cats", Player.Show("PopGuildUIList"));
+                // Shown again, the list sends one request a tap.
+                Tap("PopGuildUIList.btnGuiListClose");
+                Tap("HPopupChat._btnGuildChat");
+                Player.Wait(0.5f);
                 Tap("PopGuildUIList.btnSearchGuild");
                 Tap("PopGuildUIList.InputField", "Dogs");
                 Tap("PopGuildUIList.btnSearch");
@@ -92,6 +96,7 @@ public class OnlineTests
                 Player.Wait(0.5f);
                 Tap("PopGuildUIList.btnJoinGuild");
                 Player.Wait(0.5f);
+                Assert.DoesNotContain("already applied", Tip());
                 Assert.Throws<ArgumentException>(() => Tap("PopGuildUIList.btnJoinGuild"));
 
                 owner.Restart();
