@@ -71,10 +71,10 @@ public class AchievementElement : MonoBehaviour
 	/// </summary>
 	public void SetState(int id, int now)
 	{
-		int num = 0;
+		int target = 0;
 		int buildIndex = SceneManager.GetActiveScene().buildIndex;
-		string text = string.Empty;
-		int id2 = id + 1;
+		string progressText = string.Empty;
+		int tableId = id + 1;
 		// An id beyond the saved state list leaves the row untouched instead of throwing on the
 		// list index.
 		if (PlayerPrefsManager.AchievementGetState.Count - 1 < id)
@@ -95,138 +95,138 @@ public class AchievementElement : MonoBehaviour
 			// stays visible so the reward icon can be seen.
 			AwardShow(false);
 			this.ButtonReward.SetActive(true);
-			int id3 = Singleton<AchievementManager>.Instance.Award4(id2, buildIndex);
-			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(id3).icon;
+			int ornamentId = Singleton<AchievementManager>.Instance.Award4(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
 			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[2];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name4(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times4(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times4(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times4(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name4(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex));
 		}
 		// State 1 means earned but unclaimed, the only state that makes the button clickable.
 		if (PlayerPrefsManager.AchievementGetState[id].Get4 == 1)
 		{
 			AwardShow(true);
 			this.ButtonReward.SetActive(true);
-			int id4 = Singleton<AchievementManager>.Instance.Award4(id2, buildIndex);
-			string icon2 = Singleton<OrnamentManager>.Instance.GetOrnament(id4).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon2);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award4(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[3];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name4(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times4(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times4(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times4(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name4(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex));
 		}
 		// State 2 means claimed; at tier 4 the button is hidden because no higher tier is left.
 		if (PlayerPrefsManager.AchievementGetState[id].Get4 == 2)
 		{
 			AwardShow(false);
 			this.ButtonReward.SetActive(false);
-			int id5 = Singleton<AchievementManager>.Instance.Award4(id2, buildIndex);
-			string icon3 = Singleton<OrnamentManager>.Instance.GetOrnament(id5).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon3);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award4(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[3];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name4(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times4(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times4(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times4(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name4(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times4(tableId, buildIndex));
 		}
 		if (PlayerPrefsManager.AchievementGetState[id].Get3 == 0)
 		{
 			AwardShow(false);
 			this.ButtonReward.SetActive(true);
-			int id6 = Singleton<AchievementManager>.Instance.Award3(id2, buildIndex);
-			string icon4 = Singleton<OrnamentManager>.Instance.GetOrnament(id6).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon4);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award3(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[1];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name3(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times3(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times3(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times3(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name3(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times3(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times3(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times3(tableId, buildIndex));
 		}
 		if (PlayerPrefsManager.AchievementGetState[id].Get3 == 1)
 		{
 			AwardShow(true);
 			this.ButtonReward.SetActive(true);
-			int id7 = Singleton<AchievementManager>.Instance.Award3(id2, buildIndex);
-			string icon5 = Singleton<OrnamentManager>.Instance.GetOrnament(id7).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon5);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award3(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[2];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name3(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times3(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times3(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times3(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name3(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times3(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times3(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times3(tableId, buildIndex));
 		}
 		if (PlayerPrefsManager.AchievementGetState[id].Get2 == 0)
 		{
 			AwardShow(false);
 			this.ButtonReward.SetActive(true);
-			int id8 = Singleton<AchievementManager>.Instance.Award2(id2, buildIndex);
-			string icon6 = Singleton<OrnamentManager>.Instance.GetOrnament(id8).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon6);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award2(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[0];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name2(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times2(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times2(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times2(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name2(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times2(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times2(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times2(tableId, buildIndex));
 		}
 		if (PlayerPrefsManager.AchievementGetState[id].Get2 == 1)
 		{
 			AwardShow(true);
 			this.ButtonReward.SetActive(true);
-			int id9 = Singleton<AchievementManager>.Instance.Award2(id2, buildIndex);
-			string icon7 = Singleton<OrnamentManager>.Instance.GetOrnament(id9).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon7);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award2(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[1];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name2(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times2(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times2(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times2(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name2(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times2(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times2(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times2(tableId, buildIndex));
 		}
 		if (PlayerPrefsManager.AchievementGetState[id].Get1 == 0)
 		{
 			AwardShow(false);
 			this.ButtonReward.SetActive(true);
-			int id10 = Singleton<AchievementManager>.Instance.Award1(id2, buildIndex);
-			string icon8 = Singleton<OrnamentManager>.Instance.GetOrnament(id10).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon8);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award1(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[0];
 			// Only the unearned first tier uses the single-colour material; every other branch
 			// clears it back to null.
 			this.ImageTrophy.material = this.MaterialTrophySingleColor;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name1(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times1(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times1(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times1(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name1(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times1(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times1(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times1(tableId, buildIndex));
 		}
 		if (PlayerPrefsManager.AchievementGetState[id].Get1 == 1)
 		{
 			AwardShow(true);
 			this.ButtonReward.SetActive(true);
-			int id11 = Singleton<AchievementManager>.Instance.Award1(id2, buildIndex);
-			string icon9 = Singleton<OrnamentManager>.Instance.GetOrnament(id11).icon;
-			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon9);
+			int ornamentId = Singleton<AchievementManager>.Instance.Award1(tableId, buildIndex);
+			string icon = Singleton<OrnamentManager>.Instance.GetOrnament(ornamentId).icon;
+			_imgRewardIcon.sprite = SingletonMono<AllCatSprite>.Instance.GetOrnamentIconSprite(icon);
 			this.ImageTrophy.sprite = this.TrophySprite[0];
 			this.ImageTrophy.material = null;
-			this.TextName.text = Singleton<AchievementManager>.Instance.Name1(id2, buildIndex);
-			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(id2, buildIndex), Singleton<AchievementManager>.Instance.Times1(id2, buildIndex));
-			num = Singleton<AchievementManager>.Instance.Times1(id2, buildIndex);
-			text = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times1(id2, buildIndex));
+			this.TextName.text = Singleton<AchievementManager>.Instance.Name1(tableId, buildIndex);
+			this.TextInfo.text = string.Format(Singleton<AchievementManager>.Instance.Info(tableId, buildIndex), Singleton<AchievementManager>.Instance.Times1(tableId, buildIndex));
+			target = Singleton<AchievementManager>.Instance.Times1(tableId, buildIndex);
+			progressText = string.Format("{0}/{1}", now.ToString(), Singleton<AchievementManager>.Instance.Times1(tableId, buildIndex));
 		}
 		// Progress is not clamped: with now 12 and a target of 10 the text reads "12/10" while the
 		// slider sits full. If no tier branch matched, the target stays 0 and the text stays
 		// empty.
-		this.SliderProgress.maxValue = (float)num;
+		this.SliderProgress.maxValue = (float)target;
 		this.SliderProgress.value = (float)now;
-		this.TextProgress.text = text;
+		this.TextProgress.text = progressText;
 	}
 
 	/// <summary>
