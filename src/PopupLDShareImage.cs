@@ -87,8 +87,8 @@ public class PopupLDShareImage : Popup
             AblumName.text = Singleton<CatManager>.Instance.Name(id, SceneManager.GetActiveScene().buildIndex);
             // Random.Range with int arguments excludes the upper bound, so any index from 0 to 11
             // is valid.
-            int num = UnityEngine.Random.Range(0, shareTextStr.Length);
-            AblumShareText.text = shareTextStr[num];
+            int sloganIndex = UnityEngine.Random.Range(0, shareTextStr.Length);
+            AblumShareText.text = shareTextStr[sloganIndex];
         }
         else
         {
@@ -96,8 +96,8 @@ public class PopupLDShareImage : Popup
             _currentImage = AblumImage_I;
             AblumCat_I.sprite = SingletonMono<AllCatSprite>.Instance.GetCatSprite(id);
             AblumName_I.text = Singleton<CatManager>.Instance.Name(id, SceneManager.GetActiveScene().buildIndex);
-            int num = UnityEngine.Random.Range(0, shareTextStr.Length);
-            AblumShareText_I.text = shareTextStr[num];
+            int sloganIndex = UnityEngine.Random.Range(0, shareTextStr.Length);
+            AblumShareText_I.text = shareTextStr[sloganIndex];
         }
         MoveInScreen();
     }
@@ -111,8 +111,8 @@ public class PopupLDShareImage : Popup
             _currentImage = UnlockImage;
             UnlockCat.sprite = SingletonMono<AllCatSprite>.Instance.GetCatSprite(id);
             UnlockName.text = Singleton<CatManager>.Instance.Name(id, SceneManager.GetActiveScene().buildIndex);
-            int num = UnityEngine.Random.Range(0, shareTextStr.Length);
-            UnlockShareText.text = shareTextStr[num];
+            int sloganIndex = UnityEngine.Random.Range(0, shareTextStr.Length);
+            UnlockShareText.text = shareTextStr[sloganIndex];
         }
         else
         {
@@ -120,8 +120,8 @@ public class PopupLDShareImage : Popup
             _currentImage = UnlockImage_I;
             UnlockCat_I.sprite = SingletonMono<AllCatSprite>.Instance.GetCatSprite(id);
             UnlockName_I.text = Singleton<CatManager>.Instance.Name(id, SceneManager.GetActiveScene().buildIndex);
-            int num = UnityEngine.Random.Range(0, shareTextStr.Length);
-            UnlockShareText_I.text = shareTextStr[num];
+            int sloganIndex = UnityEngine.Random.Range(0, shareTextStr.Length);
+            UnlockShareText_I.text = shareTextStr[sloganIndex];
         }
         MoveInScreen();
     }
