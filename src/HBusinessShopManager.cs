@@ -103,10 +103,10 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 	private void _Init()
 	{
 		_furnitureDatas = Resourcer.Instance.LoadDataTabel<HBShopFurnitureData>("Table/BShopFurnitureData");
-		string @string = PlayerPrefsExt.GetString(DB_KEY);
-		if (!string.IsNullOrEmpty(@string))
+		string savedJson = PlayerPrefsExt.GetString(DB_KEY);
+		if (!string.IsNullOrEmpty(savedJson))
 		{
-			_states = JsonUtility.FromJson<HBShopState>(@string);
+			_states = JsonUtility.FromJson<HBShopState>(savedJson);
 		}
 		if (_states == null)
 		{
@@ -196,18 +196,18 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 			CatBringLevelUpData catBringLevelUpData = Singleton<CatBringUpManager>.Instance.catLevelByCatID(1);
 			if (catBringLevelUpData != null)
 			{
-				int num = DateTimeUtil.FromDateTime(PlayerPrefsManager.LeaveTime);
-				int num2 = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
-				num -= _states.feedTime;
-				if (num > 0)
+				int elapsed = DateTimeUtil.FromDateTime(PlayerPrefsManager.LeaveTime);
+				int now = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
+				elapsed -= _states.feedTime;
+				if (elapsed > 0)
 				{
 					// One point is lost per max(6, floristSkillParam) seconds, using integer
 					// division. With param 4 the divisor is 6, so 600 seconds away costs 100
 					// points.
-					_states.hungerPoint = Mathf.Max(0, _states.hungerPoint - num / Mathf.Max(6, catBringLevelUpData.floristSkillParam));
+					_states.hungerPoint = Mathf.Max(0, _states.hungerPoint - elapsed / Mathf.Max(6, catBringLevelUpData.floristSkillParam));
 					// Resets the baseline to now, not to the leave time, so the interval between
 					// leaving and now is not charged again.
-					_states.feedTime = num2;
+					_states.feedTime = now;
 					_RecordState();
 				}
 			}
@@ -216,9 +216,9 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 
 	public void OFFLineSetHungerPoint(int hungerPoint)
 	{
-		int num = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
+		int now = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
 		_states.hungerPoint = hungerPoint;
-		_states.feedTime = num;
+		_states.feedTime = now;
 		_RecordState();
 	}
 
@@ -257,11 +257,11 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 			HBShopFurnitureType featureType;
 			int featureValue = GetFeatureValue(furnitureId, out featureType);
 			HBusinessPlantManager.HBPlantStateItem plantState = Singleton<HBusinessPlantManager>.Instance.GetPlantState(rackState.plantId);
-			// If the rack is already above capacity, num is negative and plants go back to
+			// If the rack is already above capacity, added is negative and plants go back to
 			// inventory.
-			int num = Mathf.Min(featureValue - rackState.plantCount, plantState.quantity);
-			Singleton<HBusinessPlantManager>.Instance.RemovePlantInventory(rackState.plantId, num);
-			rackState.plantCount += num;
+			int added = Mathf.Min(featureValue - rackState.plantCount, plantState.quantity);
+			Singleton<HBusinessPlantManager>.Instance.RemovePlantInventory(rackState.plantId, added);
+			rackState.plantCount += added;
 			_RecordState();
 			if (this.onRackPlantUpdated != null)
 			{
@@ -276,22 +276,22 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 	/// </summary>
 	public void UpperShelfPlant(int furnitureId, int plantId)
 	{
-		HBShopRackStateItem hBShopRackStateItem = GetRackState(furnitureId);
-		if (hBShopRackStateItem == null)
+		HBShopRackStateItem rackState = GetRackState(furnitureId);
+		if (rackState == null)
 		{
-			hBShopRackStateItem = new HBShopRackStateItem
+			rackState = new HBShopRackStateItem
 			{
 				id = furnitureId
 			};
-			_states.racks.Add(hBShopRackStateItem);
+			_states.racks.Add(rackState);
 		}
 		HBShopFurnitureType featureType;
 		int featureValue = GetFeatureValue(furnitureId, out featureType);
 		HBusinessPlantManager.HBPlantStateItem plantState = Singleton<HBusinessPlantManager>.Instance.GetPlantState(plantId);
-		int num = Mathf.Min(featureValue, plantState.quantity);
-		Singleton<HBusinessPlantManager>.Instance.RemovePlantInventory(plantId, num);
-		hBShopRackStateItem.plantId = plantId;
-		hBShopRackStateItem.plantCount = num;
+		int stocked = Mathf.Min(featureValue, plantState.quantity);
+		Singleton<HBusinessPlantManager>.Instance.RemovePlantInventory(plantId, stocked);
+		rackState.plantId = plantId;
+		rackState.plantCount = stocked;
 		// The first stocking ever starts the hunger clock at full. Later stockings only restart a
 		// stopped clock (feedTime < 0).
 		if (!_states.isCompleteUpperShelf)
@@ -354,13 +354,13 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 			// equipped together.
 			if (furnitureData.type == HBShopFurnitureType.Cashier)
 			{
-				HBShopFurnitureData[] array = Array.FindAll(_furnitureDatas, (HBShopFurnitureData it) => it.type == HBShopFurnitureType.Cashier && it.id != furnitureId);
-				for (int i = 0; i < array.Length; i++)
+				HBShopFurnitureData[] otherCashiers = Array.FindAll(_furnitureDatas, (HBShopFurnitureData it) => it.type == HBShopFurnitureType.Cashier && it.id != furnitureId);
+				for (int i = 0; i < otherCashiers.Length; i++)
 				{
-					HBShopFurnitureStateItem furnitureState2 = GetFurnitureState(array[i].id);
-					if (furnitureState2 != null)
+					HBShopFurnitureStateItem cashierState = GetFurnitureState(otherCashiers[i].id);
+					if (cashierState != null)
 					{
-						furnitureState2.isEquiped = false;
+						cashierState.isEquiped = false;
 					}
 				}
 			}
@@ -408,35 +408,35 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 	public bool IsInConductDuration()
 	{
 		DateTime now = Singleton<UnbiasedTime>.Instance.Now();
-		DateTime dateTime = DateTimeUtil.ToDateTime(_states.conductTime);
-		int orDefault = Singleton<HConfigManager>.Instance.GetOrDefault("ad_bshop_conduct_duration_buff", 60);
-		return now < dateTime.AddSeconds(orDefault);
+		DateTime conductStart = DateTimeUtil.ToDateTime(_states.conductTime);
+		int durationSeconds = Singleton<HConfigManager>.Instance.GetOrDefault("ad_bshop_conduct_duration_buff", 60);
+		return now < conductStart.AddSeconds(durationSeconds);
 	}
 
 	public List<int> GetPlantIds()
 	{
-		List<int> list = new List<int>();
+		List<int> plantIds = new List<int>();
 		for (int i = 0; i < _states.racks.Count; i++)
 		{
-			if (_states.racks[i].plantId > 0 && _states.racks[i].plantCount > 0 && !list.Contains(_states.racks[i].plantId))
+			if (_states.racks[i].plantId > 0 && _states.racks[i].plantCount > 0 && !plantIds.Contains(_states.racks[i].plantId))
 			{
-				list.Add(_states.racks[i].plantId);
+				plantIds.Add(_states.racks[i].plantId);
 			}
 		}
-		return list;
+		return plantIds;
 	}
 
 	public int GetPlantCount(int plantId)
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < _states.racks.Count; i++)
 		{
 			if (_states.racks[i].plantId == plantId)
 			{
-				num += _states.racks[i].plantCount;
+				count += _states.racks[i].plantCount;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -466,62 +466,62 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 		{
 			return;
 		}
-		int num = 0;
-		float num2 = 0f;
-		int num3 = 0;
+		int hearts = 0;
+		float coins = 0f;
+		int shopExp = 0;
 		int length = plants.GetLength(0);
 		for (int i = 0; i < length; i++)
 		{
-			List<HBShopRackStateItem> list = _states.racks.FindAll((HBShopRackStateItem it) => it.plantId == plants[i, 0]);
+			List<HBShopRackStateItem> plantRacks = _states.racks.FindAll((HBShopRackStateItem it) => it.plantId == plants[i, 0]);
 			// The comparer sorts ascending, so the smallest stacks are emptied first despite the
 			// method name.
-			list.Sort(_SortRackByCountDescending);
-			int num4 = plants[i, 1];
-			for (int j = 0; j < list.Count; j++)
+			plantRacks.Sort(_SortRackByCountDescending);
+			int remaining = plants[i, 1];
+			for (int j = 0; j < plantRacks.Count; j++)
 			{
 				// Emptied racks get plantId 0, so GetOnShelvesPlants and GetPlantIds ignore them.
-				if (list[j].plantCount < num4)
+				if (plantRacks[j].plantCount < remaining)
 				{
-					num4 -= list[j].plantCount;
-					list[j].plantId = 0;
-					list[j].plantCount = 0;
+					remaining -= plantRacks[j].plantCount;
+					plantRacks[j].plantId = 0;
+					plantRacks[j].plantCount = 0;
 					continue;
 				}
-				if (list[j].plantCount == num4)
+				if (plantRacks[j].plantCount == remaining)
 				{
-					num4 = 0;
-					list[j].plantId = 0;
-					list[j].plantCount = 0;
+					remaining = 0;
+					plantRacks[j].plantId = 0;
+					plantRacks[j].plantCount = 0;
 				}
 				else
 				{
-					list[j].plantCount -= num4;
-					num4 = 0;
+					plantRacks[j].plantCount -= remaining;
+					remaining = 0;
 				}
 				break;
 			}
 			// Percent bonus from the cat skill plus equipped ExtraIncome furniture. Example: 20
 			// hearts × 3 × (100+15)/100 = 69, using integer division for hearts and float for
 			// coins. Exp gets no bonus.
-			int num5 = Singleton<CatBringUpManager>.Instance.GetFeatureValue(HCatSceneManager.BusinessSceneType.Shop, CatBringUpSkillType.PlantPriceIncrease);
-			num5 += GetFeatureValue(HBSFFeatureType.ExtraIncome);
+			int bonusPercent = Singleton<CatBringUpManager>.Instance.GetFeatureValue(HCatSceneManager.BusinessSceneType.Shop, CatBringUpSkillType.PlantPriceIncrease);
+			bonusPercent += GetFeatureValue(HBSFFeatureType.ExtraIncome);
 			HBusinessPlantManager.HBPlantStateItem plantState = Singleton<HBusinessPlantManager>.Instance.GetPlantState(plants[i, 0]);
 			// Prices use the player's current plant level, not the level the plant had when it was
 			// stocked.
 			HBusinessPlantManager.HBPlantData plantData = Singleton<HBusinessPlantManager>.Instance.GetPlantData(plantState.id, plantState.level);
-			num += plantData.sellHeart * plants[i, 1] * (100 + num5) / 100;
-			num2 += plantData.sellCoin * plants[i, 1] * (100 + num5) / 100f;
-			num3 += plantData.sellShopExp * plants[i, 1];
+			hearts += plantData.sellHeart * plants[i, 1] * (100 + bonusPercent) / 100;
+			coins += plantData.sellCoin * plants[i, 1] * (100 + bonusPercent) / 100f;
+			shopExp += plantData.sellShopExp * plants[i, 1];
 		}
 		// Saves before handing out rewards. Weekly rank cash counts hearts, not coins.
 		_RecordState();
-		Singleton<HApartmentManager>.Instance.IncreaseHeart(num);
-		SingletonMono<GameInfo>.Instance.Money += num2;
-		Singleton<HBusinessManager>.Instance.IncShopExp(num3);
-		Singleton<HRankManager>.Instance.UpdateCurWeekCash(num);
+		Singleton<HApartmentManager>.Instance.IncreaseHeart(hearts);
+		SingletonMono<GameInfo>.Instance.Money += coins;
+		Singleton<HBusinessManager>.Instance.IncShopExp(shopExp);
+		Singleton<HRankManager>.Instance.UpdateCurWeekCash(hearts);
 		if (this.onSellPlantEvent != null)
 		{
-			this.onSellPlantEvent(num, num2, num3);
+			this.onSellPlantEvent(hearts, coins, shopExp);
 		}
 		if (this.onRackPlantUpdated != null)
 		{
@@ -540,7 +540,7 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 	/// </summary>
 	public int GetFeatureValue(HBSFFeatureType type)
 	{
-		int num = 0;
+		int total = 0;
 		for (int i = 0; i < _states.furnitures.Count; i++)
 		{
 			if (_states.furnitures[i].isEquiped)
@@ -548,11 +548,11 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 				HBShopFurnitureData furnitureData = GetFurnitureData(_states.furnitures[i].id, _states.furnitures[i].level);
 				if (furnitureData != null && furnitureData.featureType == type)
 				{
-					num += furnitureData.featureValue;
+					total += furnitureData.featureValue;
 				}
 			}
 		}
-		return num;
+		return total;
 	}
 
 	/// <summary>
@@ -588,9 +588,9 @@ public class HBusinessShopManager : Singleton<HBusinessShopManager>
 		{
 			return _states.hungerPoint;
 		}
-		int num = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
-		num -= _states.feedTime;
-		return Mathf.Max(0, _states.hungerPoint - num / Mathf.Max(6, catBringLevelUpData.floristSkillParam));
+		int elapsed = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
+		elapsed -= _states.feedTime;
+		return Mathf.Max(0, _states.hungerPoint - elapsed / Mathf.Max(6, catBringLevelUpData.floristSkillParam));
 	}
 
 	/// <summary>
