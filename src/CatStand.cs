@@ -140,60 +140,60 @@ public class CatStand : MonoBehaviour
 				return;
 			}
 			_isInited = true;
-			Transform transform = container.transform;
-			Transform transform2 = transform.transform.Find("StandSprite");
-			if (transform2 != null)
+			Transform containerTransform = container.transform;
+			Transform child = containerTransform.transform.Find("StandSprite");
+			if (child != null)
 			{
-				_StandSprite = transform2.GetComponent<SpriteRenderer>();
+				_StandSprite = child.GetComponent<SpriteRenderer>();
 			}
-			transform2 = transform.transform.Find("Mask");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("Mask");
+			if (child != null)
 			{
-				_MaskSprite = transform2.GetComponent<SpriteRenderer>();
+				_MaskSprite = child.GetComponent<SpriteRenderer>();
 			}
-			if (transform2 != null)
+			if (child != null)
 			{
-				_Mask = transform2.gameObject;
+				_Mask = child.gameObject;
 			}
-			transform2 = transform.transform.Find("StandFrontSprite");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("StandFrontSprite");
+			if (child != null)
 			{
-				_StandFrontSprite = transform2.GetComponent<SpriteRenderer>();
+				_StandFrontSprite = child.GetComponent<SpriteRenderer>();
 			}
-			transform2 = transform.transform.Find("BallBlue");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("BallBlue");
+			if (child != null)
 			{
-				_BallBlue = transform2.gameObject;
+				_BallBlue = child.gameObject;
 			}
-			transform2 = transform.transform.Find("BallYellow");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("BallYellow");
+			if (child != null)
 			{
-				_BallYellow = transform2.gameObject;
+				_BallYellow = child.gameObject;
 			}
-			transform2 = transform.transform.Find("Bell");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("Bell");
+			if (child != null)
 			{
-				_Bell = transform2.gameObject;
+				_Bell = child.gameObject;
 			}
-			transform2 = transform.transform.Find("StairL");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("StairL");
+			if (child != null)
 			{
-				_StairL = transform2.gameObject;
+				_StairL = child.gameObject;
 			}
-			transform2 = transform.transform.Find("StairR");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("StairR");
+			if (child != null)
 			{
-				_StairR = transform2.gameObject;
+				_StairR = child.gameObject;
 			}
-			transform2 = transform.transform.Find("WoolGreen");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("WoolGreen");
+			if (child != null)
 			{
-				_WoolGreen = transform2.gameObject;
+				_WoolGreen = child.gameObject;
 			}
-			transform2 = transform.transform.Find("WoolPurple");
-			if (transform2 != null)
+			child = containerTransform.transform.Find("WoolPurple");
+			if (child != null)
 			{
-				_WoolPurple = transform2.gameObject;
+				_WoolPurple = child.gameObject;
 			}
 		}
 	}
