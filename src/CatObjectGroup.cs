@@ -103,7 +103,7 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 		{
 			CatStandList[i].UpdateTheme();
 		}
-		int num = 0;
+		int themeIndex = 0;
 		if (_themeGroups != null && _themeGroups.Length > 0)
 		{
 			int currentBackground = Singleton<HBGManager>.Instance.GetCurrentBackground();
@@ -111,11 +111,11 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 			{
 				if (currentBackground == (int)_themeGroups[j].type)
 				{
-					num = j;
+					themeIndex = j;
 				}
 			}
 		}
-		BoardSpriteRenderer.sprite = _themeGroups[num].sprite;
+		BoardSpriteRenderer.sprite = _themeGroups[themeIndex].sprite;
 	}
 
 	private void RecoverCatStand()
@@ -174,13 +174,13 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 
 	private void CloneCatStandPrefab(string id)
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(CatStandPrefab[Singleton<PlaceManager>.Instance.Type(id)]);
-		obj.name = "CatStand_" + id;
-		obj.transform.SetParent(ThisTransform, false);
-		obj.transform.localPosition = Singleton<PlaceManager>.Instance.SetPosition(id);
-		CatStand component = obj.GetComponent<CatStand>();
-		component.SetToyObjectAcvie(id);
-		CatStandList.Add(component);
+		GameObject standObject = UnityEngine.Object.Instantiate(CatStandPrefab[Singleton<PlaceManager>.Instance.Type(id)]);
+		standObject.name = "CatStand_" + id;
+		standObject.transform.SetParent(ThisTransform, false);
+		standObject.transform.localPosition = Singleton<PlaceManager>.Instance.SetPosition(id);
+		CatStand catStand = standObject.GetComponent<CatStand>();
+		catStand.SetToyObjectAcvie(id);
+		CatStandList.Add(catStand);
 	}
 
 	private void RecoverState(int index)
@@ -193,26 +193,26 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 		{
 			if (PlayerPrefsManager.StandState[index].BoxType == 5 || (PlayerPrefsManager.StandState[index].State == 0 && SpawnBoxTime > 0))
 			{
-				int num = 0;
-				int num2 = PlayerPrefsManager.MinLevel;
+				int boxType = 0;
+				int spawnLevel = PlayerPrefsManager.MinLevel;
 				if (PlayerPrefsManager.MaxLevel >= 5 && UnityEngine.Random.Range(0, 100) < 7)
 				{
-					num = 1;
-					num2 = UnityEngine.Random.Range(PlayerPrefsManager.MinLevel + 1, PlayerPrefsManager.MinLevel + 5);
+					boxType = 1;
+					spawnLevel = UnityEngine.Random.Range(PlayerPrefsManager.MinLevel + 1, PlayerPrefsManager.MinLevel + 5);
 				}
-				GameObject gameObject = UnityEngine.Object.Instantiate(BoxPrefab);
-				gameObject.GetComponent<Box>().SetBoxData(num, num2, CatStandList[index].BoxSit, CatStandList[index].CatSit);
+				GameObject boxObject = UnityEngine.Object.Instantiate(BoxPrefab);
+				boxObject.GetComponent<Box>().SetBoxData(boxType, spawnLevel, CatStandList[index].BoxSit, CatStandList[index].CatSit);
 				SpawnBoxTime--;
 			}
 			else if (PlayerPrefsManager.StandState[index].State == 1)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(BoxPrefab);
-				gameObject2.GetComponent<Box>().SetBoxData(PlayerPrefsManager.StandState[index].BoxType, PlayerPrefsManager.StandState[index].Level, CatStandList[CatStandList.Count - 1].BoxSit, CatStandList[CatStandList.Count - 1].CatSit);
+				GameObject boxObject = UnityEngine.Object.Instantiate(BoxPrefab);
+				boxObject.GetComponent<Box>().SetBoxData(PlayerPrefsManager.StandState[index].BoxType, PlayerPrefsManager.StandState[index].Level, CatStandList[CatStandList.Count - 1].BoxSit, CatStandList[CatStandList.Count - 1].CatSit);
 			}
 			else if (PlayerPrefsManager.StandState[index].State == 2)
 			{
-				GameObject obj = UnityEngine.Object.Instantiate(CatPrefab);
-				obj.GetComponent<Cat>().SetCatData(PlayerPrefsManager.StandState[index].Level, CatStandList[CatStandList.Count - 1].CatSit, CatStandList[CatStandList.Count - 1].BoxSit);
+				GameObject catObject = UnityEngine.Object.Instantiate(CatPrefab);
+				catObject.GetComponent<Cat>().SetCatData(PlayerPrefsManager.StandState[index].Level, CatStandList[CatStandList.Count - 1].CatSit, CatStandList[CatStandList.Count - 1].BoxSit);
 			}
 		}
 	}
@@ -285,7 +285,7 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 		}
 		Cat cat = null;
 		Box box = null;
-		List<PlayerPrefsManager.StandStateStruct> list = new List<PlayerPrefsManager.StandStateStruct>();
+		List<PlayerPrefsManager.StandStateStruct> standStates = new List<PlayerPrefsManager.StandStateStruct>();
 		for (int i = 0; i < CatStandList.Count; i++)
 		{
 			if (CatStandList[i].CatSit.childCount > 0)
@@ -293,7 +293,7 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 				cat = CatStandList[i].CatSit.GetChild(0).GetComponent<Cat>();
 				if (cat != null)
 				{
-					list.Add(new PlayerPrefsManager.StandStateStruct(2, 0, cat.Level));
+					standStates.Add(new PlayerPrefsManager.StandStateStruct(2, 0, cat.Level));
 				}
 			}
 			else if (CatStandList[i].BoxSit.childCount > 0)
@@ -301,21 +301,21 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 				box = CatStandList[i].BoxSit.GetChild(0).GetComponent<Box>();
 				if (box != null)
 				{
-					list.Add(new PlayerPrefsManager.StandStateStruct(1, box.BoxType, box.SpawnLevel));
+					standStates.Add(new PlayerPrefsManager.StandStateStruct(1, box.BoxType, box.SpawnLevel));
 				}
 			}
 			else if (CatStandList[i].CatSit.childCount == 0 && CatStandList[i].BoxSit.childCount == 0)
 			{
-				list.Add(default(PlayerPrefsManager.StandStateStruct));
+				standStates.Add(default(PlayerPrefsManager.StandStateStruct));
 			}
 		}
-		PlayerPrefsManager.StandState = list;
+		PlayerPrefsManager.StandState = standStates;
 	}
 
 	public void CheckEarn()
 	{
 		Cat cat = null;
-		float num = 0f;
+		float moneyEarn = 0f;
 		for (int i = 0; i < CatStandList.Count; i++)
 		{
 			if (CatStandList[i].CatSit.childCount > 0)
@@ -323,17 +323,17 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 				cat = CatStandList[i].CatSit.GetChild(0).GetComponent<Cat>();
 				if (cat != null)
 				{
-					num += Singleton<CatManager>.Instance.Earn(cat.Level, SceneManager.GetActiveScene().buildIndex);
+					moneyEarn += Singleton<CatManager>.Instance.Earn(cat.Level, SceneManager.GetActiveScene().buildIndex);
 				}
 			}
 		}
-		SingletonMono<GameInfo>.Instance.MoneyEarn = num;
+		SingletonMono<GameInfo>.Instance.MoneyEarn = moneyEarn;
 	}
 
 	public void CheckNoMoreMove()
 	{
 		Cat cat = null;
-		Cat cat2 = null;
+		Cat otherCat = null;
 		for (int i = 0; i < CatStandList.Count; i++)
 		{
 			if (CatStandList[i].CatSit.childCount > 0)
@@ -347,8 +347,8 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 				{
 					if (CatStandList[j].CatSit.childCount > 0)
 					{
-						cat2 = CatStandList[j].CatSit.GetChild(0).GetComponent<Cat>();
-						if (cat2 != null && cat.Level == cat2.Level)
+						otherCat = CatStandList[j].CatSit.GetChild(0).GetComponent<Cat>();
+						if (otherCat != null && cat.Level == otherCat.Level)
 						{
 							return;
 						}
@@ -370,7 +370,7 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 	public void RemoveLowest5Building()
 	{
 		Cat cat = null;
-		List<Cat> list = new List<Cat>();
+		List<Cat> cats = new List<Cat>();
 		for (int i = 0; i < CatStandList.Count; i++)
 		{
 			if (CatStandList[i].CatSit.childCount > 0)
@@ -378,27 +378,27 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 				cat = CatStandList[i].CatSit.GetChild(0).GetComponent<Cat>();
 				if (cat != null)
 				{
-					list.Add(cat);
+					cats.Add(cat);
 					continue;
 				}
 				return;
 			}
 		}
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < cats.Count; j++)
 		{
-			for (int k = j + 1; k < list.Count; k++)
+			for (int k = j + 1; k < cats.Count; k++)
 			{
-				if (list[j].Level > list[k].Level)
+				if (cats[j].Level > cats[k].Level)
 				{
-					list = SwapCat(list, j, k);
+					cats = SwapCat(cats, j, k);
 				}
 			}
 		}
-		UnityEngine.Object.Destroy(list[0].gameObject);
-		UnityEngine.Object.Destroy(list[1].gameObject);
-		UnityEngine.Object.Destroy(list[2].gameObject);
-		UnityEngine.Object.Destroy(list[3].gameObject);
-		UnityEngine.Object.Destroy(list[4].gameObject);
+		UnityEngine.Object.Destroy(cats[0].gameObject);
+		UnityEngine.Object.Destroy(cats[1].gameObject);
+		UnityEngine.Object.Destroy(cats[2].gameObject);
+		UnityEngine.Object.Destroy(cats[3].gameObject);
+		UnityEngine.Object.Destroy(cats[4].gameObject);
 		StartCoroutine(WaitSave());
 	}
 
@@ -448,43 +448,43 @@ public class CatObjectGroup : SingletonMono<CatObjectGroup>
 		}
 		int gameMaxLevel = SingletonMono<GameInfo>.Instance.GetGameMaxLevel();
 		Cat cat = null;
-		List<Cat> list = new List<Cat>();
+		List<Cat> cats = new List<Cat>();
 		for (int i = 0; i < CatStandList.Count; i++)
 		{
 			cat = CatStandList[i].GetComponentInChildren<Cat>();
 			if (cat != null && cat.Level < gameMaxLevel && cat.IsCondoEnable())
 			{
-				list.Add(cat);
+				cats.Add(cat);
 			}
 		}
-		List<Cat> list2 = new List<Cat>();
-		for (int j = 0; j < list.Count; j++)
+		List<Cat> firstOfLevel = new List<Cat>();
+		for (int j = 0; j < cats.Count; j++)
 		{
-			if (!list2.Exists((Cat it) => it.Level == list[j].Level))
+			if (!firstOfLevel.Exists((Cat it) => it.Level == cats[j].Level))
 			{
-				list2.Add(list[j]);
+				firstOfLevel.Add(cats[j]);
 			}
 		}
-		if (list2.Count == list.Count)
+		if (firstOfLevel.Count == cats.Count)
 		{
 			return false;
 		}
-		List<Cat> list3 = new List<Cat>();
-		for (int k = 0; k < list.Count; k++)
+		List<Cat> secondOfLevel = new List<Cat>();
+		for (int k = 0; k < cats.Count; k++)
 		{
-			if (!list2.Exists((Cat it) => it == list[k]) && !list3.Exists((Cat it) => it.Level == list[k].Level))
+			if (!firstOfLevel.Exists((Cat it) => it == cats[k]) && !secondOfLevel.Exists((Cat it) => it.Level == cats[k].Level))
 			{
-				list3.Add(list[k]);
+				secondOfLevel.Add(cats[k]);
 			}
 		}
-		for (int num = list3.Count - 1; num >= 0; num--)
+		for (int num = secondOfLevel.Count - 1; num >= 0; num--)
 		{
-			Cat destOne = list3[num];
-			Cat cat2 = list2.Find((Cat it) => it.Level == list3[num].Level);
-			if (cat2 != null)
+			Cat destOne = secondOfLevel[num];
+			Cat keptCat = firstOfLevel.Find((Cat it) => it.Level == secondOfLevel[num].Level);
+			if (keptCat != null)
 			{
 				UnityEngine.Object.Destroy(destOne.gameObject);
-				cat2.CatCondo();
+				keptCat.CatCondo();
 			}
 		}
 		return true;
