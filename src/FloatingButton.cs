@@ -77,9 +77,9 @@ public class FloatingButton : MonoBehaviour
 	{
 		// Travel width is the canvas plus the button plus a 10 unit margin, so the button starts
 		// and ends fully off-screen.
-		float num = this._transCanvas.sizeDelta.x + this._trans.sizeDelta.x + 10f;
+		float travelWidth = this._transCanvas.sizeDelta.x + this._trans.sizeDelta.x + 10f;
 		// Time 60 gives the left edge, 64 the centre and 68 the right edge.
-		this._position.x = Mathf.Lerp(-num / 2f, num / 2f, (this._time - 60f) / 8f);
+		this._position.x = Mathf.Lerp(-travelWidth / 2f, travelWidth / 2f, (this._time - 60f) / 8f);
 		this._trans.anchoredPosition = this._position;
 	}
 
@@ -87,19 +87,19 @@ public class FloatingButton : MonoBehaviour
 	{
 		this._time = 0f;
 		this._isFloating = false;
-		float num = this._transCanvas.sizeDelta.x + this._trans.sizeDelta.x + 10f;
-		this._position.x = -num / 2f;
+		float travelWidth = this._transCanvas.sizeDelta.x + this._trans.sizeDelta.x + 10f;
+		this._position.x = -travelWidth / 2f;
 		this._trans.anchoredPosition = this._position;
 	}
 
 	private bool _IsEnable()
 	{
-		bool flag = PrironorAdController.GetInstance().IsVideoAdReady(8) && !SingletonMono<PopupManager>.Instance.HasOtherPageShow() && PlayerPrefsManager.MaxLevel >= 10;
+		bool isEnable = PrironorAdController.GetInstance().IsVideoAdReady(8) && !SingletonMono<PopupManager>.Instance.HasOtherPageShow() && PlayerPrefsManager.MaxLevel >= 10;
 		// Heart types also need at least one placed cat.
 		if (this._type == HFloatingManager.Type.DirectHeartFloat || this._type == HFloatingManager.Type.DirectHeart)
 		{
-			flag &= Singleton<HApartmentManager>.Instance.furnituresState.Exists((HFurnitureStateItem it) => it.catId > 0);
+			isEnable &= Singleton<HApartmentManager>.Instance.furnituresState.Exists((HFurnitureStateItem it) => it.catId > 0);
 		}
-		return flag;
+		return isEnable;
 	}
 }
