@@ -49,7 +49,7 @@ public class DailyTaskElement : MonoBehaviour
 		{
 			// Progress is capped at the goal, so the bar and text never exceed it. Example: 7 of 5
 			// shows 5/5 and a full bar.
-			int num = Mathf.Min(state.conditionValue, data.condition);
+			int progress = Mathf.Min(state.conditionValue, data.condition);
 			if(type == HDailyTaskManager.Type.UnlockAdvanceCat)
 			{
 				// Cat unlock tasks put the cat name into the text; other tasks use the goal count.
@@ -61,14 +61,14 @@ public class DailyTaskElement : MonoBehaviour
 				_txtContent.text = string.Format(data.content, data.condition);
 			}
 
-			_txtProgress.text = num + "/" + data.condition;
-			_slider.value = (float)num / (float)data.condition;
+			_txtProgress.text = progress + "/" + data.condition;
+			_slider.value = (float)progress / (float)data.condition;
 
 			_txtReceive.enabled = !state.isComplete;
 			_imgReceived.enabled = state.isComplete;
 			// Claimable only when not yet claimed and the goal is met; the button colour follows,
 			// green when claimable, grey when not.
-			_btnReceive.enabled = !state.isComplete && num >= data.condition;
+			_btnReceive.enabled = !state.isComplete && progress >= data.condition;
 
 			if(_btnReceive.enabled)
 			{
@@ -91,7 +91,7 @@ public class DailyTaskElement : MonoBehaviour
 
 		HDailyTaskState data = HDailyTaskManager.Instance.GetState(_type);
 
-		// The claim goes through the double reward popup; its callback pays double when flag is
+		// The claim goes through the double reward popup; its callback pays double when isDouble is
 		// true and single otherwise.
 		SingletonMono<PopupManager>.Instance.ShowHPopup("PopupDoubleReward",
 		                                                new PopupDoubleReward.Data()
@@ -107,9 +107,9 @@ public class DailyTaskElement : MonoBehaviour
 		TrackUtil.CustomEvent("Carnival_claim", string.Empty, string.Empty, string.Empty);
 	}
 
-	private void _OnDoubleRewardCallback(bool flag)
+	private void _OnDoubleRewardCallback(bool isDouble)
 	{
 		// The stored _type is used, so UpdateContent must have run before a claim.
-		HDailyTaskManager.Instance.ReceiveReward(_type, flag ? 2.0f : 1.0f);
+		HDailyTaskManager.Instance.ReceiveReward(_type, isDouble ? 2.0f : 1.0f);
 	}
 }
