@@ -136,7 +136,7 @@ public class PopupDailySign : HPopup
 			int reward = HDailySignManager.Instance.GetHeartReward();
 			HDailySignManager.Instance.ReceiveReward();
 			// For hearts, one particle per 500.
-			_FlyReward(day, (int)reward / 500, "icon_heart_big");
+			_FlyReward(day, reward / 500, "icon_heart_big");
 			GameObject go = GameObject.Instantiate(_fxHeart) as GameObject;
 			if (go != null)
 			{
@@ -165,15 +165,15 @@ public class PopupDailySign : HPopup
 	{
 		SingletonMono<MusicManager>.Instance.PlaySound(SoundName.CatEarnMoney);
 
-		int num = Game.UI.Utility.FlyUtility.GetNumParticles(coin);
+		int particles = Game.UI.Utility.FlyUtility.GetNumParticles(coin);
 		Sprite src = AllOtherSprite.Instance.GetOtherSprite(spName);
 		Vector3 pos1 = _items[day - 1].imgItem.rectTransform.position;
 		Vector3 pos2 = SingletonMono<GameInfo>.Instance.transMoney.position;
 		
 		Game.UI.Utility.FlyUtility.Apply(SingletonMono<PopupManager>.Instance.canvas, 
 		                                 src,
-		                                 1000, num,
-		                                 new Game.UI.Utility.FlyData(1.0f, pos1, Mathf.Max(num * 3, 50.0f)),
+		                                 1000, particles,
+		                                 new Game.UI.Utility.FlyData(1.0f, pos1, Mathf.Max(particles * 3, 50.0f)),
 		                                 new Game.UI.Utility.FlyData(1.0f, pos2, 0.0f),
 		                                 null, true);
 	}
@@ -199,10 +199,10 @@ public class PopupDailySign : HPopup
 
 	private void _UpdateContent()
 	{
-		bool flag = HDailySignManager.Instance.IsReceiveEnable();
+		bool receiveEnable = HDailySignManager.Instance.IsReceiveEnable();
 		int day = HDailySignManager.Instance.GetNextSignDay();
 
-		if (flag)
+		if (receiveEnable)
 		{
 			// Day 8 and later wraps back into 1 to 7 for the highlight.
 			if (day > 7)
@@ -276,7 +276,7 @@ public class PopupDailySign : HPopup
 			}
 		}
 
-		_btnReceive.interactable = flag;
+		_btnReceive.interactable = receiveEnable;
 
 		_imgLuCatTip.enabled = HDailyTaskManager.Instance.IsReceiveEnable();
 		_imgDailyTaskTip.enabled = HDailyOnlineTaskManager.Instance.IsCantReward();
