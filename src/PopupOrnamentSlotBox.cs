@@ -157,27 +157,27 @@ public class PopupOrnamentSlotBox : Popup
     /// </summary>
     private bool _IsCanReceiveMore(int id)
     {
-        int num1 = 0;
-        int num2 = 0;
+        int commonMaxCount = 0;
+        int rareMaxCount = 0;
         // Total count needed to max a common ornament, the sum of LevelCountMap over its levels.
         // For example 2, 3, 5 gives 10.
         for (int i = 0; i < Singleton<OrnamentManager>.Instance.MaxLevelByRare(0); ++i)
         {
-            num1 += OrnamentManager.LevelCountMap[i];
+            commonMaxCount += OrnamentManager.LevelCountMap[i];
         }
         for (int i = 0; i < Singleton<OrnamentManager>.Instance.MaxLevelByRare(1); ++i)
         {
-            num2 += OrnamentManager.LevelCountMap[i];
+            rareMaxCount += OrnamentManager.LevelCountMap[i];
         }
-        List<int> list = Singleton<OrnamentManager>.Instance.ornamentIds;
-        for (int i = 0; i < list.Count; ++i)
+        List<int> allOrnamentIds = Singleton<OrnamentManager>.Instance.ornamentIds;
+        for (int i = 0; i < allOrnamentIds.Count; ++i)
         {
             // Ornaments of cats above the player's max level cannot be won yet, so they are
             // ignored.
-            if (Singleton<OrnamentManager>.Instance.GetOrnament(list[i]).catId > PlayerPrefsManager.MaxLevel)
+            if (Singleton<OrnamentManager>.Instance.GetOrnament(allOrnamentIds[i]).catId > PlayerPrefsManager.MaxLevel)
                 continue;
-            int currMax = Singleton<OrnamentManager>.Instance.GetOrnament(list[i]).rare > 0 ? num2 : num1;
-            OwnedOrnament ownedOrnament = Singleton<OrnamentManager>.Instance.GetOwnedOrnament(list[i]);
+            int currMax = Singleton<OrnamentManager>.Instance.GetOrnament(allOrnamentIds[i]).rare > 0 ? rareMaxCount : commonMaxCount;
+            OwnedOrnament ownedOrnament = Singleton<OrnamentManager>.Instance.GetOwnedOrnament(allOrnamentIds[i]);
             if (ownedOrnament == null)
             {
                 return true;
