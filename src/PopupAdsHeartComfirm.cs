@@ -26,23 +26,22 @@ public class PopupAdsHeartComfirm : Popup
 
 	public void SetData(ShopGuest shopGuestCmpPrefab, Action onOKEvent, Action onCancelEvent)
 	{
-		bool flag = false;
+		bool rebuildAvatar = false;
 		// The avatar is rebuilt only when none exists or the guest id changed, so reopening for
 		// the same guest keeps the instance and its idle animation.
 		if (adsGuestAvator == null)
 		{
-			flag = true;
+			rebuildAvatar = true;
 		}
 		if (adsGuestAvator != null && adsGuestAvator.Id != shopGuestCmpPrefab.Id)
 		{
 			Destroy(adsGuestAvator.myGameObject);
-			flag = true;
+			rebuildAvatar = true;
 		}
-		if (flag)
+		if (rebuildAvatar)
 		{
-			GameObject gameObject = Instantiate(shopGuestCmpPrefab.myGameObject);
-			ShopGuest component = gameObject.GetComponent<ShopGuest>();
-			adsGuestAvator = component;
+			GameObject avatarObject = Instantiate(shopGuestCmpPrefab.myGameObject);
+			adsGuestAvator = avatarObject.GetComponent<ShopGuest>();
 			adsGuestAvator.myRect.SetParent(adsGuestParent);
 			adsGuestAvator.myRect.localPosition = Vector3.zero;
 			// The copy is shown at 0.4 scale inside the parent; ForShow is set before
