@@ -138,14 +138,14 @@ public class UIRedBagScore : HPopup
     private void _FlyReward(int heart)
     {
         SingletonMono<MusicManager>.Instance.PlaySound(SoundName.CatEarnMoney);
-        int num = FlyUtility.GetNumParticles(heart);
+        int particles = FlyUtility.GetNumParticles(heart);
 
         Sprite sprite = AllOtherSprite.Instance.GetOtherSprite("icon_jifeng2");
         // The spread radius is three times the particle count, with a floor of 50. For example, 10
         // particles give 50 and 30 give 90.
-        FlyData catData = new FlyData(0.5f, lbGetScore.rectTransform.position, Mathf.Max(num * 3.0f, 50.0f));
+        FlyData catData = new FlyData(0.5f, lbGetScore.rectTransform.position, Mathf.Max(particles * 3.0f, 50.0f));
         FlyData heartData = new FlyData(0.5f, MenuButton.Instance.heartPosition, 0.0f);
-        FlyUtility.Apply(SingletonMono<PopupManager>.Instance.canvas, sprite, 1000.0f, num, catData, heartData);
+        FlyUtility.Apply(SingletonMono<PopupManager>.Instance.canvas, sprite, 1000.0f, particles, catData, heartData);
 
     }
 
