@@ -99,12 +99,12 @@ public class TrackUtil
         }
     }
 
-    public static void OnApplicationPause(bool flag, string page)
+    public static void OnApplicationPause(bool paused, string page)
     {
         if (_DlogUtil != null)
         {
-            // The flag maps to "PauseGame" when true and "ResumeGame" when false.
-            _DlogUtil.CallStatic("EventFlow", flag ?"PauseGame" : "ResumeGame", page, string.Empty, string.Empty);
+            // paused maps to "PauseGame" when true and "ResumeGame" when false.
+            _DlogUtil.CallStatic("EventFlow", paused ?"PauseGame" : "ResumeGame", page, string.Empty, string.Empty);
         }
     }
 
