@@ -71,9 +71,9 @@ public class HUnityCallbacks : MonoBehaviour
         string limitType = map["ID"].ToString();
 
         PopupDialog.Data param = new PopupDialog.Data();
-        param.callback = (flag =>
+        param.callback = (confirmed =>
         {
-            if (flag)
+            if (confirmed)
             {
                 StartCoroutine(ForceQuiltGame());
             }
