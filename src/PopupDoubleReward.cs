@@ -80,13 +80,13 @@ public class PopupDoubleReward : HPopup
 		_ClosePopup(false);
 	}
 
-	private void _ClosePopup(bool flag)
+	private void _ClosePopup(bool doubled)
 	{
 		MoveOutScreen();
 		// The callback fires at most once because _data is cleared afterwards.
 		if (_data != null && _data.callback != null)
 		{
-			_data.callback(flag);
+			_data.callback(doubled);
 			_data = null;
 		}
 	}
