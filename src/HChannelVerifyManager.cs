@@ -24,12 +24,12 @@ public class HChannelVerifyManager : Singleton<HChannelVerifyManager>
 		// button.
 		if (!_isLoginChecked && Singleton<HLocalSwitchManager>.Instance.isChannelLogin && string.IsNullOrEmpty(PlayerPrefsManager.PlayerID) && Singleton<HOSManager>.Instance.GetOrDefault("login_enable", 0) > 0)
 		{
-			bool flag = Singleton<HOSManager>.Instance.GetOrDefault("login_force_exit", 0) > 0;
+			bool forceExit = Singleton<HOSManager>.Instance.GetOrDefault("login_force_exit", 0) > 0;
 			SingletonMono<PopupManager>.Instance.ShowHPopup("PopupAlertClose", new PopupAlert.Data
 			{
 				content = HLocalizationManager.Localize("txt_channel_login_content"),
 				labelYes = HLocalizationManager.Localize("btn_channel_login"),
-				labelNo = (flag ? null : "close"),
+				labelNo = (forceExit ? null : "close"),
 				onYesCallback = delegate
 				{
 					_Login();
@@ -48,10 +48,10 @@ public class HChannelVerifyManager : Singleton<HChannelVerifyManager>
 		{
 			if (data["STATUS"].ToString() == "OK")
 			{
-				string text = data["ID"].ToString();
-				if (!string.IsNullOrEmpty(text))
+				string playerId = data["ID"].ToString();
+				if (!string.IsNullOrEmpty(playerId))
 				{
-					PlayerPrefsManager.PlayerID = text;
+					PlayerPrefsManager.PlayerID = playerId;
 					PopupFloatingTips.ShowTips(HLocalizationManager.Localize("txt_login_success"), 0f);
 				}
 			}
