@@ -67,11 +67,11 @@ public class HBusinessShopScene : HBusinessScene
         Singleton<HBusinessShopManager>.Instance.onSellPlantEvent += Instance_onSellPlantEvent;
     }
 
-    private void Instance_onSellPlantEvent(int arg1, float arg2, int arg3)
+    private void Instance_onSellPlantEvent(int heart, float coin, int shopExp)
     {
         // Started on the scene group rather than this object so the delay keeps running if this
         // scene is deactivated.
-        HBusinessSceneGroup.instance.StartCoroutine(_ShowHeartEart(arg1));
+        HBusinessSceneGroup.instance.StartCoroutine(_ShowHeartEart(heart));
     }
 
     private IEnumerator _ShowHeartEart(int heart)
@@ -110,9 +110,9 @@ public class HBusinessShopScene : HBusinessScene
         }
     }
 
-    private void Instance_onTutorialStep(HSpecialTutorialStep obj1, object obj2)
+    private void Instance_onTutorialStep(HSpecialTutorialStep step, object data)
     {
-        if (obj1 == HSpecialTutorialStep.BShopUpperShelf)
+        if (step == HSpecialTutorialStep.BShopUpperShelf)
         {
             _UpdateContent();
         }
@@ -129,7 +129,7 @@ public class HBusinessShopScene : HBusinessScene
         }
     }
 
-    private void ShopGuestManager_Instance_event_GuestStateChanged(BFlowerShopGuest_Requirement obj)
+    private void ShopGuestManager_Instance_event_GuestStateChanged(BFlowerShopGuest_Requirement guestRequirement)
     {
     }
 
@@ -137,24 +137,24 @@ public class HBusinessShopScene : HBusinessScene
     /// Ad-heart guests use their dedicated prefab; others are found by guest id, and a missing id
     /// leaves the prefab null and the pooling call fails.
     /// </summary>
-    private void ShopGuestManager_Instance_event_NewGuestArrived(BFlowerShopGuest_Requirement obj)
+    private void ShopGuestManager_Instance_event_NewGuestArrived(BFlowerShopGuest_Requirement guestRequirement)
     {
         ShopGuest getShopGuest = null;
 
-        if (obj.GuestType == enumShopGuestType.AdsHeart)
+        if (guestRequirement.GuestType == enumShopGuestType.AdsHeart)
         {
             ShopGuest adsPrefab = AdsHeartGuestPrefab;
             getShopGuest = GetShopGuestAvatorFromPool(adsPrefab);
         }
         else
         {
-            int guestId = obj.GetGuestId();
+            int guestId = guestRequirement.GetGuestId();
             ShopGuest shopResPrefab = GetShopGuestAvatorPrefab(guestId);
             getShopGuest = GetShopGuestAvatorFromPool(shopResPrefab);
         }
 
-        getShopGuest.Init(obj, this);
-        obj.ShopGuestInterface = getShopGuest;
+        getShopGuest.Init(guestRequirement, this);
+        guestRequirement.ShopGuestInterface = getShopGuest;
         shopGuestsInQueue.Add(getShopGuest);
     }
 
