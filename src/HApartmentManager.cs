@@ -78,35 +78,35 @@ public class HApartmentManager : Singleton<HApartmentManager> {
 		// then throw.
 		var asset = Resources.Load("Table/ApartmentCatData") as TextAsset;
 		if (asset != null) {
-			var obj = JsonUtility.FromJson<HAllApartmentCatData> (asset.text);
-			this._apartmentCats = obj.all;
+			var table = JsonUtility.FromJson<HAllApartmentCatData> (asset.text);
+			this._apartmentCats = table.all;
 		}
 
 		asset = Resources.Load("Table/ApartmentCatPSData") as TextAsset;
 		if (asset != null) {
-			var obj = JsonUtility.FromJson<HAllApartmentCatPSData> (asset.text);
-			this._apartmentCatPSs = obj.all;
+			var table = JsonUtility.FromJson<HAllApartmentCatPSData> (asset.text);
+			this._apartmentCatPSs = table.all;
 		}
 
 		asset = Resources.Load("Table/FurnitureData") as TextAsset;
 		if (asset != null) {
-			var obj = JsonUtility.FromJson<HAllFurnitureData> (asset.text);
+			var table = JsonUtility.FromJson<HAllFurnitureData> (asset.text);
 			// One table holds two kinds of rows: position 0 rows are room unlock prices, every
 			// other positive position is buyable furniture.
-			this._furnitures = Array.FindAll (obj.all, it => it.position > 0);
-			this._apartmentSceneUnlockDatas = Array.FindAll (obj.all, it => it.position == 0);
+			this._furnitures = Array.FindAll (table.all, it => it.position > 0);
+			this._apartmentSceneUnlockDatas = Array.FindAll (table.all, it => it.position == 0);
 		}
 
 		asset = Resources.Load("Table/FurniturePSData") as TextAsset;
 		if (asset != null) {
-			var obj = JsonUtility.FromJson<HAllFurniturePSData> (asset.text);
-			this._furniturePSs = obj.all;
+			var table = JsonUtility.FromJson<HAllFurniturePSData> (asset.text);
+			this._furniturePSs = table.all;
 		}
 
 		asset = Resources.Load("Table/FurnitureOtherPSData") as TextAsset;
 		if (asset != null) {
-			var obj = JsonUtility.FromJson<HAllFurnitureOtherPSData> (asset.text);
-			this._furnitureOtherPSs = obj.all;
+			var table = JsonUtility.FromJson<HAllFurnitureOtherPSData> (asset.text);
+			this._furnitureOtherPSs = table.all;
 		}
 
 		var content = PlayerPrefsManager.Apartment;
