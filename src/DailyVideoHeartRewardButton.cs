@@ -78,10 +78,10 @@ public class DailyVideoHeartRewardButton : MonoBehaviour
 			this._btnWatch.interactable = false;
 			// Cooldown in seconds from the last reward time; a timestamp 3 seconds ago shows 2
 			// seconds remaining.
-			int num = 5;
-			DateTime dateTime = Singleton<UnbiasedTime>.Instance.Now();
-			DateTime dateTime2 = DateTimeUtil.ToDateTime(Singleton<HAdShareStateManager>.Instance.state.timeDailyVideoHeartReward).AddSeconds((double)num);
-			this._txtName.text = SystemTools.TimeStringNoHour((int)(dateTime2 - dateTime).TotalSeconds);
+			int cooldownSeconds = 5;
+			DateTime now = Singleton<UnbiasedTime>.Instance.Now();
+			DateTime readyTime = DateTimeUtil.ToDateTime(Singleton<HAdShareStateManager>.Instance.state.timeDailyVideoHeartReward).AddSeconds((double)cooldownSeconds);
+			this._txtName.text = SystemTools.TimeStringNoHour((int)(readyTime - now).TotalSeconds);
 		}
 		else
 		{
