@@ -38,7 +38,7 @@ public class HPopupGuildChat : HPopup
         _btnClose.onClick.AddListener(_OnClickBtnClose);
     }
 
-    private void Instance_eventOnMessagesResponse(GuildMessages obj)
+    private void Instance_eventOnMessagesResponse(GuildMessages messages)
     {
         _UpdateContent();
     }
