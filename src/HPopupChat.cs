@@ -75,8 +75,8 @@ public class HPopupChat : HPopup
     {
         if (!GuildUIMenuRoot.Instance.IsGuildEnable)
         {
-            string str = HLocalizationManager.Localize("strGuildDisableTip");
-            PopupFloatingTips.ShowTips(str);
+            string tip = HLocalizationManager.Localize("strGuildDisableTip");
+            PopupFloatingTips.ShowTips(tip);
             return;
         }
 
