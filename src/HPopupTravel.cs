@@ -346,8 +346,8 @@ public class HPopupTravel : HPopup
             // slots stay hidden.
             for (int i = 0; i < Mathf.Min(ornaments.Count, _imgAvatarOrnaments.Length); ++i)
             {
-                OrnamentData temp = Singleton<OrnamentManager>.Instance.GetOrnament(ornaments[i]);
-                _UpdateOrnamentItem(temp, _imgAvatarOrnaments[i]);
+                OrnamentData ornament = Singleton<OrnamentManager>.Instance.GetOrnament(ornaments[i]);
+                _UpdateOrnamentItem(ornament, _imgAvatarOrnaments[i]);
             }
         }
     }
