@@ -189,10 +189,10 @@ public class HApartmentHomeUI : MonoBehaviour {
 			_btnTourInTravel.SetActive(true);
 			_imgTourCat.sprite = SingletonMono<AllCatSprite>.Instance.GetCatSprite(state.catId);
 			var travelData = Singleton<HTravelManager>.Instance.GetTravelData(state.travelId);
-			var time1 = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
+			var now = DateTimeUtil.FromDateTime(Singleton<UnbiasedTime>.Instance.Now());
 			var travelDuration = Singleton<HTravelManager>.Instance.GetTravelDuration();
-			var time2 = state.time + travelDuration;
-			var timeleft = time2 - time1 - state.videoBuff;
+			var endTime = state.time + travelDuration;
+			var timeleft = endTime - now - state.videoBuff;
 			if(timeleft <= 0) {
 				_conTourNewEvent.SetActive(true);
 				_conTourCountdown.SetActive(false);
