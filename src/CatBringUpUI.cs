@@ -49,11 +49,11 @@ public class CatBringUpUI : MonoBehaviour
 		});
 	}
 
-    private void Instance_onTutorialStep(HSpecialTutorialStep arg1, object arg2)
+    private void Instance_onTutorialStep(HSpecialTutorialStep step, object data)
     {
         // The hand is only shown when the event is for the BCat_Show step and that step is still
         // running.
-        if (arg1 == HSpecialTutorialStep.BCat_Show &&
+        if (step == HSpecialTutorialStep.BCat_Show &&
             Singleton<HSpecialTutorialManager>.Instance.IsRunning(HSpecialTutorialStep.BCat_Show))
         {
             PopupSpecialTutorial.Instance.ShowHand(btnCatIllus.gameObject, new Vector3(60, -40, 0),

@@ -63,12 +63,12 @@ public class HApartmentFlowerPlant : MonoBehaviour
         Singleton<HSpecialTutorialManager>.Instance.onTutorialStep -= Instance_onTutorialStep;
     }
 
-    private void Instance_onTutorialStep(HSpecialTutorialStep arg1, object arg2)
+    private void Instance_onTutorialStep(HSpecialTutorialStep step, object data)
     {
         // The tutorial argument is unboxed as an int position, so the hand appears only over the
         // pot whose _posId matches it.
-        if (arg1 == HSpecialTutorialStep.UnrootFlowerPlant
-            && _posId == (int)arg2)
+        if (step == HSpecialTutorialStep.UnrootFlowerPlant
+            && _posId == (int)data)
         {
             PopupSpecialTutorial.Instance.ShowHand(gameObject,
                 Vector3.zero, "tutorial_unroot_flower",
