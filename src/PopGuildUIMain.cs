@@ -137,7 +137,7 @@ public class PopGuildUIMain : HPopup
         ClosePage();
     }
 
-    private void Instance_eventOnMyGuildInfoResponse(MyGuildInfo arg1, string arg2)
+    private void Instance_eventOnMyGuildInfoResponse(MyGuildInfo myGuild, string msg)
     { // 信息回来统一刷新.
         MyGuildInfo guildInfo = Singleton<GuildManager>.Instance.MyGuildInfo;
         // Every guild info reply rebuilds the whole screen, or closes it when the player no longer

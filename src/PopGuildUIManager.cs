@@ -29,7 +29,7 @@ public class PopGuildUIManager : HPopup
 		MoveInScreen();
 	}
 
-	void Instance_eventOnMyGuildInfoResponse(MyGuildInfo arg1, string arg2)
+	void Instance_eventOnMyGuildInfoResponse(MyGuildInfo myGuild, string msg)
 	{
 		_initGuild();
 	}

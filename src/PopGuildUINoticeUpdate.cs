@@ -27,7 +27,7 @@ public class PopGuildUINoticeUpdate : HPopup
 		MoveInScreen();
 	}
 
-	void Instance_eventOnMyGuildInfoResponse(MyGuildInfo arg1, string arg2)
+	void Instance_eventOnMyGuildInfoResponse(MyGuildInfo myGuild, string msg)
 	{
 		MyGuildInfo guildInfo = Singleton<GuildManager>.Instance.MyGuildInfo;
 		if (guildInfo.GuildState != enumGuildState.HasGuild) // 离开了
