@@ -92,11 +92,11 @@ public class DirectHeartButton : MonoBehaviour
 		{
 			this._imgDirectHeart.material = this._matGrey;
 			this._btnDirectHeart.interactable = false;
-			DateTime dateTime = Singleton<UnbiasedTime>.Instance.Now();
+			DateTime now = Singleton<UnbiasedTime>.Instance.Now();
 			// Two-minute cooldown after the last direct heart; a claim 90 seconds ago shows 30
 			// seconds.
-			DateTime dateTime2 = DateTimeUtil.ToDateTime(Singleton<HAdShareStateManager>.Instance.state.timeDirectHeart).AddMinutes(2.0);
-			this._txtContent.text = SystemTools.TimeStringNoHour((int)(dateTime2 - dateTime).TotalSeconds);
+			DateTime readyTime = DateTimeUtil.ToDateTime(Singleton<HAdShareStateManager>.Instance.state.timeDirectHeart).AddMinutes(2.0);
+			this._txtContent.text = SystemTools.TimeStringNoHour((int)(readyTime - now).TotalSeconds);
 			this._conContent.SetActive(true);
 			this._imgReceive.enabled = false;
 			this._imgTomorrow.enabled = false;
