@@ -268,6 +268,17 @@ public class PlayerPrefsManager
         }
     }
 
+    /// <summary>
+    /// A date stored with DateTime.ToString() and read back with DateTime.TryParse; text that does
+    /// not parse in the current culture falls back to the current time.
+    /// </summary>
+    static DateTime GetDate(string key)
+    {
+        DateTime date;
+        return DateTime.TryParse(PlayerPrefsExt.GetString(key,
+            Singleton<UnbiasedTime>.Instance.Now().ToString()), out date) ? date : Singleton<UnbiasedTime>.Instance.Now();
+    }
+
     public static DateTime LeaveTime
     {
         get
@@ -276,11 +287,7 @@ public class PlayerPrefsManager
             // against it starts at zero.
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
             
-            // The value is stored with DateTime.ToString() and read back with DateTime.TryParse;
-            // text that does not parse in the current culture falls back to the current time.
-            DateTime leaveTime;
-            return DateTime.TryParse(PlayerPrefsExt.GetString("LeaveTime",
-                Singleton<UnbiasedTime>.Instance.Now().ToString()), out leaveTime) ? leaveTime : Singleton<UnbiasedTime>.Instance.Now();
+            return GetDate("LeaveTime");
         }
         set
         {
@@ -296,9 +303,7 @@ public class PlayerPrefsManager
         get
         {
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
-            DateTime shopVideoGiftDate;
-            return DateTime.TryParse(PlayerPrefsExt.GetString("ShopVideoGiftDate",
-                Singleton<UnbiasedTime>.Instance.Now().ToString()), out shopVideoGiftDate) ? shopVideoGiftDate : Singleton<UnbiasedTime>.Instance.Now();
+            return GetDate("ShopVideoGiftDate");
         }
         set
         {
@@ -462,9 +467,7 @@ public class PlayerPrefsManager
         get
         {
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
-            DateTime luckyDrawDate;
-            return DateTime.TryParse(PlayerPrefsExt.GetString("LuckyDrawDate",
-                Singleton<UnbiasedTime>.Instance.Now().ToString()), out luckyDrawDate) ? luckyDrawDate : Singleton<UnbiasedTime>.Instance.Now();
+            return GetDate("LuckyDrawDate");
         }
         set
         {
@@ -728,9 +731,7 @@ public class PlayerPrefsManager
         {
             if (IsDelete) return Singleton<UnbiasedTime>.Instance.Now();
             
-            DateTime closeTime;
-            return DateTime.TryParse(PlayerPrefsExt.GetString("CloseTime", 
-                Singleton<UnbiasedTime>.Instance.Now().ToString()), out closeTime) ? closeTime : Singleton<UnbiasedTime>.Instance.Now();
+            return GetDate("CloseTime");
         }
         set
         {
