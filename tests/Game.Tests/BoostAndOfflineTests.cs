@@ -71,11 +71,8 @@ public class BoostAndOfflineTests
             Player.Wait(3f);
             float doubled = GameSystem.Instance.DoubleMoneyTime;
             before = GameInfo.Instance.Money;
-            Player.Quit();
-            // What the quit sent reaches the server before it moves on.
-            PlayerLoop.Step(Player.Frame);
             run.Server.ClockOffsetSeconds = 7200;
-            run.Launch();
+            run.Restart();
             earn = GameInfo.Instance.Money - before;
             Assert.InRange(earn, (3594 + doubled) * rate * 0.2f, (3660 + doubled) * rate * 0.2f + 50f);
 
