@@ -158,7 +158,7 @@ public class HBusinessShopScene : HBusinessScene
         shopGuestsInQueue.Add(getShopGuest);
     }
 
-    Coroutine _upperShelfTutorialRoutine;
+    // Set while the shelf hint holds the input, from the hint's start to its end.
     EventSystem _blockedEventSystem;
 
     Dictionary<int, Queue<ShopGuest>> guestPool = new Dictionary<int, Queue<ShopGuest>>();
@@ -250,9 +250,9 @@ public class HBusinessShopScene : HBusinessScene
         }
         _master.UpdateContent();
 
-        if (Singleton<HSpecialTutorialManager>.Instance.IsRunning(HSpecialTutorialStep.BShopUpperShelf) && _upperShelfTutorialRoutine == null)
+        if (Singleton<HSpecialTutorialManager>.Instance.IsRunning(HSpecialTutorialStep.BShopUpperShelf) && _blockedEventSystem == null)
         {
-            _upperShelfTutorialRoutine = StartCoroutine(_DelayShowUpperShelfTutorial());
+            StartCoroutine(_DelayShowUpperShelfTutorial());
         }
     }
 
@@ -268,7 +268,6 @@ public class HBusinessShopScene : HBusinessScene
         yield return new WaitForSeconds(2f);
         es.enabled = true;
         _blockedEventSystem = null;
-        _upperShelfTutorialRoutine = null;
         PopupSpecialTutorial.Instance.ShowHand(_furnitures[0].gameObject, new Vector3(60, -40, 0f), "tutorial_bshop_uppershelf", Vector3.up * 400);
     }
 
@@ -279,7 +278,6 @@ public class HBusinessShopScene : HBusinessScene
             _blockedEventSystem.enabled = true;
         }
         _blockedEventSystem = null;
-        _upperShelfTutorialRoutine = null;
     }
 
     protected override void _OnSecond()
