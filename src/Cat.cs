@@ -369,7 +369,7 @@ public class Cat : MonoBehaviour
             case 48:
                 return Singleton<HBusinessManager>.Instance.plantLevel >= Singleton<HConfigManager>.Instance.GetOrDefault("unlock_cat_49_bplant_level", 20);
             case 49:
-                return Singleton<HBusinessManager>.Instance.plantLevel >= Singleton<HConfigManager>.Instance.GetOrDefault("unlock_cat_49_bshop_level", 5);
+                return Singleton<HBusinessManager>.Instance.shopLevel >= Singleton<HConfigManager>.Instance.GetOrDefault("unlock_cat_49_bshop_level", 5);
         }
         return false;
     }

@@ -173,4 +173,24 @@ public class BoardTests
             Assert.Equal(levels, Board.Levels);
         }
     }
+
+    [Fact]
+    public void TheTopCatWaitsForTheShopLevelItsTipNames()
+    {
+        using (var run = new GameRun())
+        {
+            Player.Tap("PopupStartGame._btnAgree");
+            HSpecialTutorialManager.Instance.Complete(HSpecialTutorialType.Board);
+            PlayerPrefsManager.MaxLevel = 49;
+            PlayerPrefsManager.StandState = new System.Collections.Generic.List<PlayerPrefsManager.StandStateStruct> { new(2, 0, 49), new(2, 0, 49) };
+            // Shop level 5 with the garden still at level 1.
+            PlayerPrefsExt.SetString("Business", "{\"plantExp\":0,\"plantLevel\":1,\"shopExp\":0,\"shopLevel\":5}");
+            Player.Wait(0.1f);
+            run.Restart();
+            Player.Press(Board.Stands[0].name + "/CatSit", Board.Stands[1].name + "/CatSit");
+            Player.Wait(1f);
+            Assert.Equal(50, PlayerPrefsManager.MaxLevel);
+            Assert.Contains("TextName: King Cat", Player.Show("PopupNewCat"));
+        }
+    }
 }
