@@ -194,6 +194,9 @@ public class HCatSceneManager : SingletonMono<HCatSceneManager>
     /// </summary>
     public void ChangeMode(Mode mode, ApartmentSceneType asType = ApartmentSceneType.Default, BusinessSceneType bsType = BusinessSceneType.Default)
     {
+        // Called before _mode and the scene types change, so the detail entry is labelled with
+        // the mode and sub-scene just left.
+        TrackDetailStayDuration();
         _mode = mode;
         switch (_mode)
         {
@@ -228,9 +231,6 @@ public class HCatSceneManager : SingletonMono<HCatSceneManager>
         {
             onModeChanged();
         }
-        // Called after _mode is already updated, so the detail entry is labelled with the new
-        // mode, not the one just left.
-        TrackDetailStayDuration();
     }
 
     /// <summary>

@@ -46,7 +46,13 @@ public class ApartmentTests
     {
         using (new GameRun())
         {
-            Enter();
+            // The time spent on the board is reported under the board's name when the player leaves it.
+            var log = new System.IO.StringWriter();
+            var stdout = System.Console.Out;
+            System.Console.SetOut(log);
+            try { Enter(); }
+            finally { System.Console.SetOut(stdout); }
+            Assert.Contains("DLog evn_duration_detail | Default |", log.ToString());
             Buy(1);
             Buy(2, 1);
             Assert.Contains("_txtHeart: 190", Player.Show("HApartmentHomeUI"));
