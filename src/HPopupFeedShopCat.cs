@@ -72,9 +72,15 @@ public class HPopupFeedShopCat : HPopup
             return;
         }
 
+        // Costs five times the configured heart price, 200 by default, so 1000 hearts; with fewer
+        // hearts nothing is fed or taken.
+        if (Singleton<HApartmentManager>.Instance.heart < Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200) * 5)
+        {
+            PopupFloatingTips.ShowTips(HLocalizationManager.Localize("heart_not_enough"));
+            return;
+        }
+
         Singleton<HBusinessShopManager>.Instance.Feed(5);
-        // Costs five times the configured heart price, 200 by default, so 1000 hearts. Hearts are
-        // deducted after Feed with no balance check here.
         Singleton<HApartmentManager>.Instance.IncreaseHeart(-Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200) * 5);
     }
 
@@ -110,8 +116,15 @@ public class HPopupFeedShopCat : HPopup
             return;
         }
 
+        // One feed costs the configured heart price, 200 by default; with fewer hearts nothing is
+        // fed or taken.
+        if (Singleton<HApartmentManager>.Instance.heart < Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200))
+        {
+            PopupFloatingTips.ShowTips(HLocalizationManager.Localize("heart_not_enough"));
+            return;
+        }
+
         Singleton<HBusinessShopManager>.Instance.Feed(1);
-        // One feed costs the configured heart price, 200 by default.
         Singleton<HApartmentManager>.Instance.IncreaseHeart(-Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200));
 
         TrackUtil.CustomEvent("flowershop", "feed_heart_acc", "", "");
