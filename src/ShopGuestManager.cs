@@ -12,7 +12,7 @@ using UnityEngine;
 public class ShopGuestManager : Singleton<ShopGuestManager>
 {
     const string const_Key_ShopGuestNextSecond = "ShopGuestNextSecond";
-    float nextGuestSecond = 0;
+    long nextGuestSecond = 0;
     float waitingTimeForNextGuest = 0;
 
     public event Action<BFlowerShopGuest_Requirement> event_NewGuestArrived;
@@ -375,8 +375,8 @@ public class ShopGuestManager : Singleton<ShopGuestManager>
     private void setNextGuestArriveTime()
     {
         var currentDate = UnbiasedTime.Instance.Now();
-        nextGuestSecond = currentDate.Ticks / 1000 + WaitTotalTimeBetweenTwoGuest;
-        PlayerPrefsExt.SetFloat(const_Key_ShopGuestNextSecond, nextGuestSecond);
+        nextGuestSecond = currentDate.Ticks / TimeSpan.TicksPerSecond + WaitTotalTimeBetweenTwoGuest;
+        PlayerPrefsExt.SetString(const_Key_ShopGuestNextSecond, nextGuestSecond.ToString());
         PlayerPrefsExt.Save();
 
         if (HBusinessShopManager.Instance.IsInConductDuration())
@@ -394,12 +394,12 @@ public class ShopGuestManager : Singleton<ShopGuestManager>
 
     private void initGuestArriveTime()
     {
-        nextGuestSecond = PlayerPrefsExt.GetFloat(const_Key_ShopGuestNextSecond, 0f);
+        long.TryParse(PlayerPrefsExt.GetString(const_Key_ShopGuestNextSecond, "0"), out nextGuestSecond);
         var currentDate = UnbiasedTime.Instance.Now();
 
         // If the saved arrival time has already passed, a short 2-second wait is used instead of
         // spawning immediately.
-        float deltaSecond = nextGuestSecond - currentDate.Ticks / 1000;
+        float deltaSecond = nextGuestSecond - currentDate.Ticks / TimeSpan.TicksPerSecond;
 
         // May be negative, set this value small, so there is some time for rendering
 

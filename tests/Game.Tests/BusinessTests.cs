@@ -194,12 +194,36 @@ public class BusinessTests
             Tap("HPopupFeedShopCat._btnFeed1");
             Assert.Contains("Food 60/100", Player.Show("HPopupFeedShopCat"));
             Assert.InRange(Hearts, hearts - 200, hearts - 190);
+            // With fewer hearts than the price, neither feed is given and nothing is taken.
             hearts = Hearts;
+            Tap("HPopupFeedShopCat._btnFeed1");
+            Assert.Contains("Not enough hearts.", Player.Show("PopupFloatingTips"));
+            for (int i = 0; i < 3; i++) HAdShareStateManager.Instance.DoBShopFeed(); // today's videos watched
+            Tap("HPopupFeedShopCat._btnClose");
+            Tap("HBusinessMaster[1]._btnCat");
+            Tap("HPopupFeedShopCat._btnFeed5");
+            Assert.Contains("Food 60/100", Player.Show("HPopupFeedShopCat"));
+            Assert.InRange(Hearts, hearts, hearts + 10);
             HBusinessShopManager.Instance.Feed(5);
             Assert.Equal(100, HBusinessShopManager.Instance.GetHungerPoint());
             Tap("HPopupFeedShopCat._btnFeed1");
             Assert.Contains("The shop cat is full.", Player.Show("PopupFloatingTips"));
             Assert.InRange(Hearts, hearts, hearts + 10);
+        }
+    }
+
+    [Fact]
+    public void TheNextGuestIsStillDueAfterARestart()
+    {
+        const string open = "{\"furnitures\":[{\"id\":1,\"level\":1,\"isEquiped\":true},{\"id\":8,\"level\":1,\"isEquiped\":true}],\"racks\":[],\"isUnlocked\":true,\"isCompleteUpperShelf\":true,\"hungerPoint\":50,\"feedTime\":-1}";
+        using (var run = StartWith(false, () => { GrownCats(); PlayerPrefsExt.SetString("BusinessShop", open); }))
+        {
+            Tap("HCatSceneManager.GotoBusiness", "2");
+            Player.Wait(3f);
+            Assert.NotEmpty(Object.FindObjectsOfType<ShopGuest>());
+            // A guest has just come: the next is due in the level's 20 s, less the moments the restart took.
+            run.Restart();
+            Assert.InRange(ShopGuestManager.Instance.WaitingTimeForNextGuest, 5f, 20f);
         }
     }
 
