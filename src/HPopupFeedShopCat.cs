@@ -74,14 +74,15 @@ public class HPopupFeedShopCat : HPopup
 
         // Costs five times the configured heart price, 200 by default, so 1000 hearts; with fewer
         // hearts nothing is fed or taken.
-        if (Singleton<HApartmentManager>.Instance.heart < Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200) * 5)
+        var needHeart = Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200) * 5;
+        if (Singleton<HApartmentManager>.Instance.heart < needHeart)
         {
             PopupFloatingTips.ShowTips(HLocalizationManager.Localize("heart_not_enough"));
             return;
         }
 
         Singleton<HBusinessShopManager>.Instance.Feed(5);
-        Singleton<HApartmentManager>.Instance.IncreaseHeart(-Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200) * 5);
+        Singleton<HApartmentManager>.Instance.IncreaseHeart(-needHeart);
     }
 
     private void _OnClickBtnWatch()
@@ -118,14 +119,15 @@ public class HPopupFeedShopCat : HPopup
 
         // One feed costs the configured heart price, 200 by default; with fewer hearts nothing is
         // fed or taken.
-        if (Singleton<HApartmentManager>.Instance.heart < Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200))
+        var needHeart = Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200);
+        if (Singleton<HApartmentManager>.Instance.heart < needHeart)
         {
             PopupFloatingTips.ShowTips(HLocalizationManager.Localize("heart_not_enough"));
             return;
         }
 
         Singleton<HBusinessShopManager>.Instance.Feed(1);
-        Singleton<HApartmentManager>.Instance.IncreaseHeart(-Singleton<HConfigManager>.Instance.GetOrDefault("bshop_feed_heart_price", 200));
+        Singleton<HApartmentManager>.Instance.IncreaseHeart(-needHeart);
 
         TrackUtil.CustomEvent("flowershop", "feed_heart_acc", "", "");
     }
