@@ -5,6 +5,9 @@ public class BusinessTests
 {
     const string ThreeFlowers = "{\"bedVideos\":[],\"beds\":[{\"bedId\":1001,\"level\":1}],\"plants\":[{\"id\":10001,\"level\":1,\"quantity\":12},{\"id\":10002,\"level\":1,\"quantity\":8},{\"id\":10003,\"level\":1,\"quantity\":5}],\"isSowed\":true}";
 
+    // An open shop past its first stocking, its cat half fed.
+    const string HungryShop = "{\"furnitures\":[{\"id\":1,\"level\":1,\"isEquiped\":true},{\"id\":8,\"level\":1,\"isEquiped\":true}],\"racks\":[],\"isUnlocked\":true,\"isCompleteUpperShelf\":true,\"hungerPoint\":50,\"feedTime\":-1}";
+
     // A tap, then a frame, as the player stand-in steps after each typed tap.
     static void Tap(string target, string arg = null) { Player.Tap(target, arg); Player.Wait(Player.Frame); }
 
@@ -184,8 +187,7 @@ public class BusinessTests
     [Fact]
     public void ShopCatEatsUpToFullAndOnlyForHearts()
     {
-        const string hungry = "{\"furnitures\":[{\"id\":1,\"level\":1,\"isEquiped\":true},{\"id\":8,\"level\":1,\"isEquiped\":true}],\"racks\":[],\"isUnlocked\":true,\"isCompleteUpperShelf\":true,\"hungerPoint\":50,\"feedTime\":-1}";
-        using (StartWith(false, () => { GrownCats(); PlayerPrefsExt.SetString("BusinessShop", hungry); }))
+        using (StartWith(false, () => { GrownCats(); PlayerPrefsExt.SetString("BusinessShop", HungryShop); }))
         {
             Tap("HCatSceneManager.GotoBusiness", "2");
             Tap("HBusinessMaster[1]._btnCat");
@@ -215,8 +217,7 @@ public class BusinessTests
     [Fact]
     public void TheNextGuestIsStillDueAfterARestart()
     {
-        const string open = "{\"furnitures\":[{\"id\":1,\"level\":1,\"isEquiped\":true},{\"id\":8,\"level\":1,\"isEquiped\":true}],\"racks\":[],\"isUnlocked\":true,\"isCompleteUpperShelf\":true,\"hungerPoint\":50,\"feedTime\":-1}";
-        using (var run = StartWith(false, () => { GrownCats(); PlayerPrefsExt.SetString("BusinessShop", open); }))
+        using (var run = StartWith(false, () => { GrownCats(); PlayerPrefsExt.SetString("BusinessShop", HungryShop); }))
         {
             Tap("HCatSceneManager.GotoBusiness", "2");
             Player.Wait(3f);
